@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using DragAndDrop;
+using System.Windows.Media;
+using System.ComponentModel;
+using System.Activities.Presentation.PropertyEditing;
+
+namespace CanSnifferWPF
+{
+    [DragAndDropView(typeof(BorderBox), "Ramka")]
+    [DragAndDropBlockRepresentation("groupBoxControlBlock")]
+    [CategoryFromResources(typeof(CanSnifferWPF.Properties.Resources), "DashboardCategoryBasic")]
+    public class BorderBoxViewModel : CanSnifferControlViewModel
+    {
+        #region Constructors
+        public BorderBoxViewModel()
+        {
+            _fontColor = Brushes.Black;
+            _foreground = Brushes.Black;
+            _background = Brushes.Transparent;
+            _width = 150;
+            _height = 100;
+            _propChange = false;
+            _fontSize = 20;
+            _textHeader = "Ramka";
+        }
+
+        public BorderBoxViewModel(BorderBoxViewModel source)
+            : base(source)
+        {
+            _fontColor = source._fontColor.CloneCurrentValue();
+            _foreground = source._foreground.CloneCurrentValue();
+            _background = source._background.CloneCurrentValue();
+            _fontSize = source._fontSize;
+            _textHeader = source._textHeader;
+        }
+        #endregion
+
+        #region IDnD methods Members
+
+        public override Type GetView()
+        {
+            return typeof(SimpleDisplayGaugeView);
+        }
+
+        public override List<Parameter> GetUsedParameters()
+        {
+            List<Parameter> p = new List<Parameter>();
+            return p;
+        }
+
+        public override DragAndDropBasicControlViewModel CopyModel(DragAndDropBasicControlViewModel model)
+        {
+            if (model is BorderBoxViewModel)
+            {
+                return new BorderBoxViewModel(model as BorderBoxViewModel);
+            }
+            return null;
+        }
+        #endregion
+
+        #region Properties
+        private Brush _fontColor;
+        [Editor(typeof(ColorEditor), typeof(PropertyValueEditor))]
+        [PropertyEditor(typeof(ColorPropertyEditor))]
+        [DisplayNameFromResourcesWithAutoUpdate(typeof(CanSnifferWPF.Properties.Resources), "DashboardDisplayFontColor")]
+        [UserEditable]
+        [CategoryFromResources(typeof(CanSnifferWPF.Properties.Resources), "DashboardCategoryView")]
+        public Brush FontColor
+        {
+            get { return _fontColor; }
+            set
+            {
+                if (_fontColor != value)
+                {
+                    _fontColor = value;
+                    OnPropertyChanged("FontColor");
+                }
+            }
+        }
+
+        private Brush _foreground;
+        [Editor(typeof(ColorEditor), typeof(PropertyValueEditor))]
+        [PropertyEditor(typeof(ColorPropertyEditor))]
+        [DisplayNameFromResourcesWithAutoUpdate(typeof(CanSnifferWPF.Properties.Resources), "DashboardDisplayNameLineColor")]
+        [UserEditable]
+        [CategoryFromResources(typeof(CanSnifferWPF.Properties.Resources), "DashboardCategoryView")]
+        public Brush Foreground
+        {
+            get { return _foreground; }
+            set
+            {
+                if (_foreground != value)
+                {
+                    _foreground = value;
+                    OnPropertyChanged("Foreground");
+                }
+            }
+        }
+
+        private Brush _background;
+        [Editor(typeof(ColorEditor), typeof(PropertyValueEditor))]
+        [PropertyEditor(typeof(ColorPropertyEditor))]
+        [DisplayNameFromResourcesWithAutoUpdate(typeof(CanSnifferWPF.Properties.Resources), "DashboardDisplayNameBackground")]
+        [UserEditable]
+        [CategoryFromResources(typeof(CanSnifferWPF.Properties.Resources), "DashboardCategoryView")]
+        public Brush Background
+        {
+            get { return _background; }
+            set
+            {
+                if (_background != value)
+                {
+                    _background = value;
+                    OnPropertyChanged("Background");
+                }
+            }
+        }
+
+        private string _textHeader;
+        [DisplayNameFromResourcesWithAutoUpdate(typeof(CanSnifferWPF.Properties.Resources), "DashboardDisplayHeader")]
+        [UserEditable]
+        [CategoryFromResources(typeof(CanSnifferWPF.Properties.Resources), "DashboardCategoryView")]
+        public string TextHeader
+        {
+            get
+            {
+                return _textHeader;
+            }
+            set
+            {
+                if (_textHeader != value)
+                {
+                    _textHeader = value;
+                    OnPropertyChanged("TextHeader");
+                }
+            }
+        }
+
+        private uint _fontSize;
+        [Editor(typeof(FontSizeEditor), typeof(PropertyValueEditor))]
+        [PropertyEditor(typeof(FontSizePropertyEditor))]
+        [DisplayNameFromResourcesWithAutoUpdate(typeof(CanSnifferWPF.Properties.Resources), "DashboardDisplayFontSize")]
+        [UserEditable]
+        [CategoryFromResources(typeof(CanSnifferWPF.Properties.Resources), "DashboardCategoryView")]
+        public uint FontSize
+        {
+            get { return _fontSize; }
+            set
+            {
+                if (_fontSize != value)
+                {
+                    _fontSize = value;
+                    OnPropertyChanged("FontSize");
+                }
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using System.Xml.Serialization;
+using System.Xml;
+using MPProject.MPXMLLibrary;
+using DocumentXMLLibrary;
+using System.Collections.ObjectModel;
+using System.Xml.Schema;
+using MPProject.XMLLibrary;
+
+namespace CanSnifferWPF
+{
+    public class DashboardViewsDicXmlSaver : IExtendedXmlSerializable, IXmlSerializable
+    {
+        private static readonly string EntryId = "EntryId";
+        private static readonly string EntryName = "EntryName";
+        private static readonly string Entry = "Entry";
+        private static readonly string DashboardViewNode = "DashboardView";
+        private static readonly string DashboardViewName = "Name";
+
+        /// <summary>
+        /// Nazwa wêz³a w XMLu
+        /// </summary>
+        string nodeName;
+        DashboardViewsDic dashboardViewDic;
+        ParametersModel parametersModel;
+
+        public DashboardViewsDicXmlSaver(string nodeName, DashboardViewsDic dashboardViewDic, ParametersModel parametersModel)
+        {
+            this.nodeName = nodeName;
+            this.dashboardViewDic = dashboardViewDic;
+            this.parametersModel = parametersModel;
+        }
+
+        #region IExtendedXmlSerializable Members
+
+        public void ReadXml(XmlNode xmlNode)
+        {
+            //tworz s³ownik
+            if (xmlNode != null)
+            {
+                XmlNode specificXmlNode = xmlNode[nodeName];
+
+                if (specificXmlNode != null)
+                {
+                    foreach (XmlNode node in specificXmlNode.ChildNodes)
+                    {
+                        //odczytaj identyfikator
+                        XmlAttribute idAttribute = node.Attributes[EntryId];
+
+                        uint id = 0;
+                        string name = null;
+
+                        bool readAsLong = false;
+                        if (idAttribute != null)
+                        {
+                            readAsLong = uint.TryParse(idAttribute.Value, out id);
+                        }
+
+                        //je¿eli nie udalo siê odczytaæ identyfikatora, spróbuj odczytaæ nazwê
+                        if (!readAsLong)
+                        {
+                            XmlAttribute nameAttribute = node.Attributes[EntryName];
+                            if (nameAttribute != null)
+                            {
+                                name = nameAttribute.Value;
+                            }
+
+                        }
+
+                        Composite composite = null;
+
+                        //jeœli uda³o siê wczytaæ Id z pliku examinera
+                        if (readAsLong)
+                        {
+                            composite = (from x in parametersModel.MainComponent.ComponetsList where x is SpecializedComposite && ((x as SpecializedComposite).Id == id) select x).FirstOrDefault() as Composite;
+                        }
+
+                        //jeœli jakiœ wêze³ nie wczyta siê po Id
+                        if (composite == null && name != null)
+                        {
+                            composite = (from x in parametersModel.MainComponent.ComponetsList where x.Name == name select x).FirstOrDefault() as Composite;
+                        }
+
+                        if (composite != null)
+                        {
+                            //stwórz nowy obserwable collection dla tego node i sprawdz czy jest juz w slowniku 
+                            var collection = new ObservableCollection<DashboardView>();
+                            foreach (XmlNode node1 in node.ChildNodes)
+                            {
+                                var newView = new DashboardView()
+                                {
+                                    ControlsViewModelCollection = DashboardControlsXMlSaver.ReadControlsDirectlyFromNode(node1)
+                                };
+                              
+                                var attrView = node1.Attributes[DashboardViewName];
+
+                                if (attrView != null)
+                                    newView.Name = attrView.Value;
+                                collection.Add(newView);
+                            }
+                            if (!dashboardViewDic.DashboardViews.ContainsKey(composite))
+                                dashboardViewDic.DashboardViews.Add(composite, collection);
+                        }
+
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region IXmlSerializable Members
+
+        public XmlSchema GetSchema()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ReadXml(XmlReader reader)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void WriteXml(System.Xml.XmlWriter writer)
+        {
+            writer.WriteStartElement(nodeName);
+            foreach (var item in dashboardViewDic.DashboardViews)
+            {
+                writer.WriteStartElement(Entry);
+                if (item.Key is SpecializedComposite)
+                {
+                    writer.WriteAttributeString(EntryId, (item.Key as SpecializedComposite).Id.ToString());
+                }
+                writer.WriteAttributeString(EntryName, item.Key.Name);
+                foreach (var item2 in item.Value)
+                {
+
+                    writer.WriteStartElement(DashboardViewNode);
+                    writer.WriteAttributeString(DashboardViewName, item2.Name);
+                    DashboardControlsXMlSaver.WriteControls(writer, item2.ControlsViewModelCollection);
+                    writer.WriteEndElement();
+                }
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using Utilities;
+using System.Windows.Interop;
+using System.Windows.Forms;
+using CanSnifferWPF;
+using System.Windows.Media.Animation;
+
+namespace CanSnifferWPF
+{
+  /// <summary>
+  /// MainWindow.xaml
+  /// </summary>
+  public partial class MainWindow : WindowBase
+  {
+    public MainWindow()
+    {
+      InitializeBeforeUIComponents();
+      InitializeComponent();
+      InitializeAfterUIComponents(PanelTypes.Terminal);
+    }
+  }
+}

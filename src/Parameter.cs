@@ -1,0 +1,434 @@
+namespace CanSnifferWPF
+{
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Linq;
+    using System.Xml.Schema;
+    using System.Xml.Serialization;
+    using Calmelia.CanSnifferFormula;
+
+    public class Parameter : IEquatable<Parameter>, INotifyPropertyChanged
+    {
+
+        #region Properties
+        private string name;
+
+        public string Name
+        {
+            get
+            {
+                return name;
+            }
+            set
+            {
+                string oldName = name;
+                name = value;
+                NotifyPropertyChangedWithOldValue("Name", oldName);
+            }
+        }
+
+        private double minValue;
+        public double MinValue
+        {
+            get { return minValue; }
+            set
+            {
+                minValue = value;
+                NotifyPropertyChange("MinValue");
+            }
+        }
+
+        private double maxValue;
+        public double MaxValue
+        {
+            get { return maxValue; }
+            set
+            {
+                maxValue = value;
+                NotifyPropertyChange("MaxValue");
+            }
+        }
+
+        private string description;
+        public string Description
+        {
+            get { return description; }
+            set
+            {
+                description = value;
+                NotifyPropertyChange("Description");
+            }
+        }
+
+        private bool formulaError;
+        public bool FormulaError
+        {
+            get
+            {
+                return formulaError;
+            }
+
+            set
+            {
+				formulaError = value;
+                NotifyPropertyChange("FormulaError");
+            }
+        }
+
+        private string errorMessage;
+        public string FormulaErrorMessage
+        {
+            get
+            {
+				return errorMessage;
+            }
+            set
+            {
+				errorMessage = value;
+                NotifyPropertyChange("FormulaErrorMessage");
+            }
+        }
+
+        internal ulong id;
+
+        private UnitsEnumerator unit;
+        public UnitsEnumerator Unit
+        {
+            get
+            {
+                return unit;
+            }
+            set
+            {
+                unit = value;
+                NotifyPropertyChange("Unit");
+            }
+        }
+
+        public ulong Id
+        {
+            get { return id; }
+            set
+            {
+                id = value;
+                NotifyPropertyChange("ID");
+
+            }
+        }
+
+        private FormulaInputItem formulaInputItem;
+        [XmlIgnoreAttribute]
+        public FormulaInputItem FormulaInputItem
+        {
+            get { return formulaInputItem; }
+            set { formulaInputItem = value; }
+        }
+
+        private object currentValue;
+        /// <summary>
+        /// W³aœciwoœæ przechowuj¹ca obliczon¹ wartoœæ.
+        /// </summary>
+        [XmlIgnoreAttribute]
+        public object CurrentValue
+        {
+            get
+            {
+                return currentValue;
+            }
+            set
+            {
+                currentValue = value;
+                NotifyPropertyChange("CurrentValue");
+            }
+        }
+
+        /// <summary>
+        /// W³asnoœæ informaj¹ca czy parametr jest w jakikolwiek sposób u¿ywany w naciœniêtej aplikacji
+        /// </summary>
+        [XmlIgnoreAttribute]
+        public bool IsUsed
+        {
+            get
+            {
+                return formulaInputItem != null ? formulaInputItem.IsUsed : false;
+            }
+            set
+            {
+                if (formulaInputItem != null) formulaInputItem.IsUsed = value;
+                NotifyPropertyChange("IsUsed");
+            }
+        }
+
+        [XmlIgnoreAttribute]
+        private bool running;
+        /// <summary>
+        /// W³asnoœæ informuj¹ca, czy wysy³anie parametru jest aktywne.
+        /// </summary>
+        [XmlIgnoreAttribute]
+        public bool IsRunning
+        {
+            get { return running; }
+            set
+            {
+                running = value;
+                NotifyPropertyChange("IsRunning");
+            }
+        }
+
+        /// <summary>
+        /// W³asnoœæ przechowuj¹ca format wyœwietlania wartoœci parametru.
+        /// </summary>
+        private string stringFormat;
+        public string StringFormat
+        {
+            get
+            {
+                return stringFormat;
+            }
+            set
+            {
+                stringFormat = value;
+                NotifyPropertyChange("StringFormat");
+            }
+        }
+
+        private bool automaticMaxValue = true;
+
+        public bool AutomaticMaxValue
+        {
+            get { return automaticMaxValue; }
+            set 
+            { 
+                automaticMaxValue = value;
+                NotifyPropertyChange("AutomaticMaxValue");
+            }
+        }
+
+
+        private bool automaticMinValue = true;
+
+        public bool AutomaticMinValue
+        {
+            get { return automaticMinValue; }
+            set 
+            { 
+                automaticMinValue = value;
+                NotifyPropertyChange("AutomaticMinValue");
+            }
+        }
+
+        private SendingOptions sendingOptions;
+        /// <summary>
+        /// Opcje wysy³ania, w przypadku parametrów nadawanych, w tej w³asnoœci przechowuje siê odstêp czasowy pomiêdzy kolejnymi próbami wysy³ania.
+        /// </summary>
+        public SendingOptions SendingOptions
+        {
+            get { return sendingOptions; }
+            set
+            {
+                sendingOptions = value;
+                NotifyPropertyChange("SendingOptions");
+            }
+        }
+
+        private ParameterTypes type;
+        /// <summary>
+        /// W³asnoœæ opisuj¹ca czy parametr jest nadawany czy odbierany.
+        /// </summary>
+        public ParameterTypes Type
+        {
+            get
+            {
+                return type;
+            }
+            set
+            {
+                type = value;
+                NotifyPropertyChange("Type");
+            }
+        }
+
+        private bool valueAutoClear;
+        /// <summary>
+        /// W³aœciwoœæ okreœlaj¹ca, czy wartoœæ aktualna ma byæ co okreœlony czas czyszczona.
+        /// </summary>
+        public bool ValueAutoClear
+        {
+            get
+            {
+                return valueAutoClear;
+            }
+            set
+            {
+                valueAutoClear = value;
+                NotifyPropertyChange("ValueAutoClear");
+            }
+        }
+
+        private static readonly uint MinClearTimeout = 5;
+        private uint autoClearTimeOut = MinClearTimeout;
+        /// <summary>
+        /// Czas w sekundach, przed wyczyszczeniem parametru.
+        /// </summary>
+        public uint AutoClearTimeOut
+        {
+            get
+            {
+                return autoClearTimeOut;
+            }
+            set
+            {
+                if(value >= MinClearTimeout)
+                    autoClearTimeOut = value;
+                NotifyPropertyChange("AutoClearTimeOut");
+            }
+        }
+        #endregion
+
+        #region Constructors
+        public Parameter()
+        {
+            type = ParameterTypes.Receive;
+            sendingOptions = new SendingOptions();
+        }
+
+        public Parameter(ParameterTypes parameterType) : this()
+        {
+            type = parameterType; 
+        }
+
+        public Parameter(Parameter parameter)
+        {
+            name = parameter.name;
+            type = parameter.type;
+            maxValue = parameter.maxValue;
+            minValue = parameter.minValue;
+            description = parameter.description;
+            FormulaInputItem = new FormulaInputItem(parameter.FormulaInputItem);
+            id = parameter.id;
+            unit = parameter.unit;
+            sendingOptions = new SendingOptions(parameter.sendingOptions);
+        }
+        #endregion
+
+        #region INotifyPropertyChanged
+        #region Event declaration
+
+        // auxiliary event
+        private PropertyChangedEventHandler auxiliaryEvent;
+
+        // event accessors implementation
+        private event PropertyChangedEventHandler auxiliaryEvent_Event
+        {
+            add
+            {
+                PropertyChangedEventHandler handler = auxiliaryEvent;
+
+                PropertyChangedEventHandler systemHandler;
+                do
+                {
+                    systemHandler = handler;
+                    PropertyChangedEventHandler combinedHandler = (PropertyChangedEventHandler)Delegate.Combine(systemHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref auxiliaryEvent, combinedHandler, systemHandler);
+                }
+                while (handler != systemHandler);
+            }
+            remove
+            {
+                PropertyChangedEventHandler handler = auxiliaryEvent;
+
+                PropertyChangedEventHandler systemHandler;
+                do
+                {
+                    systemHandler = handler;
+                    PropertyChangedEventHandler removedHandler = (PropertyChangedEventHandler)Delegate.Remove(systemHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref auxiliaryEvent, removedHandler, systemHandler);
+                }
+                while (handler != systemHandler);
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged
+        {
+            add
+            {
+                auxiliaryEvent_Event += value;
+                SetIsUsed();
+            }
+            remove
+            {
+                auxiliaryEvent_Event -= value;
+                SetIsUsed();
+            }
+        }
+        #endregion Event declaration
+
+        private void SetIsUsed()
+        {
+            bool isUsed = false;
+
+            if (auxiliaryEvent != null)
+                isUsed = auxiliaryEvent.GetInvocationList().Any(x => x.Target is System.Windows.Threading.DispatcherObject);
+
+            if (IsUsed != isUsed)
+                IsUsed = isUsed;
+        }
+  
+        #region INotifyPropertyChanged helper methods
+        // triggers the event
+        protected void NotifyPropertyChange(string propertyName)
+        {
+            PropertyChangedEventHandler handler = auxiliaryEvent;
+
+            // check if any subscribers to the event. 
+            if (handler != null)
+            {
+                // send all subscribers the event notification
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+        protected void NotifyPropertyChangedWithOldValue(string propertyName, object oldValue)
+        {
+            PropertyChangedEventHandler handler = auxiliaryEvent;
+
+            // check if any subscribers to the event. 
+            if (handler != null)
+            {
+                // send all subscribers the event notification
+                handler(this, new PropertyChangedEventArgsWithOldValue(propertyName, oldValue));
+            }
+        }
+        #endregion INotifyPropertyChanged helper methods
+        #endregion INotifyPropertyChanged
+
+        #region Equatable
+
+        public override string ToString()
+        {
+            return "Name: " + name + "   Description: " + description;
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (ReferenceEquals(obj, null))
+                return false;
+            if (ReferenceEquals(this, obj))
+                return true;
+            if (GetType() != obj.GetType())
+                return false;
+            return Equals(obj as Parameter);
+        }
+        public override int GetHashCode()
+        {
+            return (int)id;
+        }
+
+        public bool Equals(Parameter other)
+        {
+            return id == other.id;
+        }
+
+        #endregion
+    }
+}

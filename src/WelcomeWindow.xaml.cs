@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace CanSnifferWPF
+{
+    /// <summary>
+    /// Interaction logic for WelcomeWindow.xaml
+    /// </summary>
+    public partial class WelcomeWindow : Window
+    {
+        public WelcomeWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

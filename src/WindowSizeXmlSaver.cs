@@ -1,0 +1,89 @@
+/*
+ * Saves and restores a Window's width and height as two attributes on a child element named by
+ * nodeName. ReadXml(XmlNode) finds that child under the given node and applies each attribute that
+ * parses to both the window and the Width/Height properties. WriteXml writes the window's restore
+ * size. The XmlReader overload and GetSchema throw, so reading works only through the XmlNode
+ * path.
+ */
+using System;
+using MPProject.XMLLibrary;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Windows;
+
+namespace CanSnifferWPF
+{
+    public class WindowSizeXmlSaver : IExtendedXmlSerializable, IXmlSerializable
+    {
+        private static readonly string WidthAttributeName = "Width";
+        private static readonly string HeightAttributeName = "Height";
+        public double Width
+        {
+            get;
+            private set;
+        }
+
+        public double Height
+        {
+            get;
+            private set;
+        }
+
+        private Window window;
+
+        private string nodeName;
+
+        public WindowSizeXmlSaver(Window window, string nodeName)
+        {
+            this.window = window;
+            this.nodeName = nodeName;
+        }
+
+        public void ReadXml(XmlNode xmlNode)
+        {
+            if (xmlNode != null)
+            {
+                var node = xmlNode[nodeName];
+                if (node != null)
+                {
+                    double d;
+                    // Each attribute is handled on its own; a missing or unparsable value leaves
+                    // that window dimension unchanged. The value is parsed with the current
+                    // culture, the same culture ToString used when writing it.
+                    if (node.Attributes[WidthAttributeName] != null && double.TryParse(node.Attributes[WidthAttributeName].Value, out d))
+                    {
+                        window.Width = d;
+                        Width = d;
+                    }
+                    if (node.Attributes[HeightAttributeName] != null && double.TryParse(node.Attributes[HeightAttributeName].Value, out d))
+                    {
+                        window.Height = d;
+                        Height = d;
+                    }
+                }
+            }
+        }
+
+        public System.Xml.Schema.XmlSchema GetSchema()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ReadXml(XmlReader reader)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void WriteXml(XmlWriter writer)
+        {
+            writer.WriteStartElement(nodeName);
+            // RestoreBounds gives the normal-state size, so a maximized or minimized window still
+            // saves the size it returns to.
+            writer.WriteAttributeString(WidthAttributeName, window.RestoreBounds.Width.ToString());
+            writer.WriteAttributeString(HeightAttributeName, window.RestoreBounds.Height.ToString());
+            writer.WriteEndElement();
+            Width = window.RestoreBounds.Width;
+            Height = window.RestoreBounds.Height;
+        }
+    }
+}
