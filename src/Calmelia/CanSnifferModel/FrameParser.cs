@@ -28,6 +28,10 @@ namespace Calmelia.CanSnifferModel
                     return FrameCanData.FromPayload(payload, FrameSources.In);
                 case FrameTypes.CanDataOut:
                     return FrameCanData.FromPayload(payload, FrameSources.Out);
+                case FrameTypes.Configuration:
+                    return FrameConfiguration.FromPayload(payload);
+                case FrameTypes.Bootloader:
+                    return payload.Length == 0 ? new FrameBootloader() : null;
                 default:
                     return null;
             }
