@@ -31,6 +31,7 @@ namespace SnifferSimulation
         };
 
         private readonly object deviceLock = new object();
+        private readonly object receiveLock = new object();
         private readonly FrameParserHelper<FrameLLC> parser = new FrameParserHelper<FrameLLC>(new CanFrameFactory());
         private byte[] tail = new byte[0];
         private Connection connection;
@@ -150,31 +151,35 @@ namespace SnifferSimulation
         }
 
         /// <summary>
-        /// Bytes from the PC, in chunks of any size.
+        /// Bytes from the PC, in chunks of any size. One chunk is handled at a time, so the frame
+        /// handlers (OnOtherFrame too) never run on two threads at once.
         /// </summary>
         internal void Receive(byte[] bytes)
         {
-            List<FrameLLC> frames;
-            lock (deviceLock)
+            lock (receiveLock)
             {
-                if (connection == null)
-                    return;
-                byte[] all = tail.Concat(bytes).ToArray();
-                frames = parser.GetBytes(all, out int consumed);
-                tail = all.Skip(consumed).ToArray();
-            }
-            foreach (var frame in frames)
-            {
-                if (!IsConnected)
-                    return;
-                if (frame is FrameConfiguration configuration)
-                    Configure(configuration);
-                else if (frame is FrameBootloader)
-                    EnterDfuMode();
-                else if (frame is FrameCanData canData && canData.FrameSource == FrameSources.Out)
-                    Transmit(canData);
-                else
-                    OnOtherFrame(frame);
+                List<FrameLLC> frames;
+                lock (deviceLock)
+                {
+                    if (connection == null)
+                        return;
+                    byte[] all = tail.Concat(bytes).ToArray();
+                    frames = parser.GetBytes(all, out int consumed);
+                    tail = all.Skip(consumed).ToArray();
+                }
+                foreach (var frame in frames)
+                {
+                    if (!IsConnected)
+                        return;
+                    if (frame is FrameConfiguration configuration)
+                        Configure(configuration);
+                    else if (frame is FrameBootloader)
+                        EnterDfuMode();
+                    else if (frame is FrameCanData canData && canData.FrameSource == FrameSources.Out)
+                        Transmit(canData);
+                    else
+                        OnOtherFrame(frame);
+                }
             }
         }
 
