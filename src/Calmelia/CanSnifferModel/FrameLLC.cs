@@ -55,5 +55,11 @@ namespace Calmelia.CanSnifferModel
         public const byte CanDataOut = 0x02;
         public const byte Configuration = 0x10;
         public const byte Bootloader = 0x20;
+        /// <summary>The PC stores a sender or responder in a device script slot.</summary>
+        public const byte ScriptSlot = 0x30;
+        /// <summary>The PC asks the device for its script slots of one kind.</summary>
+        public const byte ScriptSlotRequest = 0x31;
+        /// <summary>The device reports one of its script slots.</summary>
+        public const byte ScriptSlotAnswer = 0x32;
     }
 }

@@ -28,6 +28,11 @@ namespace Calmelia.CanSnifferModel
                     return FrameCanData.FromPayload(payload, FrameSources.In);
                 case FrameTypes.CanDataOut:
                     return FrameCanData.FromPayload(payload, FrameSources.Out);
+                case FrameTypes.ScriptSlot:
+                case FrameTypes.ScriptSlotAnswer:
+                    return FrameScriptSlot.FromPayload(payload, frameType == FrameTypes.ScriptSlotAnswer);
+                case FrameTypes.ScriptSlotRequest:
+                    return FrameScriptSlotRequest.FromPayload(payload);
                 default:
                     return null;
             }
