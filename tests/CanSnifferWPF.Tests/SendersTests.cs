@@ -1,0 +1,181 @@
+using System.ComponentModel;
+using System.Diagnostics;
+using Calmelia.CanSnifferModel;
+using OblaLia.CommunicationClassLibrary.FramesTransfer;
+using Xunit;
+
+namespace CanSnifferWPF.Tests
+{
+    // Jobs D2 (cyclic sending), R1/R2 (responders), MF1 (multi-frame answers), device script slots.
+    public class SendersTests
+    {
+        internal static FrameCanData In(string header, string data, bool remote = false) =>
+            new FrameCanData(header.StringToByteArrayHeader('l'), data.StringToByteArray(), FrameSources.In, remote);
+
+        internal static void Receive(FrameParser<FrameLLC> parser, params FrameLLC[] frames) =>
+            parser.GetBytes(null, new BytesTransferedEventArgs(frames.SelectMany(x => x.DataToBeSent).ToArray()));
+
+        [Fact]
+        public void LoopSenderSendsEveryIntervalWhileRunning()
+        {
+            var sender = new RecordingSender();
+            var timer = new TickSource();
+            var list = new ExtendableList(new DisposingListExtension(), new SendRunnerExtension(timer));
+            var runner = new StandardSendRunner(sender) { Header = "l18DAF110", Data = "02 01 0C", Loop = true, TimeInterval = 100 };
+            list.Add(runner);
+
+            timer.Tick(0, 300);
+            Assert.Empty(sender.Frames);
+
+            runner.IsRunning = true;
+            timer.Tick(300, 1300);
+            Assert.Equal(10, sender.Frames.Count);
+            var frame = Assert.IsType<FrameCanData>(sender.Frames[0]);
+            Assert.Equal(new byte[] { 0x10, 0xF1, 0xDA, 0x18 }, frame.Header);
+            Assert.Equal(new byte[] { 0x02, 0x01, 0x0C }, frame.Data);
+            Assert.Equal(10, runner.SendingNumber);
+
+            runner.IsRunning = false;
+            timer.Tick(1300, 1600);
+            Assert.Equal(10, sender.Frames.Count);
+
+            runner.Send();
+            Assert.Equal(11, runner.SendingNumber);
+        }
+
+        [Theory]
+        [InlineData(ResponderViewModel.TriggerTypes.OnlyHeader, "7DF", "01", false, "7E0", "02 01 0C", false)]
+        [InlineData(ResponderViewModel.TriggerTypes.OnlyData, "123", "02 01 0C", false, "7DF", "02 01 0D", false)]
+        [InlineData(ResponderViewModel.TriggerTypes.OnlyRemote, "123", "", true, "7DF", "02 01 0C", false)]
+        [InlineData(ResponderViewModel.TriggerTypes.HeaderAndRemote, "7DF", "", true, "7DF", "", false)]
+        [InlineData(ResponderViewModel.TriggerTypes.HeaderAndData, "7DF", "02 01 0C", false, "7DF", "02 01 0D", false)]
+        public void ResponderAnswersItsTriggerOnlyWhileRunning(ResponderViewModel.TriggerTypes trigger,
+            string header, string data, bool remote, string otherHeader, string otherData, bool otherRemote)
+        {
+            var sender = new RecordingSender();
+            var parser = new FrameParser<FrameLLC>(new CanFrameFactory());
+            var list = new ExtendableList(new DisposingListExtension(), new FrameGetableExtension<FrameLLC>(parser));
+            var responder = new Responder(sender) { ReceiveHeader = "7DF", ReceiveData = "02 01 0C", SendHeader = "7E8", SendData = "04 41 0C 1A F8" };
+            new ResponderViewModel(responder) { TriggerType = trigger };
+            list.Add(responder);
+
+            Receive(parser, In(header, data, remote));
+            Assert.Empty(sender.Frames);
+
+            responder.IsRunning = true;
+            Receive(parser, In(otherHeader, otherData, otherRemote), In(header, data, remote));
+            var answer = Assert.IsType<FrameCanData>(Assert.Single(sender.Frames));
+            Assert.Equal(new byte[] { 0xE8, 0x07 }, answer.Header);
+            Assert.Equal(new byte[] { 0x04, 0x41, 0x0C, 0x1A, 0xF8 }, answer.Data);
+            Assert.Equal(1, responder.SendingNumber);
+        }
+
+        [Fact]
+        public void FirstFrameGetsFlowControlOnlyWhenSwitchedOn()
+        {
+            var sender = new RecordingSender();
+            var settings = new MultiFrameSettings { Header = "7E8", ResponseHeader = "7E0" };
+            var manager = new MultiFrameManager(sender, settings);
+            var parser = new FrameParser<FrameLLC>(new CanFrameFactory());
+            parser.FramesReceived += manager.GetFrames;
+            var firstFrame = In("7E8", "10 14 49 02 01 31 32 33");
+
+            Receive(parser, firstFrame);
+            Assert.Empty(sender.Frames);
+
+            settings.Enabled = true;
+            Receive(parser, In("7E8", "02 01 0C"), In("7E9", "10 14 49 02 01 31 32 33"), firstFrame);
+            var flowControl = Assert.IsType<FrameCanData>(Assert.Single(sender.Frames));
+            Assert.Equal(new byte[] { 0xE0, 0x07 }, flowControl.Header);
+            Assert.Equal(0x30, flowControl.Data[0]);
+        }
+
+        [Fact]
+        public void ChangedDeviceSlotIsFoundAndSentAgain()
+        {
+            var device = new RecordingSender();
+            var parser = new FrameParser<FrameLLC>(new CanFrameFactory());
+            device.Device = parser;
+            var list = new ExtendableList(new DisposingListExtension());
+            var slots = new SnifferScriptListExtension(ConstValues.MaxValidSenders, true, list);
+            list.Extensions.Add(slots);
+            var idle = new StandardSendRunner(device) { Header = "100", Data = "01" };
+            var running = new StandardSendRunner(device) { Header = "200", Data = "02", TimeInterval = 50 };
+            list.Add(idle);
+            list.Add(running);
+            running.IsRunning = true;
+            Assert.Equal(1, running.ScriptNumber);
+            Assert.True(device.Slots[1].Enabled);
+
+            var requester = new SnifferSendingScriptRequester(device, ConstValues.MaxValidSenders, 3000);
+            parser.FramesReceived += requester.GetFrames;
+            var validator = new SnifferScriptConsistencyValidator(device);
+            requester.ConfigurationReceived += (s, e) => validator.Validate(e.FrameList, list.OfType<ISnifferSciptableWithValidation>().ToList());
+
+            requester.Send();
+            int uploads = device.Frames.OfType<FrameScriptSlot>().Count();
+            device.Slots[1].Interval = 1000;
+            device.Slots[5] = new FrameScriptSlot { SlotNumber = 5, Enabled = true, Frame = In("300", "03") };
+            requester.Send();
+
+            Assert.Equal(uploads + 2, device.Frames.OfType<FrameScriptSlot>().Count());
+            Assert.Equal(50u, device.Slots[1].Interval);
+            Assert.False(device.Slots[5].Enabled);
+        }
+    }
+
+    /// <summary>
+    /// Records sent frames; with Device set it also keeps sender slots and answers slot requests
+    /// the way a script-running sniffer does.
+    /// </summary>
+    internal class RecordingSender : IFrameLLCSender
+    {
+        private readonly object synchObject = new object();
+        private readonly List<FrameLLC> frames = new List<FrameLLC>();
+        private readonly Stopwatch stopwatch = Stopwatch.StartNew();
+        private readonly List<long> times = new List<long>();
+
+        public FrameParser<FrameLLC> Device { get; set; }
+
+        public FrameScriptSlot[] Slots { get; } = Enumerable.Range(0, ConstValues.MaxValidSenders).Select(x => new FrameScriptSlot { SlotNumber = (byte)x }).ToArray();
+
+        public List<FrameLLC> Frames { get { lock (synchObject) return frames.ToList(); } }
+
+        public List<long> Times { get { lock (synchObject) return times.ToList(); } }
+
+        public long Now => stopwatch.ElapsedMilliseconds;
+
+        public bool CanSend => true;
+
+        public bool Send(FrameLLC frame)
+        {
+            lock (synchObject)
+            {
+                frames.Add(frame);
+                times.Add(stopwatch.ElapsedMilliseconds);
+            }
+            if (Device != null && frame is FrameScriptSlot slot)
+                Slots[slot.SlotNumber] = slot;
+            if (Device != null && frame is FrameScriptSlotRequest)
+                Device.GetBytes(this, new BytesTransferedEventArgs(Slots.SelectMany(x => new FrameScriptSlot
+                {
+                    Answer = true, SlotNumber = x.SlotNumber, Enabled = x.Enabled, Interval = x.Interval, Frame = x.Frame
+                }.DataToBeSent).ToArray()));
+            return true;
+        }
+
+        public event EventHandler<FrameReceivedEventArgs<FrameLLC>> PreviewFramesSent { add { } remove { } }
+        public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+    }
+
+    internal class TickSource : ITimeManagable
+    {
+        public event EventHandler<TimeEventArgs> Elapsed;
+
+        public void Tick(long from, long to)
+        {
+            for (long time = from; time < to; time++)
+                Elapsed?.Invoke(this, new TimeEventArgs(time));
+        }
+    }
+}
