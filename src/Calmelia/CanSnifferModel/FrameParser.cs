@@ -32,6 +32,11 @@ namespace Calmelia.CanSnifferModel
                     return FrameConfiguration.FromPayload(payload);
                 case FrameTypes.Bootloader:
                     return payload.Length == 0 ? new FrameBootloader() : null;
+                case FrameTypes.ScriptSlot:
+                case FrameTypes.ScriptSlotAnswer:
+                    return FrameScriptSlot.FromPayload(payload, frameType == FrameTypes.ScriptSlotAnswer);
+                case FrameTypes.ScriptSlotRequest:
+                    return FrameScriptSlotRequest.FromPayload(payload);
                 default:
                     return null;
             }
