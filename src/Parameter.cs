@@ -112,7 +112,7 @@ namespace CanSnifferWPF
             set
             {
                 id = value;
-                NotifyPropertyChange("ID");
+                NotifyPropertyChange("Id");
 
             }
         }
@@ -309,6 +309,11 @@ namespace CanSnifferWPF
             id = parameter.id;
             unit = parameter.unit;
             sendingOptions = new SendingOptions(parameter.sendingOptions);
+            stringFormat = parameter.stringFormat;
+            automaticMaxValue = parameter.automaticMaxValue;
+            automaticMinValue = parameter.automaticMinValue;
+            valueAutoClear = parameter.valueAutoClear;
+            autoClearTimeOut = parameter.autoClearTimeOut;
         }
         #endregion
 

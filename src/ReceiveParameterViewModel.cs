@@ -225,7 +225,7 @@ namespace CanSnifferWPF
         {
             if (v.Type == typeof(byte) || v.Type == typeof(ushort) || v.Type == typeof(uint) || v.Type == typeof(ulong))
             {
-                v.Value = Convert.ChangeType(Math.Pow(2, v.Lenght) - 1, v.Type);
+                v.Value = v.Type == typeof(ulong) && v.Lenght >= 64 ? ulong.MaxValue : Convert.ChangeType(Math.Pow(2, v.Lenght) - 1, v.Type);
             }
             if (v.Type == typeof(sbyte))
             {

@@ -185,7 +185,7 @@ namespace CanSnifferWPF
 
             var userVar = this.Parameter.FormulaInputItem.AddVariable(name);
             userVar.Mode = UserVariableConfig.VariableModes.UserInput;
-            var variableViewModel = new VariableViewModel(variables, userVar);
+            var variableViewModel = new VariableViewModel(userInputVariables, userVar);
             userInputVariables.Add(variableViewModel);
         }
 
