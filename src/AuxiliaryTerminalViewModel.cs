@@ -166,7 +166,7 @@ namespace CanSnifferWPF
         {   
             filtersAndFrameSourceFilterView.FrameSource = sourceFilter.FrameSource;
 
-            if (!((!(sender is Filter) && (sender != this.softwareFilters || e is PropertyChangedEventArgs)) || this.softwareFilters.FilterType != FilterTypes.None))
+            if (!((!(sender is Filter) && (sender != this.softwareFilters || e is PropertyChangedEventArgs)) || this.softwareFilters.FilterType != SoftwareFilterType.None))
                 return;
 
             storageToDisplayChainManager.UpdateDisplay();

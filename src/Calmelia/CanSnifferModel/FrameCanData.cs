@@ -18,6 +18,13 @@ namespace Calmelia.CanSnifferModel
             Data = new byte[0];
         }
 
+        /// <summary>
+        /// For decorators, whose properties stand for another frame's: sets nothing.
+        /// </summary>
+        protected FrameCanData(FrameCanData decorated)
+        {
+        }
+
         public FrameCanData(byte[] header, byte[] data, FrameSources frameSource = FrameSources.Out, bool remote = false)
         {
             Header = header;
