@@ -96,9 +96,8 @@ namespace Calmelia.CanSnifferModel
             double time;
             lock (synchObject)
             {
-                if (!clock.IsRunning)
-                    clock.Start();
-                time = clock.Elapsed.TotalMilliseconds;
+                time = clock.IsRunning ? clock.Elapsed.TotalMilliseconds : 0;
+                clock.Start();
                 if (frame.TimeStamp.HasValue)
                 {
                     if (!firstStamp.HasValue)
