@@ -119,8 +119,15 @@ namespace Calmelia.CanSnifferModel
             while (true)
             {
                 framesWaiting.WaitOne();
-                lock (processLock)
-                    Flush();
+                try
+                {
+                    lock (processLock)
+                        Flush();
+                }
+                catch (Exception e)
+                {
+                    System.Diagnostics.Trace.WriteLine(e);
+                }
             }
         }
     }

@@ -5,27 +5,49 @@
 namespace Calmelia.CanSnifferModel
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Diagnostics;
     using System.Linq;
+    using System.Threading;
 
     /// <summary>
     /// Merges batches that come from several threads (the parser and the sender's previews) into
-    /// one stream: one batch at a time goes on.
+    /// one stream: they are queued and handed on one at a time by a thread of its own, so no
+    /// sender (the UI thread included) waits for storage or display.
     /// </summary>
     public class FrameSynchronizer<T> : IFrameGetable<T>, IFrameDeliverable<T>
     {
-        private readonly object synchObject = new object();
+        private readonly BlockingCollection<List<T>> batches = new BlockingCollection<List<T>>();
+
+        public FrameSynchronizer()
+        {
+            new Thread(HandOn) { IsBackground = true, Name = nameof(FrameSynchronizer<T>) }.Start();
+        }
 
         public event EventHandler<FrameReceivedEventArgs<T>> FramesReceived;
 
         public void GetFrames(object sender, FrameReceivedEventArgs<T> e)
         {
             var frames = e.Frames.ToList();
-            if (frames.Count == 0)
-                return;
-            lock (synchObject)
-                FramesReceived?.Invoke(this, new FrameReceivedEventArgs<T>(frames));
+            if (frames.Count > 0)
+                batches.Add(frames);
+        }
+
+        private void HandOn()
+        {
+            foreach (var frames in batches.GetConsumingEnumerable())
+            {
+                try
+                {
+                    FramesReceived?.Invoke(this, new FrameReceivedEventArgs<T>(frames));
+                }
+                catch (Exception e)
+                {
+                    Trace.WriteLine(e);
+                }
+            }
         }
     }
 
