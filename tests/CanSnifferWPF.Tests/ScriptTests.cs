@@ -28,7 +28,7 @@ namespace CanSnifferWPF.Tests
         [Fact]
         public void TerminalLinesSendAfterTheirTimesAndWaitForReceivedFrames()
         {
-            runner.LoadCommands(factory.CreateCommands("> 0\t7DF\t02 01 0C\r\n< 2\t7E8\t04 41 0C\r\n> 60\t7DF\t02 01 0D\r\n> 40\tl18DAF110\t03\r\n"));
+            runner.LoadCommands(factory.CreateCommands("> 0:00:00.000\t7DF\t02 01 0C\r\n< 0:00:00.002\t7E8\t04 41 0C\r\n> 0:00:00.060\t7DF\t02 01 0D\r\n> 0:00:00.040\tl18DAF110\t03\r\n"));
             Assert.True(runner.Start());
 
             WaitFor(() => sender.Frames.Count == 1);

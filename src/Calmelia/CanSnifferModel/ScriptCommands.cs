@@ -1,8 +1,8 @@
 /*
  * The script language, one command per line, in the form the terminal appends selected frames:
- *   > time header data...       wait time ms, then send the frame
+ *   > time header data...       wait the time, then send the frame
  *   < time header [data...]     wait for a received frame with this header (and these data)
- * The time is in ms (a fraction is allowed); the header is hex, most significant digit first, with
+ * The time is written as the terminal writes it, h:mm:ss.fff (or plain seconds); the header is hex, most significant digit first, with
  * 'l' in front for a 29-bit header; data are hex bytes. '>>' and '<<' mean the same as '>' and '<'.
  * After the header, 'r' marks a remote frame. A sending line may end with
  *   xN     send N times (in a row, or every P ms with pP)
@@ -13,6 +13,7 @@
 namespace Calmelia.CanSnifferModel
 {
     using System;
+    using Calmelia.CanSnifferModel.DisplayManagement;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Globalization;
@@ -58,7 +59,7 @@ namespace Calmelia.CanSnifferModel
                 return new EmptyCommand(line, true);
             string[] tokens = trimmed.TrimStart(direction).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (trimmed.Length - trimmed.TrimStart(direction).Length > 2 || tokens.Length < 2
-                || !double.TryParse(tokens[0].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double delay) || delay < 0
+                || !TimeText.TryParse(tokens[0].Replace(',', '.'), ':', out double delay) || delay < 0
                 || !IsHeader(tokens[1]))
                 return new EmptyCommand(line, true);
 
