@@ -5,21 +5,24 @@
  * Open, Hiding and back to Hidden; the animations' Completed handlers set the resting states and
  * raise OnAppearEvent or OnHideEvent. Once loaded outside the designer, it hooks the host window's
  * mouse events. A mouse-up on an element whose IsHidingTrigger is true, the default, or on a
- * non-UIElement source hides an open menu.
+ * non-UIElement source hides an open menu. A child written inside it in XAML becomes LeftPanel.
  */
 using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using CanSnifferWPF;
 
-namespace CanSnifferWPF
+namespace WpfControl.CustomControl
 {
     /// <summary>
     /// Class representing the Slide Menu component.
     /// </summary>
+    [ContentProperty("LeftPanel")]
     public class SlideMenu : Grid
     {
         /// <summary>

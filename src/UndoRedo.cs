@@ -59,7 +59,7 @@ namespace CanSnifferWPF
                 return true;
         }
 
-        public void Undo(int stateLevel)
+        public void Undo(int stateLevel = 1)
         {
 
             for (int i = 1; i <= stateLevel; i++)
@@ -113,7 +113,7 @@ namespace CanSnifferWPF
             }
         }
 
-        public void Redo(int stateLevel)
+        public void Redo(int stateLevel = 1)
         {
             for (int i = 1; i <= stateLevel; i++)
             {
@@ -203,7 +203,7 @@ namespace CanSnifferWPF
 
         }
 
-        public ChangeObjectState CreateObject(DesignerItem item, ActionType actionType, double left, double top)
+        public ChangeObjectState CreateObject(DesignerItem item, ActionType actionType, double left = 0, double top = 0)
         {
             ChangeObjectState tmp = new ChangeObjectState();
             tmp.Action = actionType;

@@ -1,6 +1,6 @@
 /*
  * Stands for the outside dashboard library (DragAndDropLib): code-behind of the gauge styles
- * dictionary, so the app can merge it as <dd:GaugeStyles />.
+ * dictionary, so the app can merge it as <dd:GaugeStyles />, and the lookup of one shared copy.
  */
 using System.Windows;
 
@@ -8,6 +8,18 @@ namespace DragAndDrop
 {
     public partial class GaugeStyles : ResourceDictionary
     {
+        private static GaugeStyles shared;
+
+        /// <summary>
+        /// The style of that key in one shared copy of this dictionary, or null.
+        /// </summary>
+        public static Style Find(string key)
+        {
+            if (shared == null)
+                shared = new GaugeStyles();
+            return shared[key] as Style;
+        }
+
         public GaugeStyles()
         {
             InitializeComponent();

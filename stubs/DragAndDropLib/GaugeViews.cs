@@ -198,13 +198,9 @@ namespace DragAndDrop
     /// </summary>
     public class ValueInputGauge : UserControl
     {
-        private static GaugeStyles styles;
-
         public ValueInputGauge()
         {
-            if (styles == null)
-                styles = new GaugeStyles();
-            Style = (Style)styles["valueInputStyle"];
+            Style = GaugeStyles.Find("valueInputStyle");
         }
     }
 
