@@ -287,7 +287,7 @@ namespace DragAndDrop
                 double fraction = (double)i / steps;
                 dc.DrawLine(line, At(center, radius * (major ? 0.8 : 0.88), fraction), At(center, radius * 0.95, fraction));
                 if (major)
-                    DrawText(dc, ValueTextConverter.Format(min + (max - min) * fraction, format), At(center, radius * 0.65, fraction), fontSize, fontBrush);
+                    DrawText(dc, ValueTextConverter.Format(min + (max - min) * fraction, string.IsNullOrEmpty(format) ? "0.##" : format), At(center, radius * 0.65, fraction), fontSize, fontBrush);
             }
 
             DrawText(dc, Get<string>(DescriptionProperty), new Point(center.X, center.Y - radius * 0.3), fontSize, fontBrush);
