@@ -203,10 +203,3 @@ namespace Calmelia.CanSnifferModel
         }
     }
 }
-
-// SoftwareFiltersWithObservableCollection imports the UI library's namespace DataGridSorting
-// without using it; this empty declaration lets it build before that library is in, and is
-// harmless beside it.
-namespace DataGridSorting
-{
-}
