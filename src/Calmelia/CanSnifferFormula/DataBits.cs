@@ -101,7 +101,7 @@ namespace Calmelia.CanSnifferFormula
             ulong raw = 0;
             foreach (var part in Parts(variable))
                 for (int i = part.Item1; i < part.Item1 + part.Item2; i++)
-                    raw = (raw << 1) | (ulong)((data[i / 8] >> (7 - i % 8)) & 1);
+                    raw = (raw << 1) | (uint)((data[i / 8] >> (7 - i % 8)) & 1);
             return FromRaw(raw, variable.Type, variable.Lenght);
         }
 
