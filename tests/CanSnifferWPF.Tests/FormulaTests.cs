@@ -5,6 +5,7 @@ using Xunit;
 namespace CanSnifferWPF.Tests
 {
     // Jobs M1, Q5, Q6, D5: formulas computing values from frames and frames from values.
+    // The receive item, endian and saver tests wait for the frames branch's comparer factories.
     public class FormulaTests
     {
         [Fact]

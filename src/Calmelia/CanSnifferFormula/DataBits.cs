@@ -4,7 +4,8 @@
  * are split where they cross bytes; BigEndian joins the parts in data order, LittleEndian joins
  * them last byte first (bits 0..15 of 12 34 are 0x1234 and 0x3412).
  * In a hex data pattern a letter that is no hex digit stands for one digit (4 bits) of the
- * variable of that name, most significant first: "?? nn" puts n in the second byte.
+ * variable of that name, most significant first: "%% nn" puts n in the second byte ('%' is any
+ * one digit). After an any-run wildcard ('?') places are unknown, so no letter there is a variable.
  */
 namespace Calmelia.CanSnifferFormula
 {
@@ -54,13 +55,15 @@ namespace Calmelia.CanSnifferFormula
             int position = 0;
             foreach (char c in pattern ?? string.Empty)
             {
+                if (c == '?')
+                    break;
                 if (IsPatternLetter(c))
                 {
                     if (!digits.ContainsKey(c))
                         digits[c] = new List<int>();
                     digits[c].Add(position);
                 }
-                if (char.IsLetterOrDigit(c) || c == '?' || c == '%')
+                if (char.IsLetterOrDigit(c) || c == '%')
                     position++;
             }
             foreach (var pair in digits)
@@ -78,11 +81,11 @@ namespace Calmelia.CanSnifferFormula
         }
 
         /// <summary>
-        /// The hex data pattern with its variable letters turned into the any-digit wildcard.
+        /// The hex data pattern with its variable letters turned into the one-digit wildcard.
         /// </summary>
-        public static string PatternWithoutVariables(string pattern, char anyDigit)
+        public static string PatternWithoutVariables(string pattern, char oneDigit)
         {
-            return new string((pattern ?? string.Empty).Select(c => IsPatternLetter(c) ? anyDigit : c).ToArray());
+            return new string((pattern ?? string.Empty).Select(c => IsPatternLetter(c) ? oneDigit : c).ToArray());
         }
 
         private static bool IsPatternLetter(char c)

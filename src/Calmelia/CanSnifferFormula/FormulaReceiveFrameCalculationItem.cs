@@ -89,7 +89,7 @@ namespace Calmelia.CanSnifferFormula
         {
             var item = FormulaInputItem;
             bool binary = item.NumberSystem == NumberSystems.Binary;
-            string data = binary ? item.Data : DataBits.PatternWithoutVariables(item.Data, '?');
+            string data = binary ? item.Data : DataBits.PatternWithoutVariables(item.Data, '%');
             var built = new Setup { Remote = item.Remote, HeaderValid = true, DataValid = true };
             if (!string.IsNullOrWhiteSpace(item.Header))
                 built.HeaderValid = (built.Header = headerComparerFactory.Create(item.Header.Trim(), binary)) != null;
