@@ -15,7 +15,7 @@ namespace CanSnifferWPF
     /// modyfikuje wartość analogową - np. predkosciomierz, podpiete do ramki danych
     /// </summary>
     [DragAndDropBlockRepresentation("analogueControlBlock")]
-    [DragAndDropView(typeof(DragAndDrop.ArcGauge), "Kontrolka analogowa")]
+    [DragAndDropViewAttributeFormResources(typeof(DragAndDrop.ArcGauge), typeof(Resources), "AnalogControlRes")]
     [CategoryFromResources(typeof(Resources), "DashboardCategoryBasic")]
     public class ArcGaugeViewModel : CanSnifferControlViewModel
     {
@@ -294,7 +294,7 @@ namespace CanSnifferWPF
         /// </summary>
         public override List<Parameter> GetUsedParameters()
         {
-            return new List<Parameter>();
+            return new List<Parameter>() { Param };
         }
 
     }

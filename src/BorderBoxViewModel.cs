@@ -7,7 +7,7 @@ using System.Activities.Presentation.PropertyEditing;
 
 namespace CanSnifferWPF
 {
-    [DragAndDropView(typeof(BorderBox), "Ramka")]
+    [DragAndDropViewAttributeFormResources(typeof(BorderBox), typeof(CanSnifferWPF.Properties.Resources), "GroupBoxControlRes")]
     [DragAndDropBlockRepresentation("groupBoxControlBlock")]
     [CategoryFromResources(typeof(CanSnifferWPF.Properties.Resources), "DashboardCategoryBasic")]
     public class BorderBoxViewModel : CanSnifferControlViewModel

@@ -34,7 +34,7 @@ namespace CanSnifferWPF
                         if(vm != null && vm.ReqParam != null )
                         {
                             if ( dashboardViewModel.ControlsViewModelCollection.FirstOrDefault(
-                                y => (y is ReqReciveGaugeViewModel) && ( ( ReqReciveGaugeViewModel ) y ).Param == vm.Param ) == null)
+                                y => (y is ReqReciveGaugeViewModel) && ( ( ReqReciveGaugeViewModel ) y ).ReqParam == vm.ReqParam ) == null)
                                 vm.ReqParam.IsRunning = false;
                         }
                     }

@@ -182,7 +182,7 @@ namespace CanSnifferWPF
                 {
                     _isEditionMode = value;
 
-                    foreach (var control in ControlsViewModelCollection)
+                    foreach (var control in ControlsViewModelCollection ?? Enumerable.Empty<CanSnifferControlViewModel>())
                     {
                         control.IsEnabled = !_isEditionMode;
                     }

@@ -32,6 +32,7 @@ namespace CanSnifferWPF
 			: base(source)
 		{
 			_param = source._param;
+			_reqParam = source._reqParam;
 			_description = source._description;
 			_formatString = source._formatString;
 			_foreground = source._foreground.CloneCurrentValue();

@@ -10,7 +10,7 @@ using System.Activities.Presentation.PropertyEditing;
 namespace CanSnifferWPF
 {
 	[DragAndDropBlockRepresentation("digitalControlBlock")]
-	[DragAndDropViewAttributeFormResources(typeof(SimpleDisplayGaugeView), typeof(Resources), "TextControlRes")]
+	[DragAndDropViewAttributeFormResources(typeof(SimpleDisplayGaugeView), typeof(Resources), "DigtalControlRes")]
 	[CategoryFromResources(typeof(Resources), "DashboardCategoryBasic")]
 	public class SimpleDisplayGaugeViewModel : CanSnifferControlViewModel
 	{

@@ -11,7 +11,7 @@ using DragAndDrop;
 namespace CanSnifferWPF
 {
 	[CategoryFromResources(typeof(Properties.Resources), "DashboardCategoryBasic")]
-	[DragAndDropView(typeof(TextControl), "Kontrolka statusowa")]
+	[DragAndDropViewAttributeFormResources(typeof(TextControl), typeof(Properties.Resources), "StatusControlRes")]
 	[DragAndDropBlockRepresentation("statusControlBlock")]
 	public class TextDisplayGaugeViewModel : CanSnifferControlViewModel
 	{
