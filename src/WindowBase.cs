@@ -426,7 +426,7 @@ namespace CanSnifferWPF
             multipleDashboardViewModel.PanelItems.CollectionChanged += ConfigurationChangeTracker.OnConfigurationChanged;
             multipleDashboardViewModel.PropertyChanged += (sender, e) =>
             {
-                if (e.PropertyName == nameof(multipleDashboardViewModel.Name))
+                if (e.PropertyName == nameof(MultipleDashboardViewModel.PanelItem.Name))
                     ConfigurationChangeTracker.OnConfigurationChanged(sender, e);
             };
         }
