@@ -168,6 +168,9 @@ namespace CanSnifferWPF
                 if (panel != null)
                 {
                     CurrentPanel = panel;
+                    // From the first panel shown on, a language change builds the shown panel again.
+                    Infralution.Localization.Wpf.CultureManager.UICultureChanged -= OnUICultureChanged;
+                    Infralution.Localization.Wpf.CultureManager.UICultureChanged += OnUICultureChanged;
                 }
 
                 System.ComponentModel.DependencyPropertyDescriptor dpd;
@@ -188,6 +191,15 @@ namespace CanSnifferWPF
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The shown panel's texts are read when it is built, so it is built again in the new
+        /// language, keeping its view model.
+        /// </summary>
+        private void OnUICultureChanged(object sender, EventArgs e)
+        {
+            switchCommand.Execute(currentPanelType);
         }
 
         private void saveExecute(object obj)
