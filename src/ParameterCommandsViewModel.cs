@@ -269,9 +269,14 @@ namespace CanSnifferWPF
                 }
                 else
                 {
-                    MessageBox.Show(CanSnifferWPF.Properties.Resources.ImportParameterErrorMessage, CanSnifferWPF.Properties.Resources.ImportParameterError, MessageBoxButton.OK, MessageBoxImage.Error);
+                    ShowImportError();
                 }
             }
+        }
+
+        private static void ShowImportError()
+        {
+            MessageBox.Show(CanSnifferWPF.Properties.Resources.ImportParameterErrorMessage, CanSnifferWPF.Properties.Resources.ImportParameterError, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         private bool CanCopyExecute(object obj)
