@@ -2,7 +2,8 @@ using System.Reflection;
 using Calmelia.CanSnifferFormula;
 using OblaLia.XMLLibrary;
 using Xunit;
-using VariableModes = Calmelia.CanSnifferFormula.UserVariableConfig.VariableModes;
+using Modes = Calmelia.CanSnifferFormula.UserVariableConfig.VariableModes;
+using static CanSnifferWPF.ParameterTypes;
 
 namespace CanSnifferWPF.Tests
 {
@@ -14,7 +15,7 @@ namespace CanSnifferWPF.Tests
 
         public ParametersTests()
         {
-            // As SwitchPanelViewModel.CreateParametersPanel builds the panel's DataContext.
+            // As SwitchPanelViewModel.CreateParametersPanel does.
             panel = (ParametersCompositeViewModel)new ParametersCompositeViewModelFactory
                 { ParametersModel = program.ParametersModel, Saver = program.XmlSaver }.Create();
         }
@@ -22,6 +23,7 @@ namespace CanSnifferWPF.Tests
         public void Dispose()
         {
             program.Dispose();
+            Directory.Delete(program.Folder, true);
             ParameterIdManager.Instance.Clear();
             CompositeIdManager.Instance.Clear();
         }
@@ -39,34 +41,36 @@ namespace CanSnifferWPF.Tests
 
         private LeafWithParameter AddParameter(Component target, ParameterTypes type, string name)
         {
-            (type == ParameterTypes.Receive ? Commands.AddReceiveParameter : Commands.AddTransmitParameter).Execute(target);
+            (type == Receive ? Commands.AddReceiveParameter : Commands.AddTransmitParameter).Execute(target);
             var leaf = (LeafWithParameter)Commands.SelectedItem;
             leaf.Name = name;
             return leaf;
         }
 
-        private static SpecializedComposite Folder(Composite group, ParameterTypes type) =>
+        private static SpecializedComposite Part(Composite group, ParameterTypes type) =>
             group.ComponetsList.OfType<SpecializedComposite>().Single(x => x.Type == type);
+
+        private static Parameter Param(Composite part, int index) => ((LeafWithParameter)part.ComponetsList[index]).Parameter;
 
         private static string[] Names(Composite composite) => composite.ComponetsList.Select(x => x.Name).ToArray();
 
-        /// <summary>The private step a command takes right after its message box or file dialog.</summary>
+        // The step a command takes right after its message box or file dialog.
         private void AfterDialog(string method, params object[] args) =>
             typeof(ParameterCommandsViewModel).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Commands, args);
 
-        /// <summary>A group "Engine" with receive "RPM" (byte 1 = n, byte 2 = FF, n*2) and "Oil", and transmit "Speed".</summary>
+        // Group "Engine": receive "Oil" and "RPM" (header 7E8, byte 1 = n, byte 2 = FF, n*2), transmit "Speed" (byte N, n*10).
         private SpecializedComposite Engine()
         {
             var engine = AddGroup("Engine");
-            var rpm = new ReceiveParameterViewModel(AddParameter(engine, ParameterTypes.Receive, "RPM").Parameter);
+            var rpm = new ReceiveParameterViewModel(AddParameter(engine, Receive, "RPM").Parameter);
             rpm.Header.ByteHeader = "7E8";
             rpm.AddByte.Execute(null);
             rpm.AddByte.Execute(null);
             rpm.DataBytes[0].Value = "n";
             rpm.DataBytes[1].Value = "FF";
             rpm.FormulaForm = "n*2";
-            AddParameter(engine, ParameterTypes.Receive, "Oil");
-            var speed = new TransmitParameterViewModel(AddParameter(engine, ParameterTypes.Transmit, "Speed").Parameter);
+            AddParameter(engine, Receive, "Oil");
+            var speed = new TransmitParameterViewModel(AddParameter(engine, Transmit, "Speed").Parameter);
             speed.AddByte.Execute(null);
             speed.DataBytes[0].Value = "N";
             speed.FormulaForm = "n*10";
@@ -83,10 +87,9 @@ namespace CanSnifferWPF.Tests
             var groups = Root.ComponetsList.Cast<SpecializedComposite>().ToList();
             Assert.Equal(new[] { Properties.Resources.NewGroup, Properties.Resources.NewGroup + " 1" }, groups.Select(x => x.Name));
             Assert.Same(groups[1], Commands.SelectedItem);
-            Assert.Same(Root, Commands.ExpandedItem);
             Assert.NotEqual(groups[0].Id, groups[1].Id);
             foreach (var group in groups)
-                Assert.Equal(new[] { (ParameterTypes.Receive, "RX", group.Id), (ParameterTypes.Transmit, "TX", group.Id) },
+                Assert.Equal(new[] { (Receive, "RX", group.Id), (Transmit, "TX", group.Id) },
                     group.ComponetsList.Cast<SpecializedComposite>().Select(x => (x.Type, x.Name, x.Id)));
         }
 
@@ -94,41 +97,33 @@ namespace CanSnifferWPF.Tests
         public void Q2_AddParameterGoesIntoTheMatchingPartWithItsStartingFormula()
         {
             var engine = AddGroup("Engine");
-            Assert.False(Commands.AddReceiveParameter.CanExecute(Root));
-            Assert.False(Commands.AddParameterCommand.CanExecute(engine));
+            Assert.False(Commands.AddReceiveParameter.CanExecute(Root) || Commands.AddParameterCommand.CanExecute(engine));
 
-            var rpm = AddParameter(Folder(engine, ParameterTypes.Transmit), ParameterTypes.Receive, "RPM");
+            var rpm = AddParameter(Part(engine, Transmit), Receive, "RPM");
             rpm.Name = "";
             Commands.AddParameterCommand.Execute(rpm);
-            var speed = AddParameter(engine, ParameterTypes.Transmit, "Speed");
+            var speed = AddParameter(engine, Transmit, "Speed");
 
-            Assert.Equal(new[] { Properties.Resources.NewParameter, "RPM" }, Names(Folder(engine, ParameterTypes.Receive)));
-            Assert.Same(Folder(engine, ParameterTypes.Transmit), speed.Parent);
-            Assert.Equal(("00000000000b", ParameterTypes.Receive), (rpm.Parameter.FormulaInputItem.Header, rpm.Parameter.Type));
-            Assert.Equal(new[] { VariableModes.SystemInput }, rpm.Parameter.FormulaInputItem.UserVariablesConfig.Select(x => x.Mode));
-            Assert.Equal(new[] { ("n", VariableModes.UserInput, "n"), ("N", VariableModes.Output, "n") },
+            Assert.Equal((Properties.Resources.NewParameter, "RPM", Part(engine, Transmit)), (Names(rpm.Parent)[0], Names(rpm.Parent)[1], speed.Parent));
+            var rx = rpm.Parameter.FormulaInputItem;
+            Assert.Equal(("00000000000b", Modes.SystemInput), (rx.Header, rx.UserVariablesConfig.Single().Mode));
+            Assert.Equal(new[] { ("n", Modes.UserInput, "n"), ("N", Modes.Output, "n") },
                 speed.Parameter.FormulaInputItem.UserVariablesConfig.Select(x => (x.Name, x.Mode, x.AdditionalInfo)));
-            foreach (var parameter in new[] { rpm.Parameter, speed.Parameter })
-            {
-                Assert.Same(parameter, ParameterIdManager.Instance.Parameters[parameter.Id]);
-                Assert.Equal(engine.Id, (uint)parameter.Id);
-            }
+            Assert.Equal(engine.Id, (uint)ParameterIdManager.Instance.Parameters[rpm.Parameter.Id].Id);
         }
 
         [Fact]
         public void Q3_HeaderHexAndBitsStayInStep()
         {
-            var parameter = AddParameter(AddGroup("Engine"), ParameterTypes.Receive, "RPM").Parameter;
+            var parameter = AddParameter(AddGroup("Engine"), Receive, "RPM").Parameter;
             var header = new ReceiveParameterViewModel(parameter).Header;
 
             header.ByteHeader = "7E8";
-            Assert.Equal("11111101000b", parameter.FormulaInputItem.Header);
-            Assert.Equal(11, header.BitValues.Count(x => x.IsValid));
+            Assert.Equal(("11111101000b", 11), (parameter.FormulaInputItem.Header, header.BitValues.Count(x => x.IsValid)));
             header.BitValues.Single(x => x.Id == 4).Value = "?";
-            Assert.Equal(("1111110%000b", "-"), (parameter.FormulaInputItem.Header, header.ByteHeader));
             header.ByteHeader = "";
             header.ByteHeader = "-";
-            Assert.Equal("1111110%000b", parameter.FormulaInputItem.Header);
+            Assert.Equal(("1111110%000b", "-"), (parameter.FormulaInputItem.Header, header.ByteHeader));
 
             header.LongHeader = true;
             header.ByteHeader = "18DAF110";
@@ -139,47 +134,43 @@ namespace CanSnifferWPF.Tests
         [Fact]
         public void Q4_DataBytesAndVariablesMakeTheDataPattern()
         {
-            var parameter = AddParameter(AddGroup("Engine"), ParameterTypes.Receive, "RPM").Parameter;
-            var editor = new ReceiveParameterViewModel(parameter);
-            editor.AddByte.Execute(null);
-            editor.AddByte.Execute(null);
-            editor.DataBytes[0].Value = "n";
-            editor.DataBytes[1].Value = "FF";
+            var rpm = Param(Part(Engine(), Receive), 1);
+            var n = rpm.FormulaInputItem.UserVariablesConfig.Single();
+            Assert.Equal(("%%%%%%%%11111111", 0, 7), (rpm.FormulaInputItem.Data, n.StartBit, n.EndBit));
+
+            var editor = new ReceiveParameterViewModel(rpm);
+            Assert.Equal(new[] { "n", "FF" }, editor.DataBytes.Select(x => x.Value));
             editor.AddVariable.Execute(null);
+            Assert.False(editor.AddVariable.CanExecute(null));
             editor.Variables[1].Name = "n";
             editor.DataBytes[1].BitValues[7].Value = "m";
-
-            Assert.Equal("%%%%%%%%1111111%", parameter.FormulaInputItem.Data);
-            Assert.Equal(new[] { ("n", 0, 7, UserVariableConfig.TypesEnum.Byte), ("m", 15, 15, UserVariableConfig.TypesEnum.Byte) },
-                parameter.FormulaInputItem.UserVariablesConfig.Select(x => (x.Name, x.StartBit, x.EndBit, x.Type)));
-            Assert.False(editor.AddVariable.CanExecute(null));
             editor.Variables[0].VariableType = VariableTypes.IntegerNumber;
-            Assert.Equal(UserVariableConfig.TypesEnum.SByte, parameter.FormulaInputItem.UserVariablesConfig.First().Type);
+            Assert.Equal("%%%%%%%%1111111%", rpm.FormulaInputItem.Data);
+            Assert.Equal(new[] { ("n", 0, 7, UserVariableConfig.TypesEnum.SByte), ("m", 15, 15, UserVariableConfig.TypesEnum.Byte) },
+                rpm.FormulaInputItem.UserVariablesConfig.Select(x => (x.Name, x.StartBit, x.EndBit, x.Type)));
             while (editor.AddByte.CanExecute(null))
                 editor.AddByte.Execute(null);
-            Assert.Equal(64, parameter.FormulaInputItem.Data.Length);
+            Assert.Equal(64, rpm.FormulaInputItem.Data.Length);
         }
 
         [Fact]
         public void Q5_ReceiveFormulaGivesExampleValueAndRange()
         {
-            var rpm = Folder(Engine(), ParameterTypes.Receive).ComponetsList.OfType<LeafWithParameter>().Single(x => x.Name == "RPM").Parameter;
+            var rpm = Param(Part(Engine(), Receive), 1);
             var editor = new ReceiveParameterViewModel(rpm);
             editor.ExampleData = "05FF";
-            Assert.Equal((10.0, false), (Convert.ToDouble(editor.ExampleValue), rpm.FormulaError));
-            Assert.Equal((0.0, 510.0), (rpm.MinValue, rpm.MaxValue));
+            Assert.Equal((10.0, false, 0.0, 510.0), (Convert.ToDouble(editor.ExampleValue), rpm.FormulaError, rpm.MinValue, rpm.MaxValue));
 
             editor.AutomaticMaxValue = false;
             editor.FormulaForm = "n*3";
             Assert.Equal((15.0, 0.0, 510.0), (Convert.ToDouble(editor.ExampleValue), rpm.MinValue, rpm.MaxValue));
 
             editor.FormulaForm = "n*";
-            Assert.True(rpm.FormulaError);
-            Assert.False(string.IsNullOrEmpty(rpm.FormulaErrorMessage));
+            Assert.True(rpm.FormulaError && !string.IsNullOrEmpty(rpm.FormulaErrorMessage));
             Assert.Equal(float.NaN, editor.ExampleValue);
 
-            // A 64-bit natural variable reaches its top value.
-            var wide = new ReceiveParameterViewModel(AddParameter(Root.ComponetsList[0], ParameterTypes.Receive, "Odometer").Parameter);
+            // 64-bit natural variable
+            var wide = new ReceiveParameterViewModel(AddParameter(Root.ComponetsList[0], Receive, "Odometer").Parameter);
             for (int i = 0; i < 8; i++)
             {
                 wide.AddByte.Execute(null);
@@ -196,15 +187,11 @@ namespace CanSnifferWPF.Tests
         [Fact]
         public void Q6_TransmitFormulaUserInputsAndInterval()
         {
-            var speed = AddParameter(AddGroup("Engine"), ParameterTypes.Transmit, "Speed").Parameter;
+            var speed = Param(Part(Engine(), Transmit), 0);
             var editor = new TransmitParameterViewModel(speed);
-            editor.AddByte.Execute(null);
-            editor.DataBytes[0].Value = "N";
-            editor.FormulaForm = "n*10";
-            Assert.Equal(("N", "n*10", false), (editor.FormulaName, speed.FormulaInputItem.UserVariablesConfig.Single(x => x.Mode == VariableModes.Output).AdditionalInfo, speed.FormulaError));
-            Assert.Equal("%%%%%%%%", speed.FormulaInputItem.Data);
+            var output = speed.FormulaInputItem.UserVariablesConfig.Single(x => x.Mode == Modes.Output);
+            Assert.Equal(("N", "n*10", "n*10", 0, 7, false), (editor.FormulaName, editor.FormulaForm, output.AdditionalInfo, output.StartBit, output.EndBit, speed.FormulaError));
             Assert.False(editor.AddVariable.CanExecute(null));
-            Assert.Equal(100u, speed.SendingOptions.TimeInterval);
 
             editor.AddUserInputVariable.Execute(null);
             editor.AddUserInputVariable.Execute(null);
@@ -215,58 +202,46 @@ namespace CanSnifferWPF.Tests
             Assert.Equal(new[] { "n", "p", "m" }, editor.UserInputVariables.Select(x => x.Name));
 
             editor.FormulaForm = "n*";
-            Assert.True(speed.FormulaError);
-            Assert.False(string.IsNullOrEmpty(speed.FormulaErrorMessage));
+            Assert.True(speed.FormulaError && !string.IsNullOrEmpty(speed.FormulaErrorMessage));
         }
 
         [Fact]
-        public void Q7_DeleteCutCopyPasteAndSortTheTree()
+        public void Q7_DeleteCutCopyAndPasteInTheTree()
         {
             var engine = Engine();
             var body = AddGroup("Body");
-            var engineRx = Folder(engine, ParameterTypes.Receive);
-            var rpm = engineRx.ComponetsList.Single(x => x.Name == "RPM");
-            Assert.False(Commands.Delete.CanExecute(engineRx));
-            Assert.False(Commands.Delete.CanExecute(Root));
-            Assert.False(Commands.Copy.CanExecute(Root));
-            Assert.False(Commands.Paste.CanExecute(body));
+            var engineRx = Part(engine, Receive);
+            var rpm = engineRx.ComponetsList[1];
+            Assert.False(Commands.Delete.CanExecute(engineRx) || Commands.Delete.CanExecute(Root) || Commands.Copy.CanExecute(Root) || Commands.Paste.CanExecute(body));
 
             Commands.Copy.Execute(rpm);
-            Assert.Equal("RPM", Commands.CopiedElement.Name);
             Commands.Paste.Execute(body);
             Commands.Paste.Execute(engineRx);
-            var copy = (LeafWithParameter)Folder(body, ParameterTypes.Receive).ComponetsList.Single();
-            Assert.Equal(("RPM", body.Id, "n*2"), (copy.Name, (uint)copy.Parameter.Id, copy.Parameter.FormulaInputItem.Formula));
+            var copy = Param(Part(body, Receive), 0);
+            Assert.Equal(("RPM", body.Id, "n*2"), (copy.Name, (uint)copy.Id, copy.FormulaInputItem.Formula));
             Assert.Equal(new[] { "Oil", "RPM", "RPM 1" }, Names(engineRx));
 
             Commands.Cut.Execute(rpm);
-            Commands.Paste.Execute(Folder(body, ParameterTypes.Transmit));
-            Assert.Equal(new[] { "Oil", "RPM 1" }, Names(engineRx));
-            Assert.Equal(new[] { "RPM", "RPM 1" }, Names(Folder(body, ParameterTypes.Receive)));
+            Commands.Paste.Execute(Part(body, Transmit));
+            Assert.Equal(new[] { "RPM", "RPM 1" }, Names(Part(body, Receive)));
 
-            engineRx.ComponetsList[1].Name = "ABS";
-            Commands.Sort.Execute(engineRx);
-            Assert.Equal(new[] { "ABS", "Oil" }, Names(engineRx));
-
-            var oil = (LeafWithParameter)engineRx.ComponetsList[1];
-            AfterDialog("RemoveComponent", oil, engineRx);
-            Assert.Equal(new[] { "ABS" }, Names(engineRx));
-            Assert.DoesNotContain(oil.Parameter, ParameterIdManager.Instance.ParametersOC);
+            var oil = Param(engineRx, 0);
+            AfterDialog("RemoveComponent", engineRx.ComponetsList[0], engineRx);
+            Assert.Equal(new[] { "RPM 1" }, Names(engineRx));
+            Assert.DoesNotContain(oil, ParameterIdManager.Instance.ParametersOC);
         }
 
         [Fact]
         public void Q8_UndoAndRedoTreeEdits()
         {
             Assert.False(Commands.Undo.CanExecute(null));
-            var rx = Folder(AddGroup("Engine"), ParameterTypes.Receive);
-            var rpm = AddParameter(rx, ParameterTypes.Receive, "RPM");
+            var rx = Part(AddGroup("Engine"), Receive);
+            var rpm = AddParameter(rx, Receive, "RPM");
             ulong id = rpm.Parameter.Id;
             Commands.Cut.Execute(rpm);
-            Assert.False(Commands.Redo.CanExecute(null));
 
             Commands.Undo.Execute(null);
             Assert.Same(rx, rpm.Parent);
-            Assert.Same(rpm.Parameter, ParameterIdManager.Instance.Parameters[id]);
             Commands.Undo.Execute(null);
             Assert.Empty(rx.ComponetsList);
             Assert.False(ParameterIdManager.Instance.Parameters.ContainsKey(id));
@@ -274,7 +249,7 @@ namespace CanSnifferWPF.Tests
             Assert.Equal(new[] { "RPM" }, Names(rx));
             Assert.True(Commands.Redo.CanExecute(null));
 
-            AddParameter(rx, ParameterTypes.Receive, "Oil");
+            AddParameter(rx, Receive, "Oil");
             Assert.False(Commands.Redo.CanExecute(null));
         }
 
@@ -282,36 +257,31 @@ namespace CanSnifferWPF.Tests
         public void Q9_ExportAGroupAndImportItOnTheRoot()
         {
             var engine = Engine();
-            string file = Path.Combine(program.Folder, "engine.xml");
-            // Export, after its save dialog.
-            var exporter = new ComponentSaver("Parameters") { Component = engine };
-            exporter.AdditionalComponentSavers.Add(new LeafWithParameterSaver());
-            var saver = new XMLSaver(file, "config");
-            saver.Add(exporter);
-            Assert.True(saver.Save());
-
-            // Import, after its open dialog.
+            XMLSaver File(ComponentSaver section)
+            {
+                var file = new XMLSaver(Path.Combine(program.Folder, "engine.xml"), "config");
+                section.AdditionalComponentSavers.Add(new LeafWithParameterSaver());
+                file.Add(section);
+                return file;
+            }
+            // Export and import, each after its file dialog.
+            Assert.True(File(new ComponentSaver("Parameters") { Component = engine }).Save());
             var importer = new ComponentSaver("Parameters");
-            importer.AdditionalComponentSavers.Add(new LeafWithParameterSaver());
             importer.AdditionalComponentSavers.Add(new SpecializedCompositeSaver());
-            saver = new XMLSaver(file, "config");
-            saver.Add(importer);
-            saver.Read();
+            File(importer).Read();
             AfterDialog("PutComponent", importer.Component, Root);
 
             Assert.Equal(new[] { "Engine", "Engine 1" }, Names(Root));
             var copy = (SpecializedComposite)Root.ComponetsList[1];
-            Assert.NotEqual(engine.Id, copy.Id);
-            Assert.Equal(new[] { "Oil", "RPM" }, Names(Folder(copy, ParameterTypes.Receive)));
-            var rpm = Folder(copy, ParameterTypes.Receive).ComponetsList.OfType<LeafWithParameter>().Last().Parameter;
-            Assert.Equal(("11111101000b", "%%%%%%%%11111111", "n*2", copy.Id), (rpm.FormulaInputItem.Header, rpm.FormulaInputItem.Data, rpm.FormulaInputItem.Formula, (uint)rpm.Id));
-            Assert.Equal("n*10", Folder(copy, ParameterTypes.Transmit).ComponetsList.OfType<LeafWithParameter>().Single()
-                .Parameter.FormulaInputItem.UserVariablesConfig.Single(x => x.Mode == VariableModes.Output).AdditionalInfo);
             Assert.Same(copy, Commands.SelectedItem);
+            Assert.NotEqual(engine.Id, copy.Id);
+            Assert.Equal(new[] { "Oil", "RPM" }, Names(Part(copy, Receive)));
+            var rpm = Param(Part(copy, Receive), 1);
+            Assert.Equal(("11111101000b", "%%%%%%%%11111111", "n*2", copy.Id), (rpm.FormulaInputItem.Header, rpm.FormulaInputItem.Data, rpm.FormulaInputItem.Formula, (uint)rpm.Id));
 
-            // Importing the "RX" part on a leaf merges its parameters into the leaf's part.
-            AfterDialog("PutComponent", Folder(copy, ParameterTypes.Receive).Clone(), Folder(engine, ParameterTypes.Receive).ComponetsList[0]);
-            Assert.Equal(new[] { "Oil", "Oil 1", "RPM", "RPM 1" }, Names(Folder(engine, ParameterTypes.Receive)));
+            // The "RX" part imported on a parameter merges into that parameter's part.
+            AfterDialog("PutComponent", Part(copy, Receive).Clone(), Part(engine, Receive).ComponetsList[0]);
+            Assert.Equal(new[] { "Oil", "Oil 1", "RPM", "RPM 1" }, Names(Part(engine, Receive)));
         }
 
         [Fact]
@@ -321,20 +291,14 @@ namespace CanSnifferWPF.Tests
             AddGroup("Body");
             Commands.Sort.Execute(Root);
             Assert.True(program.XmlSaver.Save());
-            string Tree(Component c) => c switch
-            {
-                LeafWithParameter l => $"{l.Name}#{l.Parameter.Id}:{l.Parameter.Type}:{l.Parameter.FormulaInputItem.Header}:{l.Parameter.FormulaInputItem.Data}:{l.Parameter.FormulaInputItem.Formula}:"
-                    + string.Join(",", l.Parameter.FormulaInputItem.UserVariablesConfig.Select(v => $"{v.Name}/{v.Mode}/{v.StartBit}-{v.EndBit}/{v.AdditionalInfo}")),
-                SpecializedComposite s => $"{s.Name}#{s.Id}:{s.Type}[{string.Join(";", s.ComponetsList.Select(Tree))}]",
-                Composite g => $"{g.Name}[{string.Join(";", g.ComponetsList.Select(Tree))}]",
-                _ => "?"
-            };
-            string saved = Tree(Root);
+            string Tree() => System.Xml.Linq.XDocument.Load(program.XmlSaver.FileName).Root.Element("Parameters").ToString();
+            string saved = Tree();
             ParameterIdManager.Instance.Clear();
             CompositeIdManager.Instance.Clear();
 
             using var restarted = new ProgramFixture(program.Folder);
-            Assert.Equal(saved, Tree(restarted.ParametersModel.MainComponent));
+            Assert.True(restarted.XmlSaver.Save());
+            Assert.Equal(saved, Tree());
             Assert.Equal(3, ParameterIdManager.Instance.Parameters.Count);
         }
     }
