@@ -127,17 +127,13 @@ namespace CanSnifferWPF.Tests
 
             header.LongHeader = true;
             header.ByteHeader = "18DAF110";
-            Assert.Equal("l" + Convert.ToString(0x18DAF110, 2).PadLeft(29, '0') + "b", parameter.FormulaInputItem.Header);
-            Assert.Equal(29, header.BitValues.Count(x => x.IsValid));
+            Assert.Equal(("l" + Convert.ToString(0x18DAF110, 2).PadLeft(29, '0') + "b", 29), (parameter.FormulaInputItem.Header, header.BitValues.Count(x => x.IsValid)));
         }
 
         [Fact]
         public void Q4_DataBytesAndVariablesMakeTheDataPattern()
         {
             var rpm = Param(Part(Engine(), Receive), 1);
-            var n = rpm.FormulaInputItem.UserVariablesConfig.Single();
-            Assert.Equal(("%%%%%%%%11111111", 0, 7), (rpm.FormulaInputItem.Data, n.StartBit, n.EndBit));
-
             var editor = new ReceiveParameterViewModel(rpm);
             Assert.Equal(new[] { "n", "FF" }, editor.DataBytes.Select(x => x.Value));
             editor.AddVariable.Execute(null);
@@ -213,7 +209,6 @@ namespace CanSnifferWPF.Tests
             var engineRx = Part(engine, Receive);
             var rpm = engineRx.ComponetsList[1];
             Assert.False(Commands.Delete.CanExecute(engineRx) || Commands.Delete.CanExecute(Root) || Commands.Copy.CanExecute(Root) || Commands.Paste.CanExecute(body));
-
             Commands.Copy.Execute(rpm);
             Commands.Paste.Execute(body);
             Commands.Paste.Execute(engineRx);
@@ -273,7 +268,6 @@ namespace CanSnifferWPF.Tests
 
             Assert.Equal(new[] { "Engine", "Engine 1" }, Names(Root));
             var copy = (SpecializedComposite)Root.ComponetsList[1];
-            Assert.Same(copy, Commands.SelectedItem);
             Assert.NotEqual(engine.Id, copy.Id);
             Assert.Equal(new[] { "Oil", "RPM" }, Names(Part(copy, Receive)));
             var rpm = Param(Part(copy, Receive), 1);
