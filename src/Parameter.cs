@@ -374,10 +374,22 @@ namespace CanSnifferWPF
             bool isUsed = false;
 
             if (auxiliaryEvent != null)
-                isUsed = auxiliaryEvent.GetInvocationList().Any(x => x.Target is System.Windows.Threading.DispatcherObject);
+                isUsed = auxiliaryEvent.GetInvocationList().Any(x => IsView(x.Target));
 
             if (IsUsed != isUsed)
                 IsUsed = isUsed;
+        }
+
+        /// <summary>
+        /// A view subscribes as a WPF DispatcherObject. The type is matched by name, so the check also
+        /// runs where WPF cannot be loaded (tests, tools); there no subscriber is a view.
+        /// </summary>
+        private static bool IsView(object target)
+        {
+            for (var type = target?.GetType(); type != null; type = type.BaseType)
+                if (type.FullName == "System.Windows.Threading.DispatcherObject")
+                    return true;
+            return false;
         }
   
         #region INotifyPropertyChanged helper methods

@@ -101,9 +101,14 @@ namespace CanSnifferWPF
             finally
             {
                 if (!success)
-                    MessageBox.Show(Resources.ConfigurationSaveErrorInfo, Resources.ConfigurationSaveError,
-                                    MessageBoxButton.OK, MessageBoxImage.Hand);
+                    ShowSaveError();
             }
+        }
+
+        private static void ShowSaveError()
+        {
+            MessageBox.Show(Resources.ConfigurationSaveErrorInfo, Resources.ConfigurationSaveError,
+                            MessageBoxButton.OK, MessageBoxImage.Hand);
         }
     }
 }

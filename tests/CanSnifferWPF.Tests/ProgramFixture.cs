@@ -35,7 +35,13 @@ namespace CanSnifferWPF.Tests
         public ProgramFixture(string folder = null, bool initialize = true)
         {
             Folder = folder ?? Directory.CreateTempSubdirectory("cansniffer").FullName;
-            XmlSaver = new XMLSaver(Path.Combine(Folder, "config.xml"), "config");
+            // WindowBase: the file named in config.txt, else config.xml; each save or read records its name.
+            string fileName;
+            if (!FirstLineStringWriter.ReadFile(Path.Combine(Folder, "config.txt"), out fileName))
+                fileName = Path.Combine(Folder, "config.xml");
+            XmlSaver = new XMLSaver(fileName, "config");
+            XmlSaver.FileSaved += (s, e) => FirstLineStringWriter.WriteFile(Path.Combine(Folder, "config.txt"), XmlSaver.FileName);
+            XmlSaver.FileRead += (s, e) => FirstLineStringWriter.WriteFile(Path.Combine(Folder, "config.txt"), XmlSaver.FileName);
             XmlSaver.FileRead += (s, e) => Tracker.UnsavedChanges = false;
             BasicModel = new BasicModel(XmlSaver, Tracker, this);
             MainModel = new MainModel(BasicModel);
