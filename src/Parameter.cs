@@ -374,29 +374,22 @@ namespace CanSnifferWPF
             bool isUsed = false;
 
             if (auxiliaryEvent != null)
-                isUsed = auxiliaryEvent.GetInvocationList().Any(x => IsWpfListener(x.Target));
+                isUsed = auxiliaryEvent.GetInvocationList().Any(x => IsView(x.Target));
 
             if (IsUsed != isUsed)
                 IsUsed = isUsed;
         }
 
-        /// <summary>A WPF binding listens through a DispatcherObject; where WPF cannot load, nothing does.</summary>
-        private static bool IsWpfListener(object target)
+        /// <summary>
+        /// A view subscribes as a WPF DispatcherObject. The type is matched by name, so the check also
+        /// runs where WPF cannot be loaded (tests, tools); there no subscriber is a view.
+        /// </summary>
+        private static bool IsView(object target)
         {
-            try
-            {
-                return IsDispatcherObject(target);
-            }
-            catch (Exception e) when (e is System.IO.IOException || e is TypeLoadException)
-            {
-                return false;
-            }
-        }
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static bool IsDispatcherObject(object target)
-        {
-            return target is System.Windows.Threading.DispatcherObject;
+            for (var type = target?.GetType(); type != null; type = type.BaseType)
+                if (type.FullName == "System.Windows.Threading.DispatcherObject")
+                    return true;
+            return false;
         }
   
         #region INotifyPropertyChanged helper methods
