@@ -165,8 +165,13 @@ namespace CanSnifferWPF
             else
             {
                 availableDeviceStorage.ConnectedDevice = null;
-                MessageBox.Show(Properties.Resources.COMPortErrorMessageBox, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowPortError();
             }
+        }
+
+        private static void ShowPortError()
+        {
+            MessageBox.Show(Properties.Resources.COMPortErrorMessageBox, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         private bool CanConnectExecute()
@@ -180,10 +185,10 @@ namespace CanSnifferWPF
         {
             scanThread = new Thread(() =>
             {
-                DispatcherExtension.InvokeIfRequired(() => Mouse.OverrideCursor = Cursors.Wait);
+                DispatcherExtension.InvokeIfApplicationRuns(() => Mouse.OverrideCursor = Cursors.Wait);
                 scanner.Scan();
                 if (availableDeviceStorage.DeviceList.Any()) SelectedDevice = availableDeviceStorage.DeviceList[0] as CalmeliaSnifferDeviceSpec;
-                DispatcherExtension.InvokeIfRequired(() => Mouse.OverrideCursor = null);
+                DispatcherExtension.InvokeIfApplicationRuns(() => Mouse.OverrideCursor = null);
             });
             scanThread.Start();
         }

@@ -31,6 +31,16 @@ namespace CanSnifferWPF
                 action();
         }
 
+        /// <summary>
+        /// For an action that only serves the user interface (the wait cursor): run on the
+        /// application's thread, and left out when no WPF application runs.
+        /// </summary>
+        public static void InvokeIfApplicationRuns(this Action action)
+        {
+            if (ApplicationRuns())
+                InvokeOnApplication(action, false);
+        }
+
         public static void InvokeIfRequired<T>(this BatchingObservableCollection<T> collection, Action action)
         {
             InvokeIfRequired(action);
