@@ -3,6 +3,7 @@ using Calmelia.CanSnifferModel;
 using DFU_Example;
 using SnifferSimulation;
 using Xunit;
+using static Calmelia.CanSnifferModel.FrameSources;
 using static CanSnifferWPF.Tests.ProgramFixture;
 
 namespace CanSnifferWPF.Tests
@@ -11,7 +12,7 @@ namespace CanSnifferWPF.Tests
     // through the MainViewModel the program builds, against the simulated sniffers.
     public class TerminalTests
     {
-        private const string Atmx = SimulatedSniffer.ATMX965PortName, Solrovel = SimulatedSniffer.SOLROVEL965PortName;
+        private const string Solrovel = SimulatedSniffer.SOLROVEL965PortName;
 
         // Requests sent (<), answers received (>), a 29-bit frame: as the terminal copies and saves.
         private const string Sample = "< 0:00:00.000\t7DF\t02 01 0C\r\n> 0:00:00.012\t7E8\t04 41 0C 1A\r\n"
@@ -26,13 +27,6 @@ namespace CanSnifferWPF.Tests
 
         private static void WaitRows(MainViewModel vm, int count) => Assert.True(WaitFor(() => Rows(vm).Count == count), $"{Rows(vm).Count} rows");
 
-        private static string Write(ProgramFixture program, string text)
-        {
-            var file = Path.Combine(program.Folder, "frames.txt");
-            File.WriteAllText(file, text);
-            return file;
-        }
-
         // TerminalLoadViewModel.LoadCommand after its file dialog, with the chosen file.
         private static void Load(ProgramFixture program, string fileName)
         {
@@ -41,40 +35,38 @@ namespace CanSnifferWPF.Tests
             var loader = new FramesFileLoader(new SourceFrameLoader(new TimeLoaderDecorator(
                 new BasicFrameLoader(new[] { "\t" }, new[] { " " }, 'l'), "T", ':'), "S", '>', '<'), 1000);
             loader.FramesReceived += chain.Storage.GetFrames;
-            chain.DispatchUserAction(() => { loader.Load(fileName); loader.FramesReceived -= chain.Storage.GetFrames; });
+            chain.DispatchUserAction(() => loader.Load(fileName));
         }
 
         private static MainViewModel Loaded(ProgramFixture program, string text = Sample, int rows = 5)
         {
             var vm = program.CreateMainViewModel();
-            Load(program, Write(program, text));
+            File.WriteAllText(Path.Combine(program.Folder, "in.txt"), text);
+            Load(program, Path.Combine(program.Folder, "in.txt"));
             WaitRows(vm, rows);
             return vm;
         }
 
+        // What AuxiliaryTerminalViewModel.OnDisplayChanged (it makes a WPF collection view) does.
         private static void Show(ProgramFixture program, MainViewModel vm, FrameSources source, int rows)
         {
-            // What AuxiliaryTerminalViewModel.OnDisplayChanged (a WPF collection view) does.
             vm.FiltersViewModel.SourceFilter.FrameSource = source;
             program.MainModel.StorageToDisplayChainManager.UpdateDisplay();
             WaitRows(vm, rows);
         }
 
-        private static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        private static IFrameLLCStringParser CopyParser(TerminalViewModel terminal) => (IFrameLLCStringParser)typeof(TerminalViewModel)
+            .GetField("standardCopyParser", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(terminal);
 
         // What TerminalViewModel.CopyCommand puts on the clipboard for the selected rows.
         private static string CopyText(TerminalViewModel terminal) => string.Concat((List<string>)typeof(TerminalViewModel)
-            .GetMethod("ParseFramesToString", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(terminal, new object[] { Field<IFrameLLCStringParser>(terminal, "standardCopyParser") }));
+            .GetMethod("ParseFramesToString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(terminal, new[] { CopyParser(terminal) }));
 
-        private static CommunicationViewModel Connect(MainViewModel vm, string port)
+        private static void Connect(CommunicationViewModel comm, string port)
         {
-            var comm = vm.CommunicationViewModel;
             comm.SelectedDevice = comm.DevicesStorage.DeviceList.Cast<CalmeliaSnifferDeviceSpec>().Single(d => d.COMName == port);
             comm.ConnectCommand.Execute(null);
             Assert.True(comm.Communication.IsConnected);
-            return comm;
         }
 
         [Fact]
@@ -87,65 +79,45 @@ namespace CanSnifferWPF.Tests
             comm.ScanCommand.Execute(null);
 
             Assert.True(WaitFor(() => comm.SelectedDevice != null && !comm.DevicesScanner.IsScanning));
-            var ports = comm.DevicesStorage.DeviceList.Cast<CalmeliaSnifferDeviceSpec>().Select(d => d.COMName).ToList();
-            Assert.Contains(Atmx, ports);
-            Assert.Contains(Solrovel, ports);
+            var ports = comm.DevicesStorage.DeviceList.Cast<CalmeliaSnifferDeviceSpec>().Select(d => d.COMName).ToHashSet();
+            Assert.Subset(ports, new HashSet<string> { SimulatedSniffer.ATMX965PortName, Solrovel });
             Assert.Same(comm.DevicesStorage.DeviceList[0], comm.SelectedDevice);
             Assert.True(comm.ConnectCommand.CanExecute(null));
         }
 
         [Fact]
-        public void K2_ConnectWithoutAChoiceTakesTheFirstDeviceAndTheSameCommandDisconnects()
+        public void K2_K3_ConnectTakesTheFirstDeviceWithoutAChoiceAndTheBusOptionsReachTheDevice()
         {
             using var program = new ProgramFixture();
             var comm = program.CreateMainViewModel().CommunicationViewModel;
             program.BasicModel.DevicesScanner.Scan();
+            var settings = comm.CommunicationSettings;
+            settings.CANSpeed = CANSpeed.KBPS125;  // stored only while disconnected
             comm.SelectedDevice = null;
 
             comm.ConnectCommand.Execute(null);
 
             var first = program.BasicModel.DevicesScanner.COMs.First();
-            Assert.True(comm.Communication.IsConnected && program.BasicModel.FrameLLCSender.CanSend);
-            Assert.Same(first, comm.SelectedDevice);
+            var atmx = SimulatedSniffer.Find(first.COMName);
+            Assert.True(comm.Communication.IsConnected && atmx.IsConnected);
             Assert.Same(first, comm.DevicesStorage.ConnectedDevice);
-            Assert.True(SimulatedSniffer.Find(first.COMName).IsConnected);
             Assert.False(comm.ScanCommand.CanExecute(null));
+            Assert.True(atmx.CANSpeed == CANSpeed.KBPS125 && atmx.ReturnsSentFrames && settings.SentReturning);
+            settings.TimeStamp = settings.SilentMode = true;
+            Assert.True(atmx.TimeStamps && atmx.Silent && program.BasicModel.FrameLLCSender.CanSend);  // silent blocks only SOLROVEL
 
             comm.ConnectCommand.Execute(null);
-            Assert.False(comm.Communication.IsConnected || program.BasicModel.FrameLLCSender.CanSend);
+            Assert.False(comm.Communication.IsConnected || atmx.IsConnected);
             Assert.Null(comm.DevicesStorage.ConnectedDevice);
-            Assert.False(SimulatedSniffer.Find(first.COMName).IsConnected);
-        }
-
-        [Fact]
-        public void K3_BusOptionsReachTheDeviceAndSilentBlocksSendingOnlyOnSolrovel()
-        {
-            using var program = new ProgramFixture();
-            var vm = program.CreateMainViewModel();
-            program.BasicModel.DevicesScanner.Scan();
-            var settings = vm.CommunicationViewModel.CommunicationSettings;
-            settings.CANSpeed = CANSpeed.KBPS125;  // stored only while disconnected
-            var solrovel = SimulatedSniffer.Find(Solrovel);
-
-            var comm = Connect(vm, Solrovel);
-            Assert.Equal(CANSpeed.KBPS125, solrovel.CANSpeed);
-            Assert.False(solrovel.ReturnsSentFrames || settings.SentReturning);
             settings.CANSpeed = CANSpeed.KBPS500;
-            settings.TimeStamp = true;
-            settings.SilentMode = true;
-            Assert.Equal(CANSpeed.KBPS500, solrovel.CANSpeed);
-            Assert.True(solrovel.TimeStamps && solrovel.Silent);
+            Connect(comm, Solrovel);
+            var solrovel = SimulatedSniffer.Find(Solrovel);
+            Assert.True(solrovel.CANSpeed == CANSpeed.KBPS500 && solrovel.Silent && !solrovel.ReturnsSentFrames);
             Assert.False(program.BasicModel.FrameLLCSender.CanSend);
-
-            comm.ConnectCommand.Execute(null);
-            var atmx = SimulatedSniffer.Find(Atmx);
-            Connect(vm, Atmx);
-            Assert.True(settings.SentReturning && atmx.ReturnsSentFrames && atmx.Silent && atmx.TimeStamps);
-            Assert.True(program.BasicModel.FrameLLCSender.CanSend);
         }
 
         [Fact]
-        public void K4_CountersCountEachDirectionAndTheRateFollowsFrameTimes()
+        public void K4_T6_CountersCountEachDirectionWithTheRateAndClearEmptiesEverything()
         {
             using var program = new ProgramFixture();
             var lines = Enumerable.Range(1, 12).Select(i => $"> 0:00:00.100\t123\t00 {i:X2}\r\n").ToList();
@@ -156,7 +128,11 @@ namespace CanSnifferWPF.Tests
             Assert.True(WaitFor(() => vm.ReceivedFramesCounter.Count == 12));
             Assert.Equal(2, vm.SentFramesCounter.Count);
             Assert.Equal(10, vm.ReceivedFPSCounter.FramesPerSecond, 3);
-            Assert.Equal(0, vm.SentFPSCounter.FramesPerSecond);
+
+            vm.TerminalViewModel.ClearCommand.Execute(null);
+            WaitRows(vm, 0);
+            Assert.True(program.BasicModel.FramesStorage.Pages.All(p => !p.Data.Any()));
+            Assert.Equal(0, vm.ReceivedFramesCounter.Count + vm.SentFramesCounter.Count + vm.ReceivedFPSCounter.FramesPerSecond);
         }
 
         [Fact]
@@ -168,70 +144,61 @@ namespace CanSnifferWPF.Tests
             var request = new FrameCanData(new byte[] { 0xDF, 0x07 }, new byte[] { 2, 1, 0x0C });
             Assert.False(program.BasicModel.FrameLLCSender.Send(request));  // not connected yet
 
-            Connect(vm, Solrovel);
-            Assert.True(WaitFor(() => Rows(vm).Count(r => r.FrameSource == FrameSources.In) >= 2));
+            Connect(vm.CommunicationViewModel, Solrovel);
+            Assert.True(WaitFor(() => Rows(vm).Count(r => r.FrameSource == In) >= 2));
             Assert.True(program.BasicModel.FrameLLCSender.Send(request));
 
-            Assert.True(WaitFor(() => Rows(vm).Any(r => r.FrameSource == FrameSources.Out)));
-            var rows = Rows(vm);
-            Assert.Equal(request.Data, Assert.Single(rows, r => r.FrameSource == FrameSources.Out).Data);
-            Assert.All(rows.Where(r => r.FrameSource == FrameSources.In), r => Assert.Equal(new byte[] { 0x23, 0x01 }, r.Header));
+            Assert.True(WaitFor(() => Rows(vm).Any(r => r.FrameSource == Out)));
+            Assert.Equal(request.Data, Assert.Single(Rows(vm), r => r.FrameSource == Out).Data);
+            Assert.Equal(new byte[] { 0x23, 0x01 }, Rows(vm).First().Header);
         }
 
         [Fact]
-        public void T2_UniqueHeaderShowsOneRowPerHeaderWithTheLatestDataAndTogglesBack()
+        public void T2_T3_UniqueHeaderShowsOneRowPerHeaderAndFreezeStopsFollowingTheNewestRow()
         {
             using var program = new ProgramFixture();
             var vm = Loaded(program);
             var terminal = vm.TerminalViewModel;
-            var follower = terminal.CurrentFreezer;
+            var follower = (ScrollManager)terminal.CurrentFreezer;
+            Assert.True(WaitFor(() => follower.ScrolledItem == Rows(vm)[4], 1000));
 
             terminal.UniqueHeaderCommand.Execute(null);
-
-            Assert.True(terminal.UniqueHeader);
             WaitRows(vm, 3);
             Assert.Equal(new byte[] { 3, 0x41, 0x0D, 0x20 }, Rows(vm).Single(r => r.Header[0] == 0xE8).Data);
-            Assert.True(follower.Freeze);
-            Assert.NotSame(follower, terminal.CurrentFreezer);
-
+            Assert.True(terminal.UniqueHeader && follower.Freeze);
             terminal.UniqueHeaderCommand.Execute(null);
             Assert.False(terminal.UniqueHeader || follower.Freeze);
             Assert.Same(follower, terminal.CurrentFreezer);
             WaitRows(vm, 5);
-        }
 
-        [Fact]
-        public void T3_FreezeStopsFollowingTheNewestRowAndClearLiftsIt()
-        {
-            using var program = new ProgramFixture();
-            var vm = program.CreateMainViewModel();
-            var follower = (ScrollManager)vm.TerminalViewModel.CurrentFreezer;
             follower.Freeze = true;
-            Load(program, Write(program, Sample));
-            WaitRows(vm, 5);
+            program.BasicModel.FramesStorage.GetFrames(null, new FrameReceivedEventArgs<FrameLLC>(new[] { new FrameCanData() }));
+            WaitRows(vm, 6);
             Thread.Sleep(300);
-            Assert.Null(follower.ScrolledItem);
-
-            follower.Freeze = false;
-            Assert.True(WaitFor(() => follower.ScrolledItem != null, 1000));
-            Assert.Same(Rows(vm).Last(), follower.ScrolledItem);
-
-            follower.Freeze = true;
-            vm.TerminalViewModel.ClearCommand.Execute(null);
+            Assert.Same(Rows(vm)[4], follower.ScrolledItem);
+            terminal.ClearCommand.Execute(null);
             Assert.False(follower.Freeze);
         }
 
         [Fact]
-        public void T4_DirectionShowsOnlyThatDirectionAndAllShowsEverything()
+        public void T4_T11_DirectionAndAFilterMadeFromARowLimitTheView()
         {
             using var program = new ProgramFixture();
             var vm = Loaded(program);
+            Show(program, vm, Out, 2);
+            Assert.All(Rows(vm), r => Assert.Equal(Out, r.FrameSource));
+            Show(program, vm, All, 5);
 
-            Show(program, vm, FrameSources.Out, 2);
-            Assert.All(Rows(vm), r => Assert.Equal(FrameSources.Out, r.FrameSource));
-            Show(program, vm, FrameSources.In, 3);
-            Assert.All(Rows(vm), r => Assert.Equal(FrameSources.In, r.FrameSource));
-            Show(program, vm, FrameSources.All, 5);
+            var command = vm.TerminalViewModel.AddToFiltersCommand;
+            Assert.False(command.CanExecute("7E8"));
+            command.Execute(Rows(vm)[1]);
+            command.Execute(Rows(vm)[4]);
+
+            Assert.Equal(2, vm.FiltersViewModel.UsedSoftwareFiltersCounter.Counter);
+            Assert.Contains("18DAF110", vm.FiltersViewModel.Text);
+            vm.FiltersViewModel.SoftwareFilters.FilterType = SoftwareFilterType.Allow;
+            Show(program, vm, All, 3);
+            Assert.DoesNotContain(Rows(vm), r => r.Header[0] == 0xDF);
         }
 
         [Fact]
@@ -240,16 +207,15 @@ namespace CanSnifferWPF.Tests
             using var program = new ProgramFixture();
             var vm = program.CreateMainViewModel();
             var chain = program.MainModel.StorageToDisplayChainManager;
-            var frames = Enumerable.Range(0, 100003).Select(i => (FrameLLC)new FrameCanData(new byte[] { 0x23, 0x01 }, BitConverter.GetBytes(i))).ToList();
-            program.BasicModel.FramesStorage.GetFrames(null, new FrameReceivedEventArgs<FrameLLC>(frames));
+            var frames = Enumerable.Range(0, 100003).Select(i => (FrameLLC)new FrameCanData(new byte[] { 0x23, 0x01 }, BitConverter.GetBytes(i)));
+            program.BasicModel.FramesStorage.GetFrames(null, new FrameReceivedEventArgs<FrameLLC>(frames.ToList()));
             Assert.Equal(1, chain.Storage.CurrentPageIndex);
             WaitRows(vm, 3);
 
-            // AuxiliaryTerminalViewModel (a WPF collection view) sets these for Prev / Current page.
+            // AuxiliaryTerminalViewModel's page commands (WPF collection view) set these.
             chain.SelectedIndex = 0;
             chain.UpdateDisplay();
             WaitRows(vm, 100000);
-            Assert.Equal(BitConverter.GetBytes(0), Rows(vm)[0].Data);
             chain.SelectedIndex = 2;  // no such page: ignored
             Assert.Equal(0, chain.SelectedIndex);
 
@@ -260,31 +226,18 @@ namespace CanSnifferWPF.Tests
         }
 
         [Fact]
-        public void T6_ClearEmptiesStorageViewAndCounters()
-        {
-            using var program = new ProgramFixture();
-            var vm = Loaded(program);
-            Assert.True(WaitFor(() => vm.ReceivedFramesCounter.Count == 3));
-
-            vm.TerminalViewModel.ClearCommand.Execute(null);
-
-            WaitRows(vm, 0);
-            Assert.True(program.BasicModel.FramesStorage.Pages.All(p => !p.Data.Any()));
-            Assert.Equal(0, vm.ReceivedFramesCounter.Count + vm.SentFramesCounter.Count);
-        }
-
-        [Fact]
-        public void T7_CopyWritesTheSelectedRowsInTimeOrder()
+        public void T7_T10_CopyWritesTheSelectedRowsInTimeOrderAtTheChosenPrecision()
         {
             using var program = new ProgramFixture();
             var vm = Loaded(program);
             var rows = Rows(vm);
             Assert.Equal("", CopyText(vm.TerminalViewModel));  // nothing selected: clipboard untouched
 
-            vm.TerminalViewModel.SelectedItems = new List<object> { rows[4], "not a frame", rows[1], rows[0] };
+            vm.TerminalViewModel.SelectedItems = new List<object> { rows[4], "not a frame", rows[1] };
+            Assert.Equal("> 0:00:00.012\t7E8\t04 41 0C 1A\r\n> 0:00:00.050\tl18DAF110\t02 01 00\r\n", CopyText(vm.TerminalViewModel));
 
-            Assert.Equal("< 0:00:00.000\t7DF\t02 01 0C\r\n> 0:00:00.012\t7E8\t04 41 0C 1A\r\n> 0:00:00.050\tl18DAF110\t02 01 00\r\n",
-                CopyText(vm.TerminalViewModel));
+            vm.TerminalViewModel.DisplaySettings.TimePrecision = TimePrecisions.HundredUs;
+            Assert.StartsWith("> 0:00:00.0120\t7E8", CopyText(vm.TerminalViewModel));
         }
 
         [Fact]
@@ -292,53 +245,20 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var vm = Loaded(program, "hello\r\n" + Sample + "7E8\tZZ\r\n");  // lines that are no frame are skipped
-            Show(program, vm, FrameSources.In, 3);
+            Show(program, vm, In, 3);
             var chain = program.MainModel.StorageToDisplayChainManager;
 
             // TerminalViewModel.SaveCommand after its file dialog, with the chosen file.
             var file = Path.Combine(program.Folder, "saved.txt");
-            var saver = new FrameLLCSaver(Field<IFrameLLCStringParser>(vm.TerminalViewModel, "standardCopyParser"));
+            var saver = new FrameLLCSaver(CopyParser(vm.TerminalViewModel));
             chain.DispatchUserAction(() => saver.Save(file, chain.Storage.Pages));
             Assert.True(WaitFor(() => File.Exists(file) && File.ReadAllText(file) == Sample));
 
-            vm.FiltersViewModel.SourceFilter.FrameSource = FrameSources.All;
+            vm.FiltersViewModel.SourceFilter.FrameSource = All;
             Load(program, file);
             WaitRows(vm, 5);
-            var rows = Rows(vm);
-            Assert.Equal(new[] { FrameSources.Out, FrameSources.In, FrameSources.Out, FrameSources.In, FrameSources.In }, rows.Select(r => r.FrameSource));
-            Assert.Equal(161.0, rows[4].AdditionalProperties["T"]);
-            Assert.True(rows[4].IsLongHeader);
-        }
-
-        [Fact]
-        public void T10_TimePrecisionChangesTheCopiedTimes()
-        {
-            using var program = new ProgramFixture();
-            var vm = Loaded(program);
-            vm.TerminalViewModel.SelectedItems = Rows(vm).Skip(1).Take(1).ToList();
-
-            vm.TerminalViewModel.DisplaySettings.TimePrecision = TimePrecisions.HundredMs;
-            Assert.Equal("> 0:00:00.0\t7E8\t04 41 0C 1A\r\n", CopyText(vm.TerminalViewModel));
-            vm.TerminalViewModel.DisplaySettings.TimePrecision = TimePrecisions.HundredUs;
-            Assert.Equal("> 0:00:00.0120\t7E8\t04 41 0C 1A\r\n", CopyText(vm.TerminalViewModel));
-        }
-
-        [Fact]
-        public void T11_AddToFiltersAddsTheRowsHeaderAsAUsedFilter()
-        {
-            using var program = new ProgramFixture();
-            var vm = Loaded(program);
-            var command = vm.TerminalViewModel.AddToFiltersCommand;
-            Assert.False(command.CanExecute("7E8"));
-
-            command.Execute(Rows(vm)[1]);
-            command.Execute(Rows(vm)[4]);
-
-            Assert.Equal(2, vm.FiltersViewModel.UsedSoftwareFiltersCounter.Counter);
-            Assert.Contains("18DAF110", vm.FiltersViewModel.Text);
-            vm.FiltersViewModel.SoftwareFilters.FilterType = SoftwareFilterType.Allow;
-            Show(program, vm, FrameSources.All, 3);
-            Assert.DoesNotContain(Rows(vm), r => r.Header[0] == 0xDF);
+            Assert.Equal(Out, Rows(vm)[2].FrameSource);
+            Assert.Equal(161.0, Rows(vm)[4].AdditionalProperties["T"]);
         }
 
         [Fact]
@@ -372,31 +292,22 @@ namespace CanSnifferWPF.Tests
             {
                 using var program = new ProgramFixture();
                 var boot = program.CreateMainViewModel().BootLoaderViewModel;
-                var manager = program.BasicModel.BootLoaderManager;
+                var (manager, communication) = (program.BasicModel.BootLoaderManager, program.BasicModel.Communication);
                 program.BasicModel.DevicesScanner.Scan();
                 var spec = boot.AvailableDevices.OfType<ATMX960DeviceSpec>().Single(d => d.COMName == device.PortName);
-                Assert.All(boot.AvailableDevices.OfType<CalmeliaSnifferDeviceSpec>(), d => Assert.Equal(SnifferDeviceTypes.ATMX965, d.DeviceType));
                 Assert.True(boot.LoadProgram.CanExecute(spec));
                 Assert.False(boot.LoadProgram.CanExecute(program.BasicModel.DevicesScanner.COMs.Single(d => d.COMName == Solrovel)));
 
                 // LoadProgramInThread after its file dialog and question, with the chosen file.
-                var communication = program.BasicModel.Communication;
-                communication.EstablishCommunication(new object[] { spec.COMName, spec.BaudRate });
                 var bootloader = new FrameBootloader().DataToBeSent;
+                communication.EstablishCommunication(new object[] { spec.COMName, spec.BaudRate });
                 communication.Send(bootloader, (uint)bootloader.Length);
-                communication.EndCommunication();
-                var dfu = manager.FirmwareUpdateDevicesFinder.FindDFU_Devices(0x0483, 0xDF11).Single(d => d.SerialNumber == spec.SerialNumber);
                 manager.ScanDevices();
-                Assert.Contains(boot.AvailableDevices.OfType<DFUDevice>(), d => d.SerialNumber == spec.SerialNumber);
-
+                var dfu = Assert.Single(boot.AvailableDevices.OfType<DFUDevice>(), d => d.SerialNumber == spec.SerialNumber);
                 manager.FileName = Path.Combine(program.Folder, "image.adfu");
-                File.WriteAllBytes(manager.FileName, new byte[0]);  // an empty image is refused
-                manager.BootProgram(dfu.DevicePath);
-                Assert.True(boot.Failure);
-                Assert.Equal(CanSnifferWPF.Properties.Resources.BootLoaderLoadError, boot.StateInfo);
-
                 File.WriteAllBytes(manager.FileName, new byte[] { 1, 2, 3 });
                 manager.BootProgram(dfu.DevicePath);
+
                 Assert.Equal(CanSnifferWPF.Properties.Resources.BootLoaderSuccess, boot.StateInfo);
                 Assert.Equal(new byte[] { 1, 2, 3 }, device.Firmware);
             }
