@@ -1,8 +1,8 @@
 /*
  * Small value converters the views share (App.xaml holds one instance of each): enum values to
  * radio buttons and visibility, an enum's value list for combo boxes, frame bytes to hex text, a
- * byte to and from its hex text, a page count to page numbers, a negatable bool to visibility and
- * a bool to its negation.
+ * byte to and from its hex text, a page count to page numbers, a negatable bool to visibility,
+ * a bool to its negation and a frame time to text at the display precision.
  * Enum members are named by a string ConverterParameter, so the views need not name enum types.
  */
 using System;
@@ -11,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using Calmelia.CanSnifferModel;
+using Calmelia.CanSnifferModel.DisplayManagement;
 
 namespace CanSnifferWPF
 {
@@ -155,6 +156,25 @@ namespace CanSnifferWPF
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return !(value is bool && (bool)value);
+        }
+    }
+
+    /// <summary>
+    /// A frame time (double ms, first value) as text at the display precision (second value), as
+    /// the terminal copies it; empty for a frame without that time.
+    /// </summary>
+    public class TimeTextConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (values.Length < 2 || !(values[0] is double) || !(values[1] is TimePrecisions))
+                return string.Empty;
+            return TimeText.Format((double)values[0], (TimePrecisions)values[1]);
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
         }
     }
 }
