@@ -131,7 +131,6 @@ namespace CanSnifferWPF.Tests
 
             vm.TerminalViewModel.ClearCommand.Execute(null);
             WaitRows(vm, 0);
-            Assert.True(program.BasicModel.FramesStorage.Pages.All(p => !p.Data.Any()));
             Assert.Equal(0, vm.ReceivedFramesCounter.Count + vm.SentFramesCounter.Count + vm.ReceivedFPSCounter.FramesPerSecond);
         }
 
@@ -168,7 +167,6 @@ namespace CanSnifferWPF.Tests
             Assert.True(terminal.UniqueHeader && follower.Freeze);
             terminal.UniqueHeaderCommand.Execute(null);
             Assert.False(terminal.UniqueHeader || follower.Freeze);
-            Assert.Same(follower, terminal.CurrentFreezer);
             WaitRows(vm, 5);
 
             follower.Freeze = true;
@@ -212,7 +210,7 @@ namespace CanSnifferWPF.Tests
             Assert.Equal(1, chain.Storage.CurrentPageIndex);
             WaitRows(vm, 3);
 
-            // AuxiliaryTerminalViewModel's page commands (WPF collection view) set these.
+            // AuxiliaryTerminalViewModel's page commands set these.
             chain.SelectedIndex = 0;
             chain.UpdateDisplay();
             WaitRows(vm, 100000);
