@@ -1,7 +1,8 @@
 /*
  * Runs actions on the WPF application's thread: Invoke waits for the action (callers read its
  * results right after), BeginInvoke does not. Without a running WPF application (tests, tools) the
- * action runs at once on the calling thread. Every touch of a WPF type sits in a method of its
+ * action runs at once on the calling thread, except an action that only serves the user interface
+ * (InvokeIfApplicationRuns), which is left out. Every touch of a WPF type sits in a method of its
  * own, so this class also works where WPF cannot be loaded.
  */
 namespace CanSnifferWPF
