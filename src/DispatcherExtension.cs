@@ -1,7 +1,8 @@
 /*
  * Runs actions on the WPF application's thread: Invoke waits for the action (callers read its
  * results right after), BeginInvoke does not. Without a running WPF application (tests, tools) the
- * action runs at once on the calling thread. Every touch of a WPF type sits in a method of its
+ * action runs at once on the calling thread, except an action that only serves the user interface
+ * (InvokeIfApplicationRuns), which is left out. Every touch of a WPF type sits in a method of its
  * own, so this class also works where WPF cannot be loaded.
  */
 namespace CanSnifferWPF
@@ -29,6 +30,16 @@ namespace CanSnifferWPF
                 InvokeOnApplication(action, true);
             else
                 action();
+        }
+
+        /// <summary>
+        /// For an action that only serves the user interface (the wait cursor): run on the
+        /// application's thread, and left out when no WPF application runs.
+        /// </summary>
+        public static void InvokeIfApplicationRuns(this Action action)
+        {
+            if (ApplicationRuns())
+                InvokeOnApplication(action, false);
         }
 
         public static void InvokeIfRequired<T>(this BatchingObservableCollection<T> collection, Action action)
