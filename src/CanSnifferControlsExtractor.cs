@@ -14,11 +14,26 @@ namespace CanSnifferWPF
         /// <returns></returns>
         public static IEnumerable<Type> GetControlsClasses()
         {
-            IEnumerable<Type> list = from x in Assembly.GetExecutingAssembly().GetTypes()
-                                     where x.GetCustomAttributes(typeof(DragAndDropViewAttribute), true).Length > 0
+            IEnumerable<Type> list = from x in LoadableTypes()
+                                     where x.IsDefined(typeof(DragAndDropViewAttribute), true)
                                      select x;
 
             return list;
+        }
+
+        /// <summary>
+        /// The assembly's types; where WPF cannot be loaded, those that load without it.
+        /// </summary>
+        private static IEnumerable<Type> LoadableTypes()
+        {
+            try
+            {
+                return Assembly.GetExecutingAssembly().GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(x => x != null);
+            }
         }
     }
 }

@@ -68,7 +68,7 @@ namespace CanSnifferWPF
 
         private void ZoomOutExecute(object obj)
         {
-            ScaleRate -= 0.1;
+            ScaleRate = Math.Round(scaleRate - 0.1, 1);
         }
 
         private bool CanZoomInExecute(object obj)
@@ -78,7 +78,7 @@ namespace CanSnifferWPF
 
         private void ZoomInExecute(object obj)
         {
-            ScaleRate += 0.1;
+            ScaleRate = Math.Round(scaleRate + 0.1, 1);
         }
 
         private bool CanPasteExecute(object obj)

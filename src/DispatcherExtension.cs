@@ -44,7 +44,7 @@ namespace CanSnifferWPF
                 dispatcherObject.Dispatcher.Invoke(action);
         }
 
-        private static bool ApplicationRuns()
+        internal static bool ApplicationRuns()
         {
             if (wpfMissing)
                 return false;

@@ -84,24 +84,34 @@ namespace CanSnifferWPF
             {
                 if(panelToRemove == selectedItem)
                 {
-                    System.Windows.MessageBox.Show(Properties.Resources.PanelRemovalError,
-                        Properties.Resources.PanelRemovalTitle,
-                        System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                    ShowRemovalError();
                     return;
                 }
 
                 if(panelToRemove.DashboardViewModel.ControlsViewModelCollection != null && 
                    panelToRemove.DashboardViewModel.ControlsViewModelCollection.Count > 0)
                 {
-                    if (System.Windows.MessageBox.Show(Properties.Resources.PanelRemovalQuestion,
-                        Properties.Resources.PanelRemovalTitle,
-                        System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Exclamation) == System.Windows.MessageBoxResult.No)
+                    if (!AskRemoval())
                         return;
                 }
 
                 PanelItems.Remove(panelToRemove);
                 panelToRemove.DashboardViewModel.Dispose();
             }
+        }
+
+        private static void ShowRemovalError()
+        {
+            System.Windows.MessageBox.Show(Properties.Resources.PanelRemovalError,
+                Properties.Resources.PanelRemovalTitle,
+                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+        }
+
+        private static bool AskRemoval()
+        {
+            return System.Windows.MessageBox.Show(Properties.Resources.PanelRemovalQuestion,
+                Properties.Resources.PanelRemovalTitle,
+                System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Exclamation) != System.Windows.MessageBoxResult.No;
         }
 
         private bool CanAddExecute(object obj)

@@ -373,13 +373,22 @@ namespace CanSnifferWPF
         {
             bool isUsed = false;
 
+            // Only views bind: without a running WPF application usage stays as its creator set it.
+            if (!DispatcherExtension.ApplicationRuns())
+                return;
             if (auxiliaryEvent != null)
-                isUsed = auxiliaryEvent.GetInvocationList().Any(x => x.Target is System.Windows.Threading.DispatcherObject);
+                isUsed = auxiliaryEvent.GetInvocationList().Any(IsBoundByView);
 
             if (IsUsed != isUsed)
                 IsUsed = isUsed;
         }
   
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static bool IsBoundByView(Delegate handler)
+        {
+            return handler.Target is System.Windows.Threading.DispatcherObject;
+        }
+
         #region INotifyPropertyChanged helper methods
         // triggers the event
         protected void NotifyPropertyChange(string propertyName)

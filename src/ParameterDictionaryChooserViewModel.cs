@@ -305,7 +305,7 @@ namespace CanSnifferWPF
         {
             if (configurationChangeTracker.UnsavedChanges)
             {
-                if (MessageBox.Show(Resources.ViewOnCloseQuestion, Resources.ViewSaveTitle, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                if (AskSaveView())
                 {
                     RefreshView(null, null);
                     if (Saver != null && (!(obj is bool) || (bool)obj)) Saver.Save();
@@ -318,13 +318,23 @@ namespace CanSnifferWPF
         {
             var dashboardView = obj as DashboardView;
             if (dashboardView.ControlsViewModelCollection.Any())
-                if (MessageBox.Show(Resources.ViewDeleteQuestion, Resources.ViewDeleteTitle, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                if (!AskDeleteView())
                     return;
             ObservableCollection<DashboardView> collection;
             if (dashboardView != null && dashboardViewsDic.DashboardViews.TryGetValue(ChosenComposite, out collection))
             {
                 collection.Remove(dashboardView);
             }
+        }
+
+        private static bool AskSaveView()
+        {
+            return MessageBox.Show(Resources.ViewOnCloseQuestion, Resources.ViewSaveTitle, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+        }
+
+        private static bool AskDeleteView()
+        {
+            return MessageBox.Show(Resources.ViewDeleteQuestion, Resources.ViewDeleteTitle, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.No;
         }
 
         bool CanDeleteView(object obj)

@@ -138,6 +138,7 @@ namespace CanSnifferWPF.Tests
             if (BasicModel.Communication.IsConnected)
                 BasicModel.Communication.EndCommunication();
             (MainModel.TimerManagerForCyclicSending as IDisposable)?.Dispose();
+            ParametersCalculator.Dispose();
         }
     }
 }

@@ -1,0 +1,339 @@
+using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.Xml.Serialization;
+using Calmelia.CanSnifferFormula;
+using Calmelia.CanSnifferModel;
+using DragAndDrop;
+using OblaLia.XMLLibrary;
+using Xunit;
+
+namespace CanSnifferWPF.Tests
+{
+    /// <summary>
+    /// A gauge holding a receive and a request parameter. The program's gauges set WPF brushes in
+    /// their constructors, which .NET 10 cannot load, so the dashboard carries this one instead.
+    /// </summary>
+    public class TestGauge : CanSnifferControlViewModel
+    {
+        private string description;
+        public TestGauge() { _width = 170; _height = 170; }
+        public TestGauge(TestGauge source) : base(source) { Param = source.Param; ReqParam = source.ReqParam; description = source.description; }
+        [XmlIgnore] public Parameter Param { get; set; }
+        [XmlIgnore] public Parameter ReqParam { get; set; }
+        public string Description { get => description; set { description = value; OnPropertyChanged("Description"); } }
+        public override List<Parameter> GetUsedParameters() => new List<Parameter> { Param };
+        public override DragAndDropBasicControlViewModel CopyModel(DragAndDropBasicControlViewModel model) => new TestGauge((TestGauge)model);
+    }
+
+    // Jobs S3 and B1-B10: dashboard panels, their views and gauges, live values.
+    public class DashboardTests : IDisposable
+    {
+        private readonly ConcurrentQueue<FrameCanData> frames = new ConcurrentQueue<FrameCanData>();
+
+        /// <summary>
+        /// Group "Engine" made with the parameter commands: RX "RPM" (header 0x123, the 32-bit
+        /// big-endian counter), TX "Throttle" (header 0x1F0, its value in the first byte) and TX
+        /// "RPM request" (header 0x7DF, every 50 ms); group "Body" with RX "Door".
+        /// </summary>
+        private static (SpecializedComposite engine, Parameter rpm, Parameter throttle, Parameter request, SpecializedComposite body)
+            Groups(ProgramFixture program)
+        {
+            var commands = new ParameterCommandsViewModel();
+            var root = program.ParametersModel.MainComponent;
+            commands.AddComposite.Execute(root);
+            commands.AddComposite.Execute(root);
+            var engine = (SpecializedComposite)root.ComponetsList[^2];
+            var body = (SpecializedComposite)root.ComponetsList[^1];
+            engine.Name = "Engine";
+            body.Name = "Body";
+            Parameter Add(SpecializedComposite group, ParameterTypes type, string name, string header)
+            {
+                (type == ParameterTypes.Receive ? commands.AddReceiveParameter : commands.AddTransmitParameter).Execute(group);
+                var parameter = ParameterIdManager.Instance.ParametersOC.Last();
+                parameter.Name = name;
+                parameter.FormulaInputItem.Header = header;
+                return parameter;
+            }
+            var rpm = Add(engine, ParameterTypes.Receive, "RPM", "00100100011b");
+            var n = rpm.FormulaInputItem.UserVariablesConfig.Single();
+            (n.StartBit, n.EndBit, n.Type, n.Endian) = (0, 31, UserVariableConfig.TypesEnum.UInt32, EndianEnum.BigEndian);
+            rpm.FormulaInputItem.Formula = "n";
+            var throttle = Add(engine, ParameterTypes.Transmit, "Throttle", "00111110000b");
+            var request = Add(engine, ParameterTypes.Transmit, "RPM request", "11111011111b");
+            foreach (var tx in new[] { throttle, request })
+            {
+                tx.FormulaInputItem.Data = "00000000";
+                var output = tx.FormulaInputItem.UserVariablesConfig.Single(x => x.Mode == UserVariableConfig.VariableModes.Output);
+                (output.StartBit, output.EndBit) = (0, 7);
+            }
+            request.SendingOptions.TimeInterval = 50;
+            Add(body, ParameterTypes.Receive, "Door", "00000000001b");
+            return (engine, rpm, throttle, request, body);
+        }
+
+        private static DashboardViewModel2 Panel(ProgramFixture program, string name)
+        {
+            program.MultipleDashboardViewModel.Add.Execute(name);
+            return program.MultipleDashboardViewModel.PanelItems.Last().DashboardViewModel;
+        }
+
+        private void Connect(ProgramFixture program)
+        {
+            program.BasicModel.FramesStorage.NewFramesReceived += (s, e) =>
+            {
+                foreach (var frame in e.Frames.OfType<FrameCanData>())
+                    frames.Enqueue(frame);
+            };
+            program.BasicModel.CommunicationSettings.SentReturning = true;
+            Assert.True(program.BasicModel.Communication.EstablishCommunication("SIM-ATMX965"));
+        }
+
+        private int Sent(int header) => frames.Count(f => f.FrameSource == FrameSources.Out && (f.Header[0] | f.Header[1] << 8) == header);
+
+        /// <summary>
+        /// Starts the program again on the same configuration file, its id registers emptied as a
+        /// new process has them.
+        /// </summary>
+        private ProgramFixture Restart(ProgramFixture program)
+        {
+            program.Dispose();
+            Dispose();
+            return new ProgramFixture(program.Folder);
+        }
+
+        public void Dispose()
+        {
+            foreach (var parameter in ParameterIdManager.Instance.Parameters.Values.ToList())
+                ParameterIdManager.Instance.RemoveParameter(parameter);
+            CompositeIdManager.Instance.Clear();
+        }
+
+        [Fact]
+        public void PanelsAreAddedRenamedDeletedAndComeBackAfterRestart()
+        {
+            using var program = new ProgramFixture();
+            var panels = program.MultipleDashboardViewModel;
+            for (int i = 0; i < 3; i++)
+                panels.Add.Execute(null);
+            Assert.Equal(new[] { "Panel1", "Panel2", "Panel3" }, panels.PanelItems.Select(x => x.Name));
+
+            panels.PanelItems[1].Name = "Engine";
+            panels.PanelItems[2].Name = "Engine";
+            Assert.Equal(new[] { "Panel1", "Engine", "Panel3" }, panels.PanelItems.Select(x => x.Name));
+
+            panels.SelectedItem = panels.PanelItems[1];
+            Assert.False(panels.Delete.CanExecute(panels.SelectedItem));
+            panels.Delete.Execute(panels.PanelItems[0]);
+            Assert.Equal(new[] { "Engine", "Panel3" }, panels.PanelItems.Select(x => x.Name));
+            while (panels.Add.CanExecute(null))
+                panels.Add.Execute(null);
+            Assert.Equal(10, panels.PanelItems.Count);
+            program.XmlSaver.Save();
+
+            using var restarted = Restart(program);
+            Assert.Equal(panels.PanelItems.Select(x => x.Name), restarted.MultipleDashboardViewModel.PanelItems.Select(x => x.Name));
+        }
+
+        [Fact]
+        public void ChosenGroupGivesItsChannelsAndAViewAndIsKeptInTheConfiguration()
+        {
+            using var program = new ProgramFixture();
+            var (engine, rpm, throttle, request, body) = Groups(program);
+            var chooser = Panel(program, "Engine panel").DictionaryChooser;
+            Assert.Equal(new Component[] { engine, body }, chooser.Composites);
+
+            chooser.ChosenComposite = engine;
+            Assert.Equal(new[] { rpm }, chooser.RxParameters);
+            Assert.Equal(new HashSet<Parameter> { throttle, request }, chooser.TxParameters.ToHashSet());
+            Assert.Same(Assert.Single(chooser.DashboardsViews), chooser.ChosenView);
+            new ParameterCommandsViewModel().AddReceiveParameter.Execute(engine);
+            Assert.Equal(2, chooser.RxParameters.Count);
+
+            chooser.ChosenComposite = body;
+            Assert.Equal("Door", Assert.Single(chooser.RxParameters).Name);
+            program.XmlSaver.Save();
+
+            using var restarted = Restart(program);
+            var again = restarted.MultipleDashboardViewModel.PanelItems.Single().DashboardViewModel.DictionaryChooser;
+            Assert.Equal("Body", again.ChosenComposite.Name);
+            Assert.Equal(chooser.ChosenView.Name, again.ChosenView.Name);
+        }
+
+        [Fact]
+        public void ViewsAreAddedSavedUnderANameSwitchedAndDeleted()
+        {
+            using var program = new ProgramFixture();
+            var (engine, rpm, _, _, _) = Groups(program);
+            var dashboard = Panel(program, null);
+            var chooser = dashboard.DictionaryChooser;
+            chooser.ChosenComposite = engine;
+            var first = chooser.ChosenView;
+            string name = first.Name;
+            Assert.False(chooser.SaveViewCommand.CanExecute(null));
+
+            dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = rpm, Left = 10 });
+            Assert.True(chooser.SaveViewCommand.CanExecute(null));
+            Assert.False(chooser.SaveViewAsCommand.CanExecute(null));
+            chooser.SaveViewAsCommand.Execute("Test");
+            Assert.Equal(new[] { name, "Test" }, chooser.DashboardsViews.Select(x => x.Name));
+            Assert.Equal("Test", chooser.ChosenView.Name);
+            Assert.Same(rpm, ((TestGauge)Assert.Single(chooser.ChosenView.ControlsViewModelCollection)).Param);
+            Assert.Empty(first.ControlsViewModelCollection);
+
+            chooser.AddViewCommand.Execute(null);
+            Assert.Equal(name + "1", chooser.DashboardsViews[2].Name);
+            chooser.DashboardsViews[2].Name = "Test";
+            Assert.Equal(name + "1", chooser.DashboardsViews[2].Name);
+            Assert.False(chooser.DeleteViewCommand.CanExecute(chooser.ChosenView));
+            chooser.DeleteViewCommand.Execute(chooser.DashboardsViews[2]);
+
+            chooser.ChosenView = first;
+            Assert.Empty(dashboard.ControlsViewModelCollection);
+            chooser.ChosenView = chooser.DashboardsViews[1];
+            Assert.Equal(10, Assert.Single(dashboard.ControlsViewModelCollection).Left);
+
+            using var restarted = Restart(program);
+            var views = restarted.DashboardViewsDic.DashboardViews.Single(x => x.Key.Name == "Engine").Value;
+            Assert.Equal(new[] { name, "Test" }, views.Select(x => x.Name));
+            Assert.Equal(rpm.Id, ((TestGauge)views[1].ControlsViewModelCollection.Single()).Param.Id);
+        }
+
+        [Fact]
+        public void EditModeDisablesGaugesWithoutMarkingTheViewChanged()
+        {
+            using var program = new ProgramFixture();
+            var (engine, rpm, _, _, _) = Groups(program);
+            var dashboard = Panel(program, null);
+            dashboard.DictionaryChooser.ChosenComposite = engine;
+            var gauge = new TestGauge { Param = rpm };
+            dashboard.ControlsViewModelCollection.Add(gauge);
+            dashboard.DictionaryChooser.SaveViewCommand.Execute(null);
+
+            dashboard.ModeChange.Execute(null);
+            Assert.True(dashboard.IsEditionMode);
+            Assert.False(gauge.IsEnabled);
+            Assert.False(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
+            dashboard.ModeChange.Execute(null);
+            Assert.True(gauge.IsEnabled);
+        }
+
+        [Fact]
+        public void PaletteOffersTheGaugesAndAPlacedGaugeIsAnUnsavedChange()
+        {
+            using var program = new ProgramFixture();
+            var (engine, _, _, _, _) = Groups(program);
+            var dashboard = Panel(program, null);
+            Assert.Superset(new HashSet<string> { "ArcGaugeViewModel", "SimpleDisplayGaugeViewModel", "TextDisplayGaugeViewModel",
+                "LabelControlViewModel", "BorderBoxViewModel", "ValueInputGaugeViewModel", "ReqReciveGaugeViewModel" },
+                dashboard.AvailableControlsViewModelsCollection.Select(x => x.Name).ToHashSet());
+            dashboard.DictionaryChooser.ChosenComposite = engine;
+            dashboard.ControlsViewModelCollection.Add(new TestGauge());
+            Assert.True(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void GaugePropertiesChangeScaleWithSizeAndMarkTheViewChanged()
+        {
+            using var program = new ProgramFixture();
+            var (engine, rpm, _, _, _) = Groups(program);
+            var dashboard = Panel(program, null);
+            dashboard.DictionaryChooser.ChosenComposite = engine;
+            var gauge = new TestGauge();
+            dashboard.ControlsViewModelCollection.Add(gauge);
+            dashboard.DictionaryChooser.SaveViewCommand.Execute(null);
+
+            gauge.SizeScale = 2;
+            Assert.Equal((340.0, 340.0), (gauge.Width, gauge.Height));
+            gauge.Height = 85;
+            Assert.Equal(0.5, gauge.SizeScale);
+            Assert.True(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void CanvasZoomsOnlyInEditModeBetweenHalfAndDouble()
+        {
+            var canvas = new DashboardCanvasViewModel();
+            Assert.False(canvas.ZoomIn.CanExecute(null));
+            canvas.InEditionMode = true;
+            while (canvas.ZoomIn.CanExecute(null))
+                canvas.ZoomIn.Execute(null);
+            Assert.Equal(2.0, canvas.ScaleRate, 6);
+            while (canvas.ZoomOut.CanExecute(null))
+                canvas.ZoomOut.Execute(null);
+            Assert.Equal(0.5, canvas.ScaleRate, 6);
+        }
+
+        [Fact]
+        public void ReceiveParameterOnAShownDashboardFollowsTheDevice()
+        {
+            using var program = new ProgramFixture();
+            var (engine, rpm, _, _, _) = Groups(program);
+            Connect(program);
+            Assert.True(ProgramFixture.WaitFor(() => frames.Count >= 3));
+            Assert.Null(rpm.CurrentValue);
+
+            program.ParametersCalculator.IsCounted = true;
+            Assert.True(ProgramFixture.WaitFor(() => rpm.CurrentValue is double));
+            double first = (double)rpm.CurrentValue;
+            Assert.True(ProgramFixture.WaitFor(() => (double)rpm.CurrentValue > first));
+        }
+
+        [Fact]
+        public void InputValueIsSentOnce()
+        {
+            using var program = new ProgramFixture();
+            var (_, _, throttle, _, _) = Groups(program);
+            Connect(program);
+            throttle.CurrentValue = 12.0;
+            Assert.True(ProgramFixture.WaitFor(() => Sent(0x1F0) == 1));
+            Assert.Equal(new byte[] { 12 }, frames.First(f => f.FrameSource == FrameSources.Out).Data);
+        }
+
+        [Fact]
+        public void RequestIsRepeatedUntilStoppedAndStopsWhenTheGroupChanges()
+        {
+            using var program = new ProgramFixture();
+            var (engine, _, _, request, body) = Groups(program);
+            var chooser = Panel(program, null).DictionaryChooser;
+            chooser.ChosenComposite = engine;
+            Connect(program);
+            request.CurrentValue = null;
+            request.IsRunning = true;
+            Assert.True(ProgramFixture.WaitFor(() => Sent(0x7DF) >= 4, 2000));
+
+            chooser.ChosenComposite = body;
+            Assert.False(request.IsRunning);
+            Thread.Sleep(100);
+            int count = Sent(0x7DF);
+            Thread.Sleep(200);
+            Assert.Equal(count, Sent(0x7DF));
+        }
+
+        [Fact]
+        public void ExportedGaugesAreImportedWithTheirParameters()
+        {
+            using var program = new ProgramFixture();
+            var (engine, rpm, throttle, request, _) = Groups(program);
+            var dashboard = Panel(program, null);
+            dashboard.DictionaryChooser.ChosenComposite = engine;
+            dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = rpm, ReqParam = request, Description = "rpm", Top = 20 });
+            dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = throttle });
+            string file = Path.Combine(program.Folder, "export.xml");
+            var export = new XMLSaver(file, "config");
+            export.Add(new DashboardControlsXMlSaver("dashboard") { Controls = dashboard.ControlsViewModelCollection });
+            export.Save();
+
+            var imported = new DashboardControlsXMlSaver("dashboard");
+            var import = new XMLSaver(file, "config");
+            import.Add(imported);
+            import.Read();
+            var gauges = imported.Controls.Cast<TestGauge>().ToArray();
+            Assert.Equal((rpm, request, "rpm", 20.0), (gauges[0].Param, gauges[0].ReqParam, gauges[0].Description, gauges[0].Top));
+            Assert.Same(throttle, gauges[1].Param);
+
+            File.WriteAllText(file, File.ReadAllText(file).Replace(rpm.Id.ToString(), "99"));
+            import.Read();
+            Assert.Null(imported.Controls.Cast<TestGauge>().First().Param);
+        }
+    }
+}
