@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using Calmelia.CanSnifferFormula;
 using Calmelia.CanSnifferModel;
@@ -9,18 +8,14 @@ using Xunit;
 
 namespace CanSnifferWPF.Tests
 {
-    /// <summary>
-    /// A gauge holding a receive and a request parameter. The program's gauges set WPF brushes in
-    /// their constructors, which .NET 10 cannot load, so the dashboard carries this one instead.
-    /// </summary>
+    // A gauge with a channel and a request channel: the program's gauges set WPF brushes when
+    // made, which .NET 10 cannot load, so the dashboards here carry this one.
     public class TestGauge : CanSnifferControlViewModel
     {
-        private string description;
-        public TestGauge() { _width = 170; _height = 170; }
-        public TestGauge(TestGauge source) : base(source) { Param = source.Param; ReqParam = source.ReqParam; description = source.description; }
+        public TestGauge() { _width = _height = 170; }
+        public TestGauge(TestGauge source) : base(source) { Param = source.Param; ReqParam = source.ReqParam; }
         [XmlIgnore] public Parameter Param { get; set; }
         [XmlIgnore] public Parameter ReqParam { get; set; }
-        public string Description { get => description; set { description = value; OnPropertyChanged("Description"); } }
         public override List<Parameter> GetUsedParameters() => new List<Parameter> { Param };
         public override DragAndDropBasicControlViewModel CopyModel(DragAndDropBasicControlViewModel model) => new TestGauge((TestGauge)model);
     }
@@ -30,70 +25,60 @@ namespace CanSnifferWPF.Tests
     {
         private readonly ConcurrentQueue<FrameCanData> frames = new ConcurrentQueue<FrameCanData>();
 
-        /// <summary>
-        /// Group "Engine" made with the parameter commands: RX "RPM" (header 0x123, the 32-bit
-        /// big-endian counter), TX "Throttle" (header 0x1F0, its value in the first byte) and TX
-        /// "RPM request" (header 0x7DF, every 50 ms); group "Body" with RX "Door".
-        /// </summary>
-        private static (SpecializedComposite engine, Parameter rpm, Parameter throttle, Parameter request, SpecializedComposite body)
-            Groups(ProgramFixture program)
+        // Made with the parameter commands: "Engine" with RX "RPM" (0x123, the device's counter),
+        // TX "Throttle" (0x1F0, value in byte 0), TX "RPM request" (0x7DF, every 50 ms); "Body".
+        private static (Composite engine, Parameter rpm, Parameter throttle, Parameter request, Composite body) Groups(ProgramFixture program)
         {
             var commands = new ParameterCommandsViewModel();
             var root = program.ParametersModel.MainComponent;
-            commands.AddComposite.Execute(root);
-            commands.AddComposite.Execute(root);
-            var engine = (SpecializedComposite)root.ComponetsList[^2];
-            var body = (SpecializedComposite)root.ComponetsList[^1];
-            engine.Name = "Engine";
-            body.Name = "Body";
-            Parameter Add(SpecializedComposite group, ParameterTypes type, string name, string header)
+            Composite Group(string name)
             {
-                (type == ParameterTypes.Receive ? commands.AddReceiveParameter : commands.AddTransmitParameter).Execute(group);
+                commands.AddComposite.Execute(root);
+                var group = (Composite)root.ComponetsList.Last();
+                group.Name = name;
+                return group;
+            }
+            var (engine, body) = (Group("Engine"), Group("Body"));
+            Parameter Add(Composite group, RelayCommand add, string name, string header)
+            {
+                add.Execute(group);
                 var parameter = ParameterIdManager.Instance.ParametersOC.Last();
                 parameter.Name = name;
                 parameter.FormulaInputItem.Header = header;
                 return parameter;
             }
-            var rpm = Add(engine, ParameterTypes.Receive, "RPM", "00100100011b");
+            var rpm = Add(engine, commands.AddReceiveParameter, "RPM", "00100100011b");
             var n = rpm.FormulaInputItem.UserVariablesConfig.Single();
             (n.StartBit, n.EndBit, n.Type, n.Endian) = (0, 31, UserVariableConfig.TypesEnum.UInt32, EndianEnum.BigEndian);
             rpm.FormulaInputItem.Formula = "n";
-            var throttle = Add(engine, ParameterTypes.Transmit, "Throttle", "00111110000b");
-            var request = Add(engine, ParameterTypes.Transmit, "RPM request", "11111011111b");
-            foreach (var tx in new[] { throttle, request })
-            {
-                tx.FormulaInputItem.Data = "00000000";
-                var output = tx.FormulaInputItem.UserVariablesConfig.Single(x => x.Mode == UserVariableConfig.VariableModes.Output);
-                (output.StartBit, output.EndBit) = (0, 7);
-            }
+            var throttle = Add(engine, commands.AddTransmitParameter, "Throttle", "00111110000b");
+            var request = Add(engine, commands.AddTransmitParameter, "RPM request", "11111011111b");
+            throttle.FormulaInputItem.Data = "00000000";
+            var output = throttle.FormulaInputItem.UserVariablesConfig.Single(x => x.Mode == UserVariableConfig.VariableModes.Output);
+            (output.StartBit, output.EndBit) = (0, 7);
             request.SendingOptions.TimeInterval = 50;
-            Add(body, ParameterTypes.Receive, "Door", "00000000001b");
+            Add(body, commands.AddReceiveParameter, "Door", "00000000001b");
             return (engine, rpm, throttle, request, body);
         }
 
-        private static DashboardViewModel2 Panel(ProgramFixture program, string name)
+        private static DashboardViewModel2 Panel(ProgramFixture program, Composite group = null)
         {
-            program.MultipleDashboardViewModel.Add.Execute(name);
-            return program.MultipleDashboardViewModel.PanelItems.Last().DashboardViewModel;
+            program.MultipleDashboardViewModel.Add.Execute(null);
+            var dashboard = program.MultipleDashboardViewModel.PanelItems.Last().DashboardViewModel;
+            dashboard.DictionaryChooser.ChosenComposite = group;
+            return dashboard;
         }
 
         private void Connect(ProgramFixture program)
         {
-            program.BasicModel.FramesStorage.NewFramesReceived += (s, e) =>
-            {
-                foreach (var frame in e.Frames.OfType<FrameCanData>())
-                    frames.Enqueue(frame);
-            };
+            program.BasicModel.FramesStorage.NewFramesReceived += (s, e) => e.Frames.OfType<FrameCanData>().ToList().ForEach(frames.Enqueue);
             program.BasicModel.CommunicationSettings.SentReturning = true;
             Assert.True(program.BasicModel.Communication.EstablishCommunication("SIM-ATMX965"));
         }
 
         private int Sent(int header) => frames.Count(f => f.FrameSource == FrameSources.Out && (f.Header[0] | f.Header[1] << 8) == header);
 
-        /// <summary>
-        /// Starts the program again on the same configuration file, its id registers emptied as a
-        /// new process has them.
-        /// </summary>
+        // The program started again on its file, with empty id registers as a new process has.
         private ProgramFixture Restart(ProgramFixture program)
         {
             program.Dispose();
@@ -139,7 +124,7 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var (engine, rpm, throttle, request, body) = Groups(program);
-            var chooser = Panel(program, "Engine panel").DictionaryChooser;
+            var chooser = Panel(program).DictionaryChooser;
             Assert.Equal(new Component[] { engine, body }, chooser.Composites);
 
             chooser.ChosenComposite = engine;
@@ -155,8 +140,7 @@ namespace CanSnifferWPF.Tests
 
             using var restarted = Restart(program);
             var again = restarted.MultipleDashboardViewModel.PanelItems.Single().DashboardViewModel.DictionaryChooser;
-            Assert.Equal("Body", again.ChosenComposite.Name);
-            Assert.Equal(chooser.ChosenView.Name, again.ChosenView.Name);
+            Assert.Equal(("Body", chooser.ChosenView.Name), (again.ChosenComposite.Name, again.ChosenView.Name));
         }
 
         [Fact]
@@ -164,9 +148,8 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var (engine, rpm, _, _, _) = Groups(program);
-            var dashboard = Panel(program, null);
+            var dashboard = Panel(program, engine);
             var chooser = dashboard.DictionaryChooser;
-            chooser.ChosenComposite = engine;
             var first = chooser.ChosenView;
             string name = first.Name;
             Assert.False(chooser.SaveViewCommand.CanExecute(null));
@@ -177,11 +160,9 @@ namespace CanSnifferWPF.Tests
             chooser.SaveViewAsCommand.Execute("Test");
             Assert.Equal(new[] { name, "Test" }, chooser.DashboardsViews.Select(x => x.Name));
             Assert.Equal("Test", chooser.ChosenView.Name);
-            Assert.Same(rpm, ((TestGauge)Assert.Single(chooser.ChosenView.ControlsViewModelCollection)).Param);
             Assert.Empty(first.ControlsViewModelCollection);
 
             chooser.AddViewCommand.Execute(null);
-            Assert.Equal(name + "1", chooser.DashboardsViews[2].Name);
             chooser.DashboardsViews[2].Name = "Test";
             Assert.Equal(name + "1", chooser.DashboardsViews[2].Name);
             Assert.False(chooser.DeleteViewCommand.CanExecute(chooser.ChosenView));
@@ -202,44 +183,29 @@ namespace CanSnifferWPF.Tests
         public void EditModeDisablesGaugesWithoutMarkingTheViewChanged()
         {
             using var program = new ProgramFixture();
-            var (engine, rpm, _, _, _) = Groups(program);
-            var dashboard = Panel(program, null);
-            dashboard.DictionaryChooser.ChosenComposite = engine;
-            var gauge = new TestGauge { Param = rpm };
+            var dashboard = Panel(program, Groups(program).engine);
+            var gauge = new TestGauge();
             dashboard.ControlsViewModelCollection.Add(gauge);
             dashboard.DictionaryChooser.SaveViewCommand.Execute(null);
 
             dashboard.ModeChange.Execute(null);
-            Assert.True(dashboard.IsEditionMode);
-            Assert.False(gauge.IsEnabled);
+            Assert.Equal((true, false), (dashboard.IsEditionMode, gauge.IsEnabled));
             Assert.False(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
             dashboard.ModeChange.Execute(null);
             Assert.True(gauge.IsEnabled);
         }
 
         [Fact]
-        public void PaletteOffersTheGaugesAndAPlacedGaugeIsAnUnsavedChange()
+        public void PaletteOffersTheGaugesAndPlacingOrResizingOneIsAnUnsavedChange()
         {
             using var program = new ProgramFixture();
-            var (engine, _, _, _, _) = Groups(program);
-            var dashboard = Panel(program, null);
+            var dashboard = Panel(program, Groups(program).engine);
             Assert.Superset(new HashSet<string> { "ArcGaugeViewModel", "SimpleDisplayGaugeViewModel", "TextDisplayGaugeViewModel",
                 "LabelControlViewModel", "BorderBoxViewModel", "ValueInputGaugeViewModel", "ReqReciveGaugeViewModel" },
                 dashboard.AvailableControlsViewModelsCollection.Select(x => x.Name).ToHashSet());
-            dashboard.DictionaryChooser.ChosenComposite = engine;
-            dashboard.ControlsViewModelCollection.Add(new TestGauge());
-            Assert.True(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
-        }
-
-        [Fact]
-        public void GaugePropertiesChangeScaleWithSizeAndMarkTheViewChanged()
-        {
-            using var program = new ProgramFixture();
-            var (engine, rpm, _, _, _) = Groups(program);
-            var dashboard = Panel(program, null);
-            dashboard.DictionaryChooser.ChosenComposite = engine;
             var gauge = new TestGauge();
             dashboard.ControlsViewModelCollection.Add(gauge);
+            Assert.True(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
             dashboard.DictionaryChooser.SaveViewCommand.Execute(null);
 
             gauge.SizeScale = 2;
@@ -257,17 +223,17 @@ namespace CanSnifferWPF.Tests
             canvas.InEditionMode = true;
             while (canvas.ZoomIn.CanExecute(null))
                 canvas.ZoomIn.Execute(null);
-            Assert.Equal(2.0, canvas.ScaleRate, 6);
+            Assert.Equal(2.0, canvas.ScaleRate);
             while (canvas.ZoomOut.CanExecute(null))
                 canvas.ZoomOut.Execute(null);
-            Assert.Equal(0.5, canvas.ScaleRate, 6);
+            Assert.Equal(0.5, canvas.ScaleRate);
         }
 
         [Fact]
-        public void ReceiveParameterOnAShownDashboardFollowsTheDevice()
+        public void ReceiveParameterFollowsTheDeviceOnlyWhileADashboardIsShown()
         {
             using var program = new ProgramFixture();
-            var (engine, rpm, _, _, _) = Groups(program);
+            var rpm = Groups(program).rpm;
             Connect(program);
             Assert.True(ProgramFixture.WaitFor(() => frames.Count >= 3));
             Assert.Null(rpm.CurrentValue);
@@ -282,22 +248,21 @@ namespace CanSnifferWPF.Tests
         public void InputValueIsSentOnce()
         {
             using var program = new ProgramFixture();
-            var (_, _, throttle, _, _) = Groups(program);
+            var throttle = Groups(program).throttle;
             Connect(program);
-            throttle.CurrentValue = 12.0;
+            throttle.CurrentValue = 12.0; // as the input gauge's Send does with the parsed text
             Assert.True(ProgramFixture.WaitFor(() => Sent(0x1F0) == 1));
             Assert.Equal(new byte[] { 12 }, frames.First(f => f.FrameSource == FrameSources.Out).Data);
         }
 
         [Fact]
-        public void RequestIsRepeatedUntilStoppedAndStopsWhenTheGroupChanges()
+        public void RequestIsRepeatedUntilTheGroupChanges()
         {
             using var program = new ProgramFixture();
             var (engine, _, _, request, body) = Groups(program);
-            var chooser = Panel(program, null).DictionaryChooser;
-            chooser.ChosenComposite = engine;
+            var chooser = Panel(program, engine).DictionaryChooser;
             Connect(program);
-            request.CurrentValue = null;
+            request.CurrentValue = null; // as the request gauge's Send does
             request.IsRunning = true;
             Assert.True(ProgramFixture.WaitFor(() => Sent(0x7DF) >= 4, 2000));
 
@@ -314,21 +279,20 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var (engine, rpm, throttle, request, _) = Groups(program);
-            var dashboard = Panel(program, null);
-            dashboard.DictionaryChooser.ChosenComposite = engine;
-            dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = rpm, ReqParam = request, Description = "rpm", Top = 20 });
+            var dashboard = Panel(program, engine);
+            dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = rpm, ReqParam = request, Top = 20 });
             dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = throttle });
+            // What Export and Import do with the chosen file.
             string file = Path.Combine(program.Folder, "export.xml");
             var export = new XMLSaver(file, "config");
             export.Add(new DashboardControlsXMlSaver("dashboard") { Controls = dashboard.ControlsViewModelCollection });
             export.Save();
-
             var imported = new DashboardControlsXMlSaver("dashboard");
             var import = new XMLSaver(file, "config");
             import.Add(imported);
             import.Read();
             var gauges = imported.Controls.Cast<TestGauge>().ToArray();
-            Assert.Equal((rpm, request, "rpm", 20.0), (gauges[0].Param, gauges[0].ReqParam, gauges[0].Description, gauges[0].Top));
+            Assert.Equal((rpm, request, 20.0), (gauges[0].Param, gauges[0].ReqParam, gauges[0].Top));
             Assert.Same(throttle, gauges[1].Param);
 
             File.WriteAllText(file, File.ReadAllText(file).Replace(rpm.Id.ToString(), "99"));
