@@ -269,6 +269,8 @@ namespace CanSnifferWPF
             this.dashboardViewModel = dashboardViewModel;
             this.parametersModel = this.dashboardViewModel.ParamsModel;
             parametersModel.PropertyChanged += OnMainComponentChanged;
+            if (parametersModel.MainComponent != null)
+                parametersModel.MainComponent.ComponentRemoved += OnDictionaryRemoved;
 
             this.dashboardViewsDic = dashboardViewsDic;
             configurationChangeTracker = new ConfigurationChangeTracker();

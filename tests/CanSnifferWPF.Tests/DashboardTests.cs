@@ -137,10 +137,16 @@ namespace CanSnifferWPF.Tests
             chooser.ChosenComposite = body;
             Assert.Equal("Door", Assert.Single(chooser.RxParameters).Name);
             program.XmlSaver.Save();
+            string view = chooser.ChosenView.Name;
+            var commands = new ParameterCommandsViewModel();
+            commands.AddComposite.Execute(program.ParametersModel.MainComponent);
+            chooser.ChosenComposite = (Composite)chooser.Composites.Last();
+            commands.Undo.Execute(null);
+            Assert.Null(chooser.ChosenComposite);
 
             using var restarted = Restart(program);
             var again = restarted.MultipleDashboardViewModel.PanelItems.Single().DashboardViewModel.DictionaryChooser;
-            Assert.Equal(("Body", chooser.ChosenView.Name), (again.ChosenComposite.Name, again.ChosenView.Name));
+            Assert.Equal(("Body", view), (again.ChosenComposite.Name, again.ChosenView.Name));
         }
 
         [Fact]
