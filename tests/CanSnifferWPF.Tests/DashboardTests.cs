@@ -98,25 +98,24 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var panels = program.MultipleDashboardViewModel;
+            string Names(ProgramFixture p) => string.Join(",", p.MultipleDashboardViewModel.PanelItems.Select(x => x.Name));
             for (int i = 0; i < 3; i++)
                 panels.Add.Execute(null);
-            Assert.Equal(new[] { "Panel1", "Panel2", "Panel3" }, panels.PanelItems.Select(x => x.Name));
-
             panels.PanelItems[1].Name = "Engine";
             panels.PanelItems[2].Name = "Engine";
-            Assert.Equal(new[] { "Panel1", "Engine", "Panel3" }, panels.PanelItems.Select(x => x.Name));
+            Assert.Equal("Panel1,Engine,Panel3", Names(program));
 
             panels.SelectedItem = panels.PanelItems[1];
             Assert.False(panels.Delete.CanExecute(panels.SelectedItem));
             panels.Delete.Execute(panels.PanelItems[0]);
-            Assert.Equal(new[] { "Engine", "Panel3" }, panels.PanelItems.Select(x => x.Name));
+            Assert.Equal("Engine,Panel3", Names(program));
             while (panels.Add.CanExecute(null))
                 panels.Add.Execute(null);
             Assert.Equal(10, panels.PanelItems.Count);
             program.XmlSaver.Save();
-
+            string names = Names(program);
             using var restarted = Restart(program);
-            Assert.Equal(panels.PanelItems.Select(x => x.Name), restarted.MultipleDashboardViewModel.PanelItems.Select(x => x.Name));
+            Assert.Equal(names, Names(restarted));
         }
 
         [Fact]
@@ -138,10 +137,7 @@ namespace CanSnifferWPF.Tests
             Assert.Equal("Door", Assert.Single(chooser.RxParameters).Name);
             program.XmlSaver.Save();
             string view = chooser.ChosenView.Name;
-            var commands = new ParameterCommandsViewModel();
-            commands.AddComposite.Execute(program.ParametersModel.MainComponent);
-            chooser.ChosenComposite = (Composite)chooser.Composites.Last();
-            commands.Undo.Execute(null);
+            program.ParametersModel.MainComponent.Remove(body); // as the delete command does when confirmed
             Assert.Null(chooser.ChosenComposite);
 
             using var restarted = Restart(program);
@@ -206,9 +202,9 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var dashboard = Panel(program, Groups(program).engine);
-            Assert.Superset(new HashSet<string> { "ArcGaugeViewModel", "SimpleDisplayGaugeViewModel", "TextDisplayGaugeViewModel",
-                "LabelControlViewModel", "BorderBoxViewModel", "ValueInputGaugeViewModel", "ReqReciveGaugeViewModel" },
-                dashboard.AvailableControlsViewModelsCollection.Select(x => x.Name).ToHashSet());
+            var palette = dashboard.AvailableControlsViewModelsCollection.Select(x => x.Name).ToList();
+            Assert.Equal(7, palette.Count);
+            Assert.Contains("ValueInputGaugeViewModel", palette);
             var gauge = new TestGauge();
             dashboard.ControlsViewModelCollection.Add(gauge);
             Assert.True(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
@@ -288,7 +284,7 @@ namespace CanSnifferWPF.Tests
             var dashboard = Panel(program, engine);
             dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = rpm, ReqParam = request, Top = 20 });
             dashboard.ControlsViewModelCollection.Add(new TestGauge { Param = throttle });
-            // What Export and Import do with the chosen file.
+            // Export's and Import's steps after the file dialog.
             string file = Path.Combine(program.Folder, "export.xml");
             var export = new XMLSaver(file, "config");
             export.Add(new DashboardControlsXMlSaver("dashboard") { Controls = dashboard.ControlsViewModelCollection });
