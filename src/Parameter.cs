@@ -373,6 +373,9 @@ namespace CanSnifferWPF
         {
             bool isUsed = false;
 
+            // Only views bind: without a running WPF application usage stays as its creator set it.
+            if (!DispatcherExtension.ApplicationRuns())
+                return;
             if (auxiliaryEvent != null)
                 isUsed = auxiliaryEvent.GetInvocationList().Any(x => IsView(x.Target));
 

@@ -144,6 +144,7 @@ namespace CanSnifferWPF.Tests
             if (BasicModel.Communication.IsConnected)
                 BasicModel.Communication.EndCommunication();
             (MainModel.TimerManagerForCyclicSending as IDisposable)?.Dispose();
+            ParametersCalculator.Dispose();
         }
     }
 }
