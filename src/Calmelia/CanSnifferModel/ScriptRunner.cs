@@ -184,11 +184,12 @@ namespace Calmelia.CanSnifferModel
 
         private void Work(List<IScriptCommand> toRun, CancellationToken token)
         {
+            var background = new List<Task>();
             try
             {
                 do
                 {
-                    var background = new List<Task>();
+                    background = new List<Task>();
                     for (int i = 0; i < toRun.Count && !token.IsCancellationRequested; i++)
                     {
                         CommandNumber = i;
@@ -207,9 +208,18 @@ namespace Calmelia.CanSnifferModel
             }
             finally
             {
+                // Background sendings end with the script, also when a command failed.
+                lock (synchObject)
+                    cancellation.Cancel();
+                try
+                {
+                    Task.WaitAll(background.ToArray());
+                }
+                catch (AggregateException)
+                {
+                }
                 lock (synchObject)
                 {
-                    cancellation.Cancel();
                     worker = null;
                     state = CommandStates.None;
                 }
