@@ -165,8 +165,13 @@ namespace CanSnifferWPF
             else
             {
                 availableDeviceStorage.ConnectedDevice = null;
-                MessageBox.Show(Properties.Resources.COMPortErrorMessageBox, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowPortError();
             }
+        }
+
+        private static void ShowPortError()
+        {
+            MessageBox.Show(Properties.Resources.COMPortErrorMessageBox, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         private bool CanConnectExecute()

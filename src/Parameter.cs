@@ -374,10 +374,29 @@ namespace CanSnifferWPF
             bool isUsed = false;
 
             if (auxiliaryEvent != null)
-                isUsed = auxiliaryEvent.GetInvocationList().Any(x => x.Target is System.Windows.Threading.DispatcherObject);
+                isUsed = auxiliaryEvent.GetInvocationList().Any(x => IsWpfListener(x.Target));
 
             if (IsUsed != isUsed)
                 IsUsed = isUsed;
+        }
+
+        /// <summary>A WPF binding listens through a DispatcherObject; where WPF cannot load, nothing does.</summary>
+        private static bool IsWpfListener(object target)
+        {
+            try
+            {
+                return IsDispatcherObject(target);
+            }
+            catch (Exception e) when (e is System.IO.IOException || e is TypeLoadException)
+            {
+                return false;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static bool IsDispatcherObject(object target)
+        {
+            return target is System.Windows.Threading.DispatcherObject;
         }
   
         #region INotifyPropertyChanged helper methods

@@ -126,7 +126,7 @@ namespace CanSnifferWPF
                     //Пытаемся запустить раннер
                     //Если старт не удался (не удалось загрузить команды), то выводим на экран ошибку
                     if (!this.scriptRunner.Start())
-                        MessageBox.Show(Resources.ScriptStartDisabledMessageBox, Resources.ScriptStartDisabledMessageBoxTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        ShowStartDisabled();
                     break;
                 case CommandStates.Executing:
                     //Останов не в GUI потоке, чтобы не блокировать окно до появление увеличенной кнопки остановки
@@ -136,6 +136,14 @@ namespace CanSnifferWPF
                         });
                     break;
             }
+        }
+
+        /// <summary>
+        /// The message box is WPF, so it stays out of the starting method.
+        /// </summary>
+        private static void ShowStartDisabled()
+        {
+            MessageBox.Show(Resources.ScriptStartDisabledMessageBox, Resources.ScriptStartDisabledMessageBoxTitle, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         bool CanExecuteLoad()

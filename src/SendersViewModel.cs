@@ -119,12 +119,12 @@ namespace CanSnifferWPF
 
                 if (drop == MessageBoxResult.No)
                 {
-                    foreach (SendRunnerViewModel item in this.collection)
+                    foreach (SendRunnerViewModel item in this.collection.OfType<SendRunnerViewModel>().ToList())
                     {
                         item.Dispose();
                         this.loopRunner.Remove(item.StandardSendRunner);
+                        this.collection.Remove(item);
                     }
-                    this.collection.Clear();
                 }
 
                 foreach (LeafWithParameter leaf in composite.GetAllLeafNodes<LeafWithParameter>())
