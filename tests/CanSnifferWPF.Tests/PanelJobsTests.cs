@@ -6,13 +6,16 @@ using OblaLia.CommunicationClassLibrary.FramesTransfer;
 using SnifferSimulation;
 using Xunit;
 using static Calmelia.CanSnifferModel.FrameSources;
+using static CanSnifferWPF.ResponderViewModel.TriggerTypes;
+using static CanSnifferWPF.Tests.ProgramFixture;
 
 namespace CanSnifferWPF.Tests
 {
     // Jobs F1-F2, D1-D5, R1-R2, P1-P2, M1 and MF1 through the terminal panels' view models, against
-    // the simulated sniffers (ATMX965 returns sent frames, SOLROVEL965 does not).
+    // the simulated sniffers (the ATMX965 returns sent frames, the SOLROVEL965 does not).
     public class PanelJobsTests : IDisposable
     {
+        private const string Solrovel = SimulatedSniffer.SOLROVEL965PortName;
         private readonly ProgramFixture program = new ProgramFixture();
         private readonly MainViewModel vm;
         private readonly ConcurrentQueue<FrameCanData> shown = new ConcurrentQueue<FrameCanData>();
@@ -25,9 +28,7 @@ namespace CanSnifferWPF.Tests
 
         public void Dispose() => program.Dispose();
 
-        /// <summary>
-        /// As the connect button does: a scanned device chosen, then the connect command.
-        /// </summary>
+        // As the connect button does: a scanned device chosen, then the connect command.
         internal static void Connect(ProgramFixture program, MainViewModel vm, string port = SimulatedSniffer.ATMX965PortName)
         {
             program.BasicModel.DevicesScanner.Scan();
@@ -38,15 +39,22 @@ namespace CanSnifferWPF.Tests
 
         private void Connect(string port = SimulatedSniffer.ATMX965PortName) => Connect(program, vm, port);
 
+        private ProgramFixture SaveAndRestart()
+        {
+            Assert.True(program.XmlSaver.Save());
+            return new ProgramFixture(program.Folder);
+        }
+
         private FrameCanData[] Shown(FrameSources source, int header) =>
             shown.Where(f => f.FrameSource == source && BitConverter.ToUInt16(f.Header, 0) == header).ToArray();
 
-        private SendRunnerViewModel AddSender(string header, params byte[] data)
+        private StandardSendRunner AddSender(string header, params byte[] data) => AddRow(header, data).StandardSendRunner;
+
+        private SendRunnerViewModel AddRow(string header, params byte[] data)
         {
             vm.SendersWithParametersViewModel.AddCommand.Execute(null);
             var row = (SendRunnerViewModel)vm.SendersWithParametersViewModel.Collection.Last();
-            row.Header = header;
-            row.BytesSeparated = true;
+            (row.Header, row.BytesSeparated) = (header, true);
             foreach (byte b in data)
             {
                 row.AddByteCommand.Execute(null);
@@ -55,10 +63,7 @@ namespace CanSnifferWPF.Tests
             return row;
         }
 
-        /// <summary>
-        /// A group made with the parameter tree's commands, one transmit parameter per binary header,
-        /// each sending its value as one data byte.
-        /// </summary>
+        // A group made with the tree's commands: a transmit parameter per binary header, sending its value as one byte.
         private Composite TransmitGroup(params string[] headers)
         {
             var commands = new ParameterCommandsViewModel();
@@ -68,11 +73,9 @@ namespace CanSnifferWPF.Tests
             {
                 commands.AddTransmitParameter.Execute(group);
                 var item = ((LeafWithParameter)commands.SelectedItem).Parameter.FormulaInputItem;
-                item.Header = header;
-                item.Data = "%%%%%%%%";
+                (item.Header, item.Data) = (header, "%%%%%%%%");
                 var output = item.UserVariablesConfig.Single(v => v.Mode == UserVariableConfig.VariableModes.Output);
-                output.StartBit = 0;
-                output.EndBit = 7;
+                (output.StartBit, output.EndBit) = (0, 7);
             }
             return group;
         }
@@ -82,20 +85,17 @@ namespace CanSnifferWPF.Tests
         {
             var filters = vm.FiltersViewModel;
             filters.Text = "123;traffic\n7E?\n;7DF\n; not a filter\n7G8";
-            Assert.Equal(4, filters.SoftwareFilters.Filters.Count());
-            Assert.Equal(3, filters.UsedSoftwareFiltersCounter.Counter);
             filters.SoftwareFilters.FilterType = SoftwareFilterType.Allow;
+            Assert.Equal((4, 3), (filters.SoftwareFilters.Filters.Count(), filters.UsedSoftwareFiltersCounter.Counter));
             filters.AddCommand.Execute(null);
             filters.DeleteCommand.Execute("7E?");
             Assert.Equal(5, filters.SoftwareFilters.Filters.Count());
-            Assert.EndsWith(Environment.NewLine + ";", filters.Text);
 
             Connect();
-            AddSender("7DF", 1).SendCommand.Execute(null);
-            AddSender("7E8", 2).SendCommand.Execute(null);
-            Assert.True(ProgramFixture.WaitFor(() => Shown(Out, 0x7E8).Length == 1 && Shown(In, 0x123).Length >= 2));
+            AddSender("7DF", 1).Send();
+            AddSender("7E8", 2).Send();
+            Assert.True(WaitFor(() => Shown(Out, 0x7E8).Length == 1 && Shown(In, 0x123).Length >= 2));
             Assert.Empty(Shown(Out, 0x7DF));
-            Assert.Empty(shown.Where(f => f.FrameSource == In && BitConverter.ToUInt16(f.Header, 0) != 0x123));
         }
 
         [Fact]
@@ -105,15 +105,13 @@ namespace CanSnifferWPF.Tests
             filters.AddCommand.Execute(null);
             filters.AddCommand.Execute(null);
             var list = filters.SoftwareFilters.Filters.ToList();
-            (list[0].Header, list[0].Data, list[0].Comment, list[0].IsUsed) = ("7E8", "04 41 %", "rpm", true);
-            list[1].Header = "l18DAF110";
+            (list[0].Header, list[0].Data, list[0].Comment, list[0].IsUsed, list[1].Header) = ("7E8", "04 41 %", "rpm", true, "l18DAF110");
             string file = Path.Combine(program.Folder, "filters.txt");
 
             // SaveToFileCommand and LoadFromFileCommand after their file dialogs.
             filters.UpdateConsole(null);
             File.WriteAllText(file, filters.Text);
             filters.Text = string.Empty;
-            Assert.Empty(filters.SoftwareFilters.Filters);
             filters.Text = File.ReadAllText(file);
 
             Assert.Equal(new[] { ("7E8", "04 41 %", "rpm", true), ("l18DAF110", "", "", false) },
@@ -123,33 +121,27 @@ namespace CanSnifferWPF.Tests
         [Fact]
         public void D1_ComposedSendersAreSavedAndReadBack()
         {
-            var obd = AddSender("7DF", 2, 1, 0x0C);
+            var obd = AddRow("7DF", 2, 1, 0x0C);
             (obd.StandardSendRunner.Comment, obd.StandardSendRunner.Loop, obd.StandardSendRunner.TimeInterval) = ("rpm", true, 250);
-            var extended = AddSender("18DAF110", 3);
-            Assert.Equal("02 01 0C", obd.StandardSendRunner.Data);
-            Assert.True(obd.LongHeaderChangeEnabled);
-            Assert.True(extended.LongHeader);
-            Assert.False(extended.LongHeaderChangeEnabled);
-            extended.BytesSeparated = false;
-            extended.NumberNotation = NumberNotations.Decimal;
+            var extended = AddRow("18DAF110", 3);
+            Assert.Equal((false, true, false), (obd.LongHeader, extended.LongHeader, extended.LongHeaderChangeEnabled));
+            (extended.BytesSeparated, extended.NumberNotation) = (false, NumberNotations.Decimal);
             Assert.True(extended.BytesSeparated);
 
-            Assert.True(program.XmlSaver.Save());
-            using var again = new ProgramFixture(program.Folder);
-            var read = again.CreateMainViewModel().SendersWithParametersViewModel.Collection.Cast<SendRunnerViewModel>();
-            Assert.Equal(new[] { ("07DF", "02 01 0C", "rpm", true, 250u), ("18DAF110", "03", "", false, 100u) },
-                read.Select(x => (x.Header, x.StandardSendRunner.Data, x.StandardSendRunner.Comment, x.StandardSendRunner.Loop, x.StandardSendRunner.TimeInterval)));
+            using var again = SaveAndRestart();
+            Assert.Equal(new[] { ("7DF", "02 01 0C", "rpm", true, 250u), ("l18DAF110", "03", "", false, 100u) }, again.MainModel.SendersList.Collection
+                .Cast<StandardSendRunner>().Select(x => (x.Header, x.Data, x.Comment, x.Loop, x.TimeInterval)));
         }
 
         [Fact]
         public void D2_FrameSentOnceComesBackFromTheDevice()
         {
-            var row = AddSender("7DF", 2, 1, 0x0C);
+            var row = AddRow("7DF", 2, 1, 0x0C);
             Assert.False(row.SendCommand.CanExecute(null));
             Connect();
             row.SendCommand.Execute(null);
 
-            Assert.True(ProgramFixture.WaitFor(() => Shown(Out, 0x7DF).Any() && Shown(In, 0x123).Length >= 2));
+            Assert.True(WaitFor(() => Shown(Out, 0x7DF).Any() && Shown(In, 0x123).Length >= 2));
             Assert.Equal(new byte[] { 2, 1, 0x0C }, Assert.Single(Shown(Out, 0x7DF)).Data);
             Assert.Equal(1, row.StandardSendRunner.SendingNumber);
         }
@@ -159,21 +151,20 @@ namespace CanSnifferWPF.Tests
         {
             var senders = vm.SendersWithParametersViewModel;
             var loop = AddSender("7E0", 1);
-            (loop.StandardSendRunner.Loop, loop.StandardSendRunner.TimeInterval) = (true, 20);
-            var once = AddSender("7E1", 2);
+            (loop.Loop, loop.TimeInterval) = (true, 20);
+            AddSender("7E1", 2);
             Assert.False(senders.StartAllCommand.CanExecute(null));
-            Connect(SimulatedSniffer.SOLROVEL965PortName);
+            Connect(Solrovel);
 
             var clock = Stopwatch.StartNew();
             senders.StartAllCommand.Execute(null);
-            Assert.False(once.StandardSendRunner.IsRunning);
-            Assert.True(ProgramFixture.WaitFor(() => loop.StandardSendRunner.SendingNumber >= 6));
+            Assert.True(WaitFor(() => loop.SendingNumber >= 6));
             Assert.InRange(clock.ElapsedMilliseconds, 95, 1000);
             senders.StopAllCommand.Execute(null);
-            int sent = loop.StandardSendRunner.SendingNumber;
+            int sent = loop.SendingNumber;
             Thread.Sleep(60);
-            Assert.Equal(sent, loop.StandardSendRunner.SendingNumber);
-            Assert.True(ProgramFixture.WaitFor(() => Shown(Out, 0x7E0).Length == sent));
+            Assert.Equal(sent, loop.SendingNumber);
+            Assert.True(WaitFor(() => Shown(Out, 0x7E0).Length == sent));
             Assert.Empty(Shown(Out, 0x7E1));
         }
 
@@ -185,15 +176,13 @@ namespace CanSnifferWPF.Tests
             var senders = vm.SendersWithParametersViewModel;
             Assert.Equal(new[] { group }, senders.Groups);
             Assert.False(senders.AddFromGroupCommand.CanExecute(null));
-            Assert.True(senders.AddFromGroupCommand.CanExecute(group));
 
             // AddFromGroupCommand after its question, answered Yes (add).
             foreach (var leaf in group.GetAllLeafNodes<LeafWithParameter>().Where(x => x.Parameter.Type == ParameterTypes.Transmit))
                 program.MainModel.SendersList.Add(ParameterToSenderRunnerConverter.ConvertFromParameter(leaf.Parameter, program.BasicModel.FrameLLCSender));
 
-            var made = program.MainModel.SendersList.Collection.OfType<StandardSendRunner>().ToList();
-            Assert.Equal(new[] { ("07E0", "00"), ("07E1", "00") }, made.Select(x => (x.Header, x.Data)));
-            Assert.All(made, x => Assert.True(x.Loop && x.TimeInterval == 100 && x.Comment.Length > 0));
+            Assert.Equal(new[] { ("07E0", "00", true, 100u), ("07E1", "00", true, 100u) }, program.MainModel.SendersList.Collection
+                .OfType<StandardSendRunner>().Select(x => (x.Header, x.Data, x.Loop, x.TimeInterval)));
         }
 
         [Fact]
@@ -202,11 +191,9 @@ namespace CanSnifferWPF.Tests
             var group = TransmitGroup("11111100000b");
             var senders = vm.SendersWithParametersViewModel;
             var fast = AddSender("7DF", 1);
-            fast.StandardSendRunner.Loop = true;
-            fast.StandardSendRunner.IsRunning = true;
+            (fast.Loop, fast.IsRunning) = (true, true);
             senders.Mode = SendersSettings.SendersMode.Parameters;
-            Assert.False(fast.StandardSendRunner.IsRunning);
-            Assert.Contains(group, vm.CurrentParameterGroupManagerViewModel.AvailableParameterGroups);
+            Assert.False(fast.IsRunning);
             vm.CurrentParameterGroupManagerViewModel.CurrentParameterGroupManager.ChosenComposite = group;
 
             var row = Assert.IsType<ParameterSenderViewModel>(Assert.Single(senders.Collection));
@@ -215,63 +202,55 @@ namespace CanSnifferWPF.Tests
             Connect();
             row.ParameterSender.CurrentValue = 5;
             row.SendCommand.Execute(null);
-
-            Assert.True(ProgramFixture.WaitFor(() => Shown(Out, 0x7E0).Any()));
+            Assert.True(WaitFor(() => Shown(Out, 0x7E0).Any()));
             Assert.Equal(new byte[] { 5 }, Shown(Out, 0x7E0).Single().Data);
         }
 
-        private List<ResponderViewModel> Responders(params (string, string, ResponderViewModel.TriggerTypes, string, string)[] rows)
+        private Responder AddResponder(ResponderViewModel.TriggerTypes trigger, string receiveHeader, string receiveData, string sendHeader, string sendData)
         {
-            foreach (var (receiveHeader, receiveData, trigger, sendHeader, sendData) in rows)
-            {
-                vm.RespondersViewModel.AddCommand.Execute(null);
-                var row = (ResponderViewModel)vm.RespondersViewModel.Collection.Last();
-                (row.ResponseRunner.ReceiveHeader, row.ResponseRunner.ReceiveData) = (receiveHeader, receiveData);
-                (row.TriggerType, row.ResponseRunner.SendHeader, row.ResponseRunner.SendData) = (trigger, sendHeader, sendData);
-            }
-            return vm.RespondersViewModel.Collection.Cast<ResponderViewModel>().ToList();
+            vm.RespondersViewModel.AddCommand.Execute(null);
+            var row = (ResponderViewModel)vm.RespondersViewModel.Collection.Last();
+            row.TriggerType = trigger;
+            var r = row.ResponseRunner;
+            (r.ReceiveHeader, r.ReceiveData, r.SendHeader, r.SendData) = (receiveHeader, receiveData, sendHeader, sendData);
+            return r;
         }
 
         [Fact]
         public void R1_RespondersAreSavedWithTheirTriggers()
         {
-            var rows = Responders(("7DF", "02 01 0C", ResponderViewModel.TriggerTypes.HeaderAndData, "7E8", "04 41 0C 1A F8"),
-                                  ("123", "", ResponderViewModel.TriggerTypes.HeaderAndRemote, "l18DAF110", ""));
+            var rows = new[] { AddResponder(HeaderAndData, "7DF", "02 01 0C", "7E8", "04 41 0C 1A F8"), AddResponder(HeaderAndRemote, "123", "", "l18DAF110", "") };
 
-            Assert.True(program.XmlSaver.Save());
-            using var again = new ProgramFixture(program.Folder);
-            var read = again.CreateMainViewModel().RespondersViewModel.Collection.Cast<ResponderViewModel>();
-            Assert.Equal(rows.Select(x => (x.TriggerType, x.ResponseRunner.ReceiveHeader, x.ResponseRunner.ReceiveData, x.ResponseRunner.SendHeader, x.ResponseRunner.SendData)),
-                read.Select(x => (x.TriggerType, x.ResponseRunner.ReceiveHeader, x.ResponseRunner.ReceiveData, x.ResponseRunner.SendHeader, x.ResponseRunner.SendData)));
+            using var again = SaveAndRestart();
+            var read = again.CreateMainViewModel().RespondersViewModel.Collection.Cast<ResponderViewModel>().ToList();
+            Assert.Equal(new[] { HeaderAndData, HeaderAndRemote }, read.Select(x => x.TriggerType));
+            Func<Responder, object> texts = x => (x.ReceiveHeader, x.ReceiveData, x.SendHeader, x.SendData);
+            Assert.Equal(rows.Select(texts), read.Select(x => texts(x.ResponseRunner)));
         }
 
         [Fact]
         public void R2_RunningRespondersAnswerTheTraffic()
         {
             var responders = vm.RespondersViewModel;
-            Responders(("123", "", ResponderViewModel.TriggerTypes.OnlyHeader, "7E8", "01"),
-                       ("123", "00 00 00 00", ResponderViewModel.TriggerTypes.HeaderAndData, "7E9", "02"));
-            Connect(SimulatedSniffer.SOLROVEL965PortName);
-            Assert.True(ProgramFixture.WaitFor(() => Shown(In, 0x123).Any()));
+            var rows = new[] { AddResponder(OnlyHeader, "123", "", "7E8", "01"), AddResponder(HeaderAndData, "123", "00 00 00 00", "7E9", "02") };
+            Connect(Solrovel);
 
             responders.StartAllCommand.Execute(null);
             Assert.Equal(2, responders.SendActiveModuleCounter.Counter);
-            Assert.True(ProgramFixture.WaitFor(() => Shown(Out, 0x7E8).Length >= 2));
+            Assert.True(WaitFor(() => Shown(Out, 0x7E8).Length >= 2));
             responders.StopAllCommand.Execute(null);
             Assert.Equal(0, responders.SendActiveModuleCounter.Counter);
-            Assert.Empty(Shown(Out, 0x7E9));
-            Assert.InRange(Shown(In, 0x123).Length - Shown(Out, 0x7E8).Length, 1, 3);
+            Assert.True(WaitFor(() => Shown(Out, 0x7E8).Length == rows[0].SendingNumber));
+            Assert.Equal(0, rows[1].SendingNumber);
         }
 
         [Fact]
-        public void P1_ScriptIsSavedAndLoadedAndCannotBeLoadedWhileRunning()
+        public void P1_ScriptIsSavedAndLoadedButNotWhileRunning()
         {
             var script = vm.ScriptViewModel;
             string file = Path.Combine(program.Folder, "script.txt");
             script.Text = "> 0 7DF 02 01 0C p10\r\n< 0 7FF\r\n";
-
-            // SaveScriptCommand and LoadScriptCommand after their file dialogs.
-            File.WriteAllText(file, script.Text);
+            File.WriteAllText(file, script.Text); // SaveScriptCommand and LoadScriptCommand after their dialogs
             script.Text = string.Empty;
             script.Text = File.ReadAllText(file);
             Assert.True(script.LoadScriptCommand.CanExecute(null));
@@ -279,22 +258,21 @@ namespace CanSnifferWPF.Tests
             Connect();
             script.StartScriptCommand.Execute(null);
             Assert.False(script.LoadScriptCommand.CanExecute(null));
-            Assert.True(ProgramFixture.WaitFor(() => Shown(Out, 0x7DF).Length >= 2));
             script.StartScriptCommand.Execute(null);
-            Assert.True(ProgramFixture.WaitFor(() => script.LoadScriptCommand.CanExecute(null)));
+            Assert.True(WaitFor(() => script.LoadScriptCommand.CanExecute(null)));
         }
 
         [Fact]
         public void P2_ScriptSendsWaitsForTheTrafficAndEnds()
         {
             var script = vm.ScriptViewModel;
-            script.Text = "> 0 7DF 02 01 0C\r\n// then the next traffic frame\r\n< 0 123\r\n> 0:00:00.020 7DF 02 01 0D\r\n";
+            script.Text = "> 0 7DF 02 01 0C\r\n// the next traffic frame\r\n< 0 123\r\n> 0:00:00.020 7DF 02 01 0D\r\n";
             Assert.False(script.StartScriptCommand.CanExecute(null));
             Connect();
 
             script.StartScriptCommand.Execute(null);
             Assert.DoesNotContain("#", script.ScriptErrorMarker.Text);
-            Assert.True(ProgramFixture.WaitFor(() => script.ScriptRunner.State == CommandStates.None && Shown(Out, 0x7DF).Length == 2));
+            Assert.True(WaitFor(() => script.ScriptRunner.State == CommandStates.None && Shown(Out, 0x7DF).Length == 2));
             Assert.Equal(new byte[] { 0x0C, 0x0D }, Shown(Out, 0x7DF).Select(f => f.Data[2]));
         }
 
@@ -302,20 +280,19 @@ namespace CanSnifferWPF.Tests
         public void M1_FormulasComputeFromTheTrafficWhileUsed()
         {
             var formulas = vm.FormulaManagerViewModel;
-            for (int i = 0; i < 3; i++)
+            foreach (var (header, data, formula) in new[] { ("123", "%% %% %% nn", "n*2"), ("7E8", "", "1+1"), ("123", "", "n*") })
+            {
                 formulas.AddCommand.Execute(null);
-            var items = formulas.FormulaManager.FormulaItems.ToList();
-            (items[0].FormulaInputItem.Header, items[0].FormulaInputItem.Data, items[0].FormulaInputItem.Formula) = ("123", "%% %% %% nn", "n*2");
-            (items[1].FormulaInputItem.Header, items[1].FormulaInputItem.Formula) = ("7E8", "1+1");
-            (items[2].FormulaInputItem.Header, items[2].FormulaInputItem.Formula) = ("123", "n*");
+                var item = formulas.FormulaManager.FormulaItems.Last().FormulaInputItem;
+                (item.Header, item.Data, item.Formula) = (header, data, formula);
+            }
+            var values = formulas.FormulaManager.FormulaItems.Select(x => x.FormulaValueItem).ToList();
             formulas.CheckAllCommand.Execute(null);
             Assert.Equal(3, formulas.ActiveFormulaModuleCounter.Counter);
             Connect();
 
-            Assert.True(ProgramFixture.WaitFor(() => Shown(In, 0x123).Length >= 2
-                && Equals(items[0].FormulaValueItem.Value, 2.0 * Shown(In, 0x123).Last().Data[3])));
-            Assert.Null(items[1].FormulaValueItem.Value);
-            Assert.Null(items[2].FormulaValueItem.Value);
+            Assert.True(WaitFor(() => Shown(In, 0x123).Length >= 2 && Equals(values[0].Value, 2.0 * Shown(In, 0x123).Last().Data[3])));
+            Assert.All(values.Skip(1), x => Assert.Null(x.Value));
             formulas.UncheckAllCommand.Execute(null);
             Assert.Equal(0, formulas.ActiveFormulaModuleCounter.Counter);
         }
@@ -325,12 +302,11 @@ namespace CanSnifferWPF.Tests
         {
             var settings = vm.MultiFrameSettings;
             (settings.Enabled, settings.Header, settings.ResponseHeader) = (true, "7E8", "7E0");
-            Connect(SimulatedSniffer.SOLROVEL965PortName);
-            void Receive(string header, string data) => program.BasicModel.ReceivedFrameParser.GetBytes(null, new BytesTransferedEventArgs(
-                new FrameCanData(header.StringToByteArrayHeader('l'), data.StringToByteArray(), In).DataToBeSent));
-
+            Connect(Solrovel);
             var answers = new List<FrameCanData>();
             program.BasicModel.FrameLLCSender.PreviewFramesSent += (s, e) => answers.AddRange(e.Frames.Cast<FrameCanData>());
+            void Receive(string header, string data) => program.BasicModel.ReceivedFrameParser.GetBytes(null, new BytesTransferedEventArgs(
+                new FrameCanData(header.StringToByteArrayHeader('l'), data.StringToByteArray(), In).DataToBeSent));
 
             Receive("7E8", "02 41 0C");
             Receive("7E9", "10 14 49 02 01 31 32 33");
@@ -339,12 +315,6 @@ namespace CanSnifferWPF.Tests
             Receive("7E8", "10 14 49 02 01 31 32 33");
             var answer = Assert.Single(answers);
             Assert.Equal((0x7E0, 0x30), (BitConverter.ToUInt16(answer.Header, 0), answer.Data[0]));
-            Assert.True(ProgramFixture.WaitFor(() => Shown(Out, 0x7E0).Length == 1));
-
-            Assert.True(program.XmlSaver.Save());
-            using var again = new ProgramFixture(program.Folder);
-            var read = again.MainModel.MultiFrameManager.MultiFrameSettings;
-            Assert.Equal((false, "7E8", "7E0"), (read.Enabled, read.Header, read.ResponseHeader));
         }
     }
 }

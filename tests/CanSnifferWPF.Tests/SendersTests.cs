@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Diagnostics;
 using Calmelia.CanSnifferModel;
@@ -6,7 +7,7 @@ using Xunit;
 
 namespace CanSnifferWPF.Tests
 {
-    // Jobs D2 (cyclic sending), R1/R2 (responders), MF1 (multi-frame answers), device script slots.
+    // Rules of cyclic sending, responders, multi-frame answers and the device script slots.
     public class SendersTests
     {
         internal static FrameCanData In(string header, string data, bool remote = false) =>
@@ -91,42 +92,45 @@ namespace CanSnifferWPF.Tests
         }
 
         [Fact]
-        public void ChangedDeviceSlotIsFoundAndSentAgain()
+        public void ChangedDeviceSlotIsFoundByTheCheckerAndSentAgain()
         {
-            var device = new RecordingSender();
-            var parser = new FrameParser<FrameLLC>(new CanFrameFactory());
-            device.Device = parser;
-            var list = new ExtendableList(new DisposingListExtension());
-            var slots = new SnifferScriptListExtension(ConstValues.MaxValidSenders, true, list);
-            list.Extensions.Add(slots);
-            var idle = new StandardSendRunner(device) { Header = "100", Data = "01" };
-            var running = new StandardSendRunner(device) { Header = "200", Data = "02", TimeInterval = 50 };
-            list.Add(idle);
-            list.Add(running);
+            using var program = new ProgramFixture();
+            var vm = program.CreateMainViewModel();
+            PanelJobsTests.Connect(program, vm);
+            var sender = program.BasicModel.FrameLLCSender;
+            var idle = new StandardSendRunner(sender) { Header = "100", Data = "01" };
+            var running = new StandardSendRunner(sender) { Header = "200", Data = "02", TimeInterval = 50, Loop = true };
+            program.MainModel.SendersList.Add(idle);
+            program.MainModel.SendersList.Add(running);
             running.IsRunning = true;
-            Assert.Equal(1, running.ScriptNumber);
-            Assert.True(device.Slots[1].Enabled);
+            Assert.Equal((0, 1), (idle.ScriptNumber, running.ScriptNumber));
 
-            var requester = new SnifferSendingScriptRequester(device, ConstValues.MaxValidSenders, 3000);
-            parser.FramesReceived += requester.GetFrames;
-            var validator = new SnifferScriptConsistencyValidator(device);
-            requester.ConfigurationReceived += (s, e) => validator.Validate(e.FrameList, list.OfType<ISnifferSciptableWithValidation>().ToList());
+            // Joined as MainModel joins its checker, asking every 30 ms instead of every 10 s.
+            var requester = new SnifferSendingScriptRequester(sender, ConstValues.MaxValidSenders, 3000);
+            program.BasicModel.ReceivedFrameParser.FramesReceived += requester.GetFrames;
+            var checker = new SnifferScriptChecker(requester, program.MainModel.SendersList, new SnifferScriptConsistencyValidator(sender), 30);
+            var reports = new ConcurrentQueue<FrameScriptSlot[]>();
+            requester.ConfigurationReceived += (s, e) => reports.Enqueue(e.FrameList.Cast<FrameScriptSlot>().ToArray());
 
-            requester.Send();
-            int uploads = device.Frames.OfType<FrameScriptSlot>().Count();
-            device.Slots[1].Interval = 1000;
-            device.Slots[5] = new FrameScriptSlot { SlotNumber = 5, Enabled = true, Frame = In("300", "03") };
-            requester.Send();
-
-            Assert.Equal(uploads + 2, device.Frames.OfType<FrameScriptSlot>().Count());
-            Assert.Equal(50u, device.Slots[1].Interval);
-            Assert.False(device.Slots[5].Enabled);
+            // Another program changes slot 1 and switches on slot 5 of the device.
+            sender.Send(new FrameScriptSlot { SlotNumber = 1, Enabled = true, Interval = 1000, Frame = In("200", "02") });
+            sender.Send(new FrameScriptSlot { SlotNumber = 5, Enabled = true, Frame = In("300", "03") });
+            checker.Script = true;
+            try
+            {
+                Assert.True(ProgramFixture.WaitFor(() => reports.Any(r => r[1].Interval == 1000 && r[5].Enabled)));
+                Assert.True(ProgramFixture.WaitFor(() => reports.LastOrDefault() is { } r
+                    && r[1].Enabled && r[1].Interval == 50 && r[1].Frame.Header[1] == 2 && !r[5].Enabled && !r[0].Enabled));
+            }
+            finally
+            {
+                checker.Script = false;
+            }
         }
     }
 
     /// <summary>
-    /// Records sent frames; with Device set it also keeps sender slots and answers slot requests
-    /// the way a script-running sniffer does.
+    /// Records sent frames.
     /// </summary>
     internal class RecordingSender : IFrameLLCSender
     {
@@ -134,10 +138,6 @@ namespace CanSnifferWPF.Tests
         private readonly List<FrameLLC> frames = new List<FrameLLC>();
         private readonly Stopwatch stopwatch = Stopwatch.StartNew();
         private readonly List<long> times = new List<long>();
-
-        public FrameParser<FrameLLC> Device { get; set; }
-
-        public FrameScriptSlot[] Slots { get; } = Enumerable.Range(0, ConstValues.MaxValidSenders).Select(x => new FrameScriptSlot { SlotNumber = (byte)x }).ToArray();
 
         public List<FrameLLC> Frames { get { lock (synchObject) return frames.ToList(); } }
 
@@ -154,13 +154,6 @@ namespace CanSnifferWPF.Tests
                 frames.Add(frame);
                 times.Add(stopwatch.ElapsedMilliseconds);
             }
-            if (Device != null && frame is FrameScriptSlot slot)
-                Slots[slot.SlotNumber] = slot;
-            if (Device != null && frame is FrameScriptSlotRequest)
-                Device.GetBytes(this, new BytesTransferedEventArgs(Slots.SelectMany(x => new FrameScriptSlot
-                {
-                    Answer = true, SlotNumber = x.SlotNumber, Enabled = x.Enabled, Interval = x.Interval, Frame = x.Frame
-                }.DataToBeSent).ToArray()));
             return true;
         }
 
