@@ -384,15 +384,12 @@ namespace CanSnifferWPF
         }
 
         /// <summary>
-        /// A view subscribes as a WPF DispatcherObject. The type is matched by name, so the check also
-        /// runs where WPF cannot be loaded (tests, tools); there no subscriber is a view.
+        /// A view subscribes as a WPF DispatcherObject. The WPF type stays in this method of its own,
+        /// reached only while a WPF application runs.
         /// </summary>
         private static bool IsView(object target)
         {
-            for (var type = target?.GetType(); type != null; type = type.BaseType)
-                if (type.FullName == "System.Windows.Threading.DispatcherObject")
-                    return true;
-            return false;
+            return target is System.Windows.Threading.DispatcherObject;
         }
   
         #region INotifyPropertyChanged helper methods
