@@ -33,10 +33,8 @@ namespace Calmelia.CanSnifferModel
             text = null;
             if (!(frame is FrameCanData canData) || canData.Header == null)
                 return false;
-            uint value = 0;
-            for (int i = Math.Min(canData.Header.Length, 4) - 1; i >= 0; i--)
-                value = (value << 8) | canData.Header[i];
-            string header = canData.IsLongHeader ? "l" + value.ToString("X8") : value.ToString("X3");
+            string header = (canData.IsLongHeader ? "l" : string.Empty)
+                + Comparers.HeaderPatternComparer.HeaderDigits(canData.Header, false, canData.IsLongHeader);
             string data = canData.Remote ? "R" : StringConversion.ByteArrayToString(canData.Data ?? new byte[0], " ", 16);
             text = header + "\t" + data;
             return true;
