@@ -143,7 +143,8 @@ namespace Calmelia.CanSnifferModel
                     SendFrame();
                 return null;
             }
-            return Task.Run(() =>
+            // Its own thread: a cyclic line waits for its whole run and would hold a pool thread.
+            return Task.Factory.StartNew(() =>
             {
                 long next = timeManager.Now;
                 for (int i = 0; Count == 0 || i < Count; i++, next += Period)
@@ -152,7 +153,7 @@ namespace Calmelia.CanSnifferModel
                         return;
                     SendFrame();
                 }
-            });
+            }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
         /// <summary>
