@@ -1,4 +1,3 @@
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using Calmelia.CanSnifferFormula;
 using Calmelia.CanSnifferModel;
@@ -18,12 +17,10 @@ namespace CanSnifferWPF.Tests
         private const string Solrovel = SimulatedSniffer.SOLROVEL965PortName;
         private readonly ProgramFixture program = new ProgramFixture();
         private readonly MainViewModel vm;
-        private readonly ConcurrentQueue<FrameCanData> shown = new ConcurrentQueue<FrameCanData>();
 
         public PanelJobsTests()
         {
             vm = program.CreateMainViewModel();
-            program.MainModel.ChainLastObject.FramesReceived += (s, e) => { foreach (var f in e.Frames.OfType<FrameCanData>()) shown.Enqueue(f); };
         }
 
         public void Dispose() => program.Dispose();
@@ -46,7 +43,7 @@ namespace CanSnifferWPF.Tests
         }
 
         private FrameCanData[] Shown(FrameSources source, int header) =>
-            shown.Where(f => f.FrameSource == source && BitConverter.ToUInt16(f.Header, 0) == header).ToArray();
+            TerminalTests.Rows(vm).Where(f => f.FrameSource == source && BitConverter.ToUInt16(f.Header, 0) == header).ToArray();
 
         private StandardSendRunner AddSender(string header, params byte[] data) => AddRow(header, data).StandardSendRunner;
 

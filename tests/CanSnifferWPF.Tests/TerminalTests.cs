@@ -18,7 +18,7 @@ namespace CanSnifferWPF.Tests
         private const string Sample = "< 0:00:00.000\t7DF\t02 01 0C\r\n> 0:00:00.012\t7E8\t04 41 0C 1A\r\n"
             + "< 0:00:00.088\t7DF\t02 01 0D\r\n> 0:00:00.011\t7E8\t03 41 0D 20\r\n> 0:00:00.050\tl18DAF110\t02 01 00\r\n";
 
-        private static List<FrameCanDataDecorator> Rows(MainViewModel vm)
+        internal static List<FrameCanDataDecorator> Rows(MainViewModel vm)
         {
             while (true)
                 try { return vm.TerminalViewModel.CurrentDisplayManager.Data.OfType<FrameCanDataDecorator>().ToList(); }
