@@ -204,10 +204,10 @@ namespace CanSnifferWPF
 
         private void saveExecute(object obj)
         {
-            SaveDashboard();
+            SaveDashboard(false);
         }
 
-        private void SaveDashboard() //Not good, because of different panel types, but no other way
+        private void SaveDashboard(bool leaving = true) //Not good, because of different panel types, but no other way
         {
             if (currentPanel is DashBoardUserControl)
             {
@@ -219,7 +219,7 @@ namespace CanSnifferWPF
                     dashboardViewModel.IsEditionMode = false;
                 }
                 basicModel.XmlSaver.Save();
-                if (dashboardViewModel != null)
+                if (dashboardViewModel != null && leaving)
                     dashboardViewModel.Clear();
             }
         }

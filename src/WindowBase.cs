@@ -458,6 +458,20 @@ namespace CanSnifferWPF
             scanThread.Start();
         }
         /// <summary>
+        /// Closing with unsaved changes asks whether to save (Cancel keeps the window open); once
+        /// closed, the parameters window closes too.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            new SaveCommandViewModel(ConfigurationChangeTracker, XmlSaver, basicModel.UserDescriptionXMlSaver).SaveWithQuestion.Execute(e);
+        }
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            SwitchPanelViewModel.CloseParametersWindowCommand.Execute(null);
+        }
+        /// <summary>
         /// Raised by HwndHandler on the UI thread for the two device notification codes it accepts.
         /// </summary>
         public event EventHandler? DeviceChanged;

@@ -2,7 +2,7 @@
  * Stand-in for the outside XML configuration library's file saver: one XML file with a named root
  * and a list of sections (IExtendedXmlSerializable). Save writes each section under the root in the
  * order they were added; Read hands the root to each section in that order. A missing or broken
- * file reads as nothing, and a save that fails leaves the old file and returns false.
+ * file reads as nothing, and a save that fails leaves the old file and throws to its caller.
  */
 namespace OblaLia.XMLLibrary
 {
@@ -70,31 +70,24 @@ namespace OblaLia.XMLLibrary
         /// <summary>
         /// Raises FilePreviewSaved, writes the root and every section to the file, then raises
         /// FileSaved. The document is built in memory first, so a failing section or a file that
-        /// cannot be written leaves the old file as it was; the result is then false.
+        /// cannot be written leaves the old file as it was and throws to the caller.
         /// </summary>
         public bool Save()
         {
             Raise(FilePreviewSaved);
-            try
+            var settings = new XmlWriterSettings { Indent = true, Encoding = new UTF8Encoding(false) };
+            using (var stream = new MemoryStream())
             {
-                var settings = new XmlWriterSettings { Indent = true, Encoding = new UTF8Encoding(false) };
-                using (var stream = new MemoryStream())
+                using (XmlWriter writer = XmlWriter.Create(stream, settings))
                 {
-                    using (XmlWriter writer = XmlWriter.Create(stream, settings))
-                    {
-                        writer.WriteStartDocument();
-                        writer.WriteStartElement(rootName);
-                        foreach (var section in sections)
-                            section.WriteXml(writer);
-                        writer.WriteEndElement();
-                        writer.WriteEndDocument();
-                    }
-                    File.WriteAllBytes(FileName, stream.ToArray());
+                    writer.WriteStartDocument();
+                    writer.WriteStartElement(rootName);
+                    foreach (var section in sections)
+                        section.WriteXml(writer);
+                    writer.WriteEndElement();
+                    writer.WriteEndDocument();
                 }
-            }
-            catch (Exception)
-            {
-                return false;
+                File.WriteAllBytes(FileName, stream.ToArray());
             }
             Raise(FileSaved);
             return true;

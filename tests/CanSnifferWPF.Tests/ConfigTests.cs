@@ -116,7 +116,7 @@ namespace CanSnifferWPF.Tests
         }
 
         [Fact]
-        public void FailedSaveReturnsFalseAndKeepsTheOldFile()
+        public void FailedSaveThrowsAndKeepsTheOldFile()
         {
             var saver = Saver("c.xml", new Settings { Name = "old" }, new ExtendableList());
             bool saved = false;
@@ -126,9 +126,9 @@ namespace CanSnifferWPF.Tests
             saved = false;
 
             saver.Add(new Logged(null, "failing", log));
-            Assert.False(saver.Save());
+            Assert.ThrowsAny<Exception>(() => saver.Save());
             saver.FileName = Path.Combine(folder, "no such folder", "c.xml");
-            Assert.False(saver.Save());
+            Assert.ThrowsAny<Exception>(() => saver.Save());
 
             Assert.False(saved);
             Assert.Equal(before, File.ReadAllText(Path.Combine(folder, "c.xml")));
