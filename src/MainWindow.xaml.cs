@@ -5,6 +5,7 @@ using System.Windows.Interop;
 using System.Windows.Forms;
 using CanSnifferWPF;
 using System.Windows.Media.Animation;
+using Infralution.Localization.Wpf;
 
 namespace CanSnifferWPF
 {
@@ -17,6 +18,7 @@ namespace CanSnifferWPF
     {
       InitializeBeforeUIComponents();
       InitializeComponent();
+      CultureManager.UICultureChanged += (sender, e) => slidingMenu.RightPanel.ToolTip = Properties.Resources.SlideMenuArrowTooltip;
       InitializeAfterUIComponents(PanelTypes.Terminal);
     }
   }

@@ -2,11 +2,12 @@
  * Holds the panel editing switch in the bindable EditingMode dependency property, which is false
  * by default. It exposes three relay commands that turn the mode on, turn it off or toggle it, so
  * XAML controls can change it without code-behind handlers. The commands are created after
- * InitializeComponent and ignore their parameter.
+ * InitializeComponent and ignore their parameter. A language change builds the menu again.
  */
 using System.Windows;
 using System.Windows.Controls;
 using CanSnifferWPF.mvvm.viewmodel.panels;
+using Infralution.Localization.Wpf;
 
 namespace CanSnifferWPF
 {
@@ -41,6 +42,17 @@ namespace CanSnifferWPF
             TurnOnEditingMode = new RelayCommand(TurnOn);
             TurnOffEditingMode = new RelayCommand(TurnOff);
             FlipEditingMode = new RelayCommand(Flip);
+            CultureManager.UICultureChanged += OnUICultureChanged;
+        }
+        /// <summary>
+        /// The menu's texts are read when it is built, so a language change builds it again inside
+        /// this one (the new menu itself does not follow the language).
+        /// </summary>
+        void OnUICultureChanged(object sender, System.EventArgs e)
+        {
+            var rebuilt = new PanelsManagementControl();
+            CultureManager.UICultureChanged -= rebuilt.OnUICultureChanged;
+            Content = rebuilt;
         }
         void Flip(object obj)
         {

@@ -2,6 +2,8 @@
  * Shows a welcome window, runs WindowBase initialization in its required order, opens on the
  * simplified terminal panel, then closes the welcome window.
  */
+using Infralution.Localization.Wpf;
+
 namespace CanSnifferWPF
 {
     /// <summary>
@@ -15,6 +17,7 @@ namespace CanSnifferWPF
             welcomeWindow.Show();
             InitializeBeforeUIComponents();
             InitializeComponent();
+            CultureManager.UICultureChanged += (sender, e) => slidingMenu.RightPanel.ToolTip = Properties.Resources.SlideMenuArrowTooltip;
             InitializeAfterUIComponents(PanelTypes.SimplifiedTerminal);
             welcomeWindow.Close();
         }
