@@ -3,7 +3,8 @@
  * DesignerCanvas and keeps both in step: each control view model gets an item showing its view,
  * a control dropped from the palette is added to the view model's collection, and one deleted,
  * cut or undone from the canvas is removed from it. Whenever the collection is replaced (another
- * view, an import) a new canvas is made, with its own undo history and properties panel. The
+ * view, an import) a new canvas is made, with its own undo history and properties panel, which
+ * hands FrameSource's frames to the text-value controls dropped from the toolbox. The
  * views of the controls are enabled as their view models' IsEnabled says (off in edit mode).
  */
 using System;
@@ -64,6 +65,12 @@ namespace CanSnifferWPF
             get { return (DesignerCanvas)GetValue(DesignerCanvasProperty); }
             private set { SetValue(DesignerCanvasProperty, value); }
         }
+
+        /// <summary>
+        /// The received frames, handed by the code that builds the panel to the controls dropped
+        /// from the toolbox of text-value controls.
+        /// </summary>
+        public IFrameDeliverable<FrameLLC> FrameSource { get; set; }
 
         /// <summary>
         /// The selection and properties panel state of the current canvas.
@@ -144,7 +151,7 @@ namespace CanSnifferWPF
             }
             var canvas = new DesignerCanvas { Width = CanvasWidth, Height = CanvasHeight };
             canvas.SetBinding(DesignerCanvas.IsEditableProperty, new Binding("IsEditionMode") { Source = viewModel });
-            PropertiesPanel = new PropertiesPanelViewModel<FrameLLC>(canvas, null);
+            PropertiesPanel = new PropertiesPanelViewModel<FrameLLC>(canvas, FrameSource);
             foreach (var control in controls ?? Enumerable.Empty<CanSnifferControlViewModel>())
             {
                 DesignerItem item = DesignerCanvas.CreateItem(control);

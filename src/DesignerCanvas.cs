@@ -212,9 +212,11 @@ namespace CanSnifferWPF
             }
             else if (e.Data.GetData(XamlFormat) is string)
             {
+                // The text names the control's type but holds no bindings (XamlWriter writes their
+                // current values), so a new control of that type, bound as its XAML says, is added.
                 var content = XamlReader.Parse((string)e.Data.GetData(XamlFormat)) as FrameworkElement;
                 if (content != null)
-                    item = new DesignerItem { Content = content };
+                    item = new DesignerItem { Content = (FrameworkElement)Activator.CreateInstance(content.GetType()) };
             }
             if (item == null)
                 return;

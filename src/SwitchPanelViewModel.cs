@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.ComponentModel;
 using MPProject.XMLLibrary;
+using Calmelia.CanSnifferModel;
 
 namespace CanSnifferWPF
 {
@@ -24,6 +25,7 @@ namespace CanSnifferWPF
         private MultipleDashboardViewModel multipleDashboardViewModel;
         private string currentPanelName;
         private ParametersCalculator parametersCalculator;
+        private OnlyCanDataFrameFilter dashboardFrames = new OnlyCanDataFrameFilter();
         #endregion
         #region WindowData
         private ParametersWindow parametersWindow;
@@ -96,6 +98,15 @@ namespace CanSnifferWPF
             }
         }
 
+        /// <summary>
+        /// The frames the program receives, as the parameters calculator gets them; each dashboard
+        /// panel hands them to the text-value controls dropped on it.
+        /// </summary>
+        public IFrameDeliverable<FrameLLC> DashboardFrames
+        {
+            get { return dashboardFrames; }
+        }
+
         private DashboardViewsDic dashboardViewsDic;
         public DashboardViewsDic DashboardViewsDic
         {
@@ -115,6 +126,7 @@ namespace CanSnifferWPF
             closeParameters = new RelayCommand(CloseParametersExecute);
             switchCommand = new RelayCommand(switchExecute, canSwitchExecute);
             saveCommand = new RelayCommand(saveExecute);
+            basicModel.FramesStorage.NewFramesReceived += dashboardFrames.GetFrames;
         }
 
 
@@ -274,7 +286,7 @@ namespace CanSnifferWPF
 
         private FrameworkElement CreateDashboard()
         {
-            var dashboardPanel = new DashBoardUserControl();
+            var dashboardPanel = new DashBoardUserControl { FrameSource = dashboardFrames };
             var dashboardViewModel = new DashboardViewModel2(parametersModel);
             var xmlSaver =
                 basicModel.XmlSaver.XMLSavers.FirstOrDefault(x => x is DashboardXmlSaver) as DashboardXmlSaver;
@@ -290,7 +302,7 @@ namespace CanSnifferWPF
 
         private FrameworkElement CreateDashboard(string name)
         {
-            var dashboardPanelControl = new DashBoardUserControl();
+            var dashboardPanelControl = new DashBoardUserControl { FrameSource = dashboardFrames };
             if (multipleDashboardViewModel != null)
             {
                 var item = multipleDashboardViewModel.PanelItems.FirstOrDefault(y => y.Name == name);

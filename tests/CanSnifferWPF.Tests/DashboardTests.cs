@@ -301,5 +301,24 @@ namespace CanSnifferWPF.Tests
             import.Read();
             Assert.Null(imported.Controls.Cast<TestGauge>().First().Param);
         }
+
+        [Fact]
+        public void TextValueControlFromTheToolboxComputesItsFormulaFromTheFramesHandedToThePanel()
+        {
+            using var program = new ProgramFixture();
+            using var control = new BasicDashboardControlViewModel();
+            (control.FormulaInputItem.Header, control.FormulaInputItem.Formula) = ("7E8", "n*2");
+            var n = control.FormulaInputItem.AddVariable();
+            (n.StartBit, n.EndBit) = (0, 7);
+            // As PropertiesPanelViewModel joins a dropped control to the frame source of its panel.
+            program.SwitchPanelViewModel.DashboardFrames.FramesReceived += control.GetFrames;
+            void Receive(int header, byte data) => program.BasicModel.FramesStorage.GetFrames(this, new FrameReceivedEventArgs<FrameLLC>(
+                new[] { new FrameCanData(new[] { (byte)header, (byte)(header >> 8) }, new[] { data }, FrameSources.In) }));
+
+            Receive(0x7E8, 5);
+            Assert.Equal(10.0, control.Value);
+            Receive(0x7E9, 6);
+            Assert.Equal(10.0, control.Value);
+        }
     }
 }
