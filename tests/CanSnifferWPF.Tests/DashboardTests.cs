@@ -4,6 +4,7 @@ using Calmelia.CanSnifferFormula;
 using Calmelia.CanSnifferModel;
 using DragAndDrop;
 using OblaLia.XMLLibrary;
+using SnifferSimulation;
 using Xunit;
 
 namespace CanSnifferWPF.Tests
@@ -69,11 +70,12 @@ namespace CanSnifferWPF.Tests
             return dashboard;
         }
 
-        private void Connect(ProgramFixture program)
+        // Connected as the dashboard's connect button does, to the SOLROVEL965 (the PC sends every
+        // frame itself, and the storage gets them as sent); the stored frames are recorded.
+        private void ConnectAndRecord(ProgramFixture program)
         {
             program.BasicModel.FramesStorage.NewFramesReceived += (s, e) => e.Frames.OfType<FrameCanData>().ToList().ForEach(frames.Enqueue);
-            program.BasicModel.CommunicationSettings.SentReturning = true;
-            Assert.True(program.BasicModel.Communication.EstablishCommunication("SIM-ATMX965"));
+            program.Connect(program.DashboardCommunication, SimulatedSniffer.SOLROVEL965PortName);
         }
 
         private int Sent(int header) => frames.Count(f => f.FrameSource == FrameSources.Out && (f.Header[0] | f.Header[1] << 8) == header);
@@ -236,7 +238,7 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var rpm = Groups(program).rpm;
-            Connect(program);
+            ConnectAndRecord(program);
             Assert.True(ProgramFixture.WaitFor(() => frames.Count >= 3));
             Assert.Null(rpm.CurrentValue);
 
@@ -251,7 +253,7 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var throttle = Groups(program).throttle;
-            Connect(program);
+            ConnectAndRecord(program);
             throttle.CurrentValue = 12.0; // as the input gauge's Send does with the parsed text
             Assert.True(ProgramFixture.WaitFor(() => Sent(0x1F0) == 1));
             Assert.Equal(new byte[] { 12 }, frames.First(f => f.FrameSource == FrameSources.Out).Data);
@@ -263,7 +265,7 @@ namespace CanSnifferWPF.Tests
             using var program = new ProgramFixture();
             var (engine, _, _, request, body) = Groups(program);
             var chooser = Panel(program, engine).DictionaryChooser;
-            Connect(program);
+            ConnectAndRecord(program);
             request.CurrentValue = null; // as the request gauge's Send does
             request.IsRunning = true;
             Assert.True(ProgramFixture.WaitFor(() => Sent(0x7DF) >= 4, 2000));

@@ -25,22 +25,15 @@ namespace CanSnifferWPF.Tests
 
         public void Dispose() => program.Dispose();
 
-        // As the connect button does: a scanned device chosen, then the connect command.
-        internal static void Connect(ProgramFixture program, MainViewModel vm, string port = SimulatedSniffer.ATMX965PortName)
-        {
-            program.BasicModel.DevicesScanner.Scan();
-            vm.CommunicationViewModel.SelectedDevice = program.BasicModel.DevicesScanner.COMs.Single(d => d.COMName == port);
-            vm.CommunicationViewModel.ConnectCommand.Execute(null);
-            Assert.True(program.BasicModel.Communication.IsConnected);
-        }
-
-        private void Connect(string port = SimulatedSniffer.ATMX965PortName) => Connect(program, vm, port);
-
         private ProgramFixture SaveAndRestart()
         {
             Assert.True(program.XmlSaver.Save());
             return new ProgramFixture(program.Folder);
         }
+
+        // A frame from the device, as the program's parser gets it.
+        private void Receive(string header, string data) => program.BasicModel.ReceivedFrameParser.GetBytes(null, new BytesTransferedEventArgs(
+            new FrameCanData(header.StringToByteArrayHeader('l'), data.StringToByteArray(), In).DataToBeSent));
 
         private FrameCanData[] Shown(FrameSources source, int header) =>
             TerminalTests.Rows(vm).Where(f => f.FrameSource == source && BitConverter.ToUInt16(f.Header, 0) == header).ToArray();
@@ -88,7 +81,7 @@ namespace CanSnifferWPF.Tests
             filters.DeleteCommand.Execute("7E?");
             Assert.Equal(5, filters.SoftwareFilters.Filters.Count());
 
-            Connect();
+            program.Connect(vm.CommunicationViewModel);
             AddSender("7DF", 1).Send();
             AddSender("7E8", 2).Send();
             Assert.True(WaitFor(() => Shown(Out, 0x7E8).Length == 1 && Shown(In, 0x123).Length >= 2));
@@ -135,7 +128,7 @@ namespace CanSnifferWPF.Tests
         {
             var row = AddRow("7DF", 2, 1, 0x0C);
             Assert.False(row.SendCommand.CanExecute(null));
-            Connect();
+            program.Connect(vm.CommunicationViewModel);
             row.SendCommand.Execute(null);
 
             Assert.True(WaitFor(() => Shown(Out, 0x7DF).Any() && Shown(In, 0x123).Length >= 2));
@@ -151,7 +144,7 @@ namespace CanSnifferWPF.Tests
             (loop.Loop, loop.TimeInterval) = (true, 20);
             AddSender("7E1", 2);
             Assert.False(senders.StartAllCommand.CanExecute(null));
-            Connect(Solrovel);
+            program.Connect(vm.CommunicationViewModel, Solrovel);
 
             var clock = Stopwatch.StartNew();
             senders.StartAllCommand.Execute(null);
@@ -196,7 +189,7 @@ namespace CanSnifferWPF.Tests
             var row = Assert.IsType<ParameterSenderViewModel>(Assert.Single(senders.Collection));
             Assert.Equal(("N", "n"), (row.FormulaName, row.FormulaForm));
             Assert.False(row.SendCommand.CanExecute(null));
-            Connect();
+            program.Connect(vm.CommunicationViewModel);
             row.ParameterSender.CurrentValue = 5;
             row.SendCommand.Execute(null);
             Assert.True(WaitFor(() => Shown(Out, 0x7E0).Any()));
@@ -230,7 +223,7 @@ namespace CanSnifferWPF.Tests
         {
             var responders = vm.RespondersViewModel;
             var rows = new[] { AddResponder(OnlyHeader, "123", "", "7E8", "01"), AddResponder(HeaderAndData, "123", "00 00 00 00", "7E9", "02") };
-            Connect(Solrovel);
+            program.Connect(vm.CommunicationViewModel, Solrovel);
 
             responders.StartAllCommand.Execute(null);
             Assert.Equal(2, responders.SendActiveModuleCounter.Counter);
@@ -252,7 +245,7 @@ namespace CanSnifferWPF.Tests
             script.Text = File.ReadAllText(file);
             Assert.True(script.LoadScriptCommand.CanExecute(null));
 
-            Connect();
+            program.Connect(vm.CommunicationViewModel);
             script.StartScriptCommand.Execute(null);
             Assert.False(script.LoadScriptCommand.CanExecute(null));
             script.StartScriptCommand.Execute(null);
@@ -263,12 +256,18 @@ namespace CanSnifferWPF.Tests
         public void P2_ScriptSendsWaitsForTheTrafficAndEnds()
         {
             var script = vm.ScriptViewModel;
-            script.Text = "> 0 7DF 02 01 0C\r\n// the next traffic frame\r\n< 0 123\r\n> 0:00:00.020 7DF 02 01 0D\r\n";
+            script.Text = "> 0 7DF 02 01 0C\r\n// the answer\r\n< 0 7E8 04 41 0C\r\n> 0:00:00.020 7DF 02 01 0D\r\n";
             Assert.False(script.StartScriptCommand.CanExecute(null));
-            Connect();
+            program.Connect(vm.CommunicationViewModel);
 
             script.StartScriptCommand.Execute(null);
             Assert.DoesNotContain("#", script.ScriptErrorMarker.Text);
+            Assert.True(WaitFor(() => Shown(Out, 0x7DF).Length == 1));
+            Receive("7E8", "04 41 0D");  // other data, other header: still waiting
+            Receive("7E0", "04 41 0C");
+            Thread.Sleep(60);
+            Assert.Single(Shown(Out, 0x7DF));
+            Receive("7E8", "04 41 0C");
             Assert.True(WaitFor(() => script.ScriptRunner.State == CommandStates.None && Shown(Out, 0x7DF).Length == 2));
             Assert.Equal(new byte[] { 0x0C, 0x0D }, Shown(Out, 0x7DF).Select(f => f.Data[2]));
         }
@@ -286,7 +285,7 @@ namespace CanSnifferWPF.Tests
             var values = formulas.FormulaManager.FormulaItems.Select(x => x.FormulaValueItem).ToList();
             formulas.CheckAllCommand.Execute(null);
             Assert.Equal(3, formulas.ActiveFormulaModuleCounter.Counter);
-            Connect();
+            program.Connect(vm.CommunicationViewModel);
 
             Assert.True(WaitFor(() => Shown(In, 0x123).Length >= 2 && Equals(values[0].Value, 2.0 * Shown(In, 0x123).Last().Data[3])));
             Assert.All(values.Skip(1), x => Assert.Null(x.Value));
@@ -299,11 +298,9 @@ namespace CanSnifferWPF.Tests
         {
             var settings = vm.MultiFrameSettings;
             (settings.Enabled, settings.Header, settings.ResponseHeader) = (true, "7E8", "7E0");
-            Connect(Solrovel);
+            program.Connect(vm.CommunicationViewModel, Solrovel);
             var answers = new List<FrameCanData>();
             program.BasicModel.FrameLLCSender.PreviewFramesSent += (s, e) => answers.AddRange(e.Frames.Cast<FrameCanData>());
-            void Receive(string header, string data) => program.BasicModel.ReceivedFrameParser.GetBytes(null, new BytesTransferedEventArgs(
-                new FrameCanData(header.StringToByteArrayHeader('l'), data.StringToByteArray(), In).DataToBeSent));
 
             Receive("7E8", "02 41 0C");
             Receive("7E9", "10 14 49 02 01 31 32 33");

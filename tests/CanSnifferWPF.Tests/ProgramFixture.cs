@@ -5,6 +5,8 @@ using Calmelia.CanSnifferModel;
 using DataGridSorting;
 using MPProject.CommunicationClassLibrary;
 using OblaLia.XMLLibrary;
+using SnifferSimulation;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -29,6 +31,7 @@ namespace CanSnifferWPF.Tests
         public DashboardViewModelFactory DashboardViewModelFactory { get; private set; }
         public MultipleDashboardViewModel MultipleDashboardViewModel { get; private set; }
         public MainViewModelFactory MainViewModelFactory { get; private set; }
+        public CommunicationViewModel DashboardCommunication { get; private set; }
 
         public event EventHandler DeviceChanged;
 
@@ -84,10 +87,9 @@ namespace CanSnifferWPF.Tests
                 { ParametersModel = ParametersModel };
             XmlSaver.Add(currentParameterGroupManagerSaver);
             XmlSaver.Read(currentParameterGroupManagerSaver);
-            DashboardViewModelFactory = new DashboardViewModelFactory(ParametersModel, XmlSaver, DashboardViewsDic,
-                new CommunicationViewModel(BasicModel.Communication, BasicModel.DevicesScanner, BasicModel.DeviceStorage, BasicModel.CommunicationSettings,
-                    MainModel.SendersSnifferExtension, MainModel.RespondersSnifferExtension, MainModel.SnifferScriptChecker),
-                ParametersCalculator);
+            DashboardCommunication = new CommunicationViewModel(BasicModel.Communication, BasicModel.DevicesScanner, BasicModel.DeviceStorage,
+                BasicModel.CommunicationSettings, MainModel.SendersSnifferExtension, MainModel.RespondersSnifferExtension, MainModel.SnifferScriptChecker);
+            DashboardViewModelFactory = new DashboardViewModelFactory(ParametersModel, XmlSaver, DashboardViewsDic, DashboardCommunication, ParametersCalculator);
             var multipleDashboardsXmlSaver = new MultipleDashboardsXmlSaver("dashboard") { DashboardViewModelFactory = DashboardViewModelFactory };
             XmlSaver.Add(multipleDashboardsXmlSaver);
             XmlSaver.Read(multipleDashboardsXmlSaver);
@@ -121,6 +123,17 @@ namespace CanSnifferWPF.Tests
             MainViewModelFactory.TerminalModel = MainModel;
             MainViewModelFactory.ParametersModel = ParametersModel;
             return (MainViewModel)MainViewModelFactory.Create();
+        }
+
+        /// <summary>
+        /// As the connect button does: a scanned device chosen, then the connect command.
+        /// </summary>
+        public void Connect(CommunicationViewModel communication, string port = SimulatedSniffer.ATMX965PortName)
+        {
+            BasicModel.DevicesScanner.Scan();
+            communication.SelectedDevice = BasicModel.DevicesScanner.COMs.Single(d => d.COMName == port);
+            communication.ConnectCommand.Execute(null);
+            Assert.True(BasicModel.Communication.IsConnected);
         }
 
         /// <summary>

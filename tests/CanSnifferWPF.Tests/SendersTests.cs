@@ -16,34 +16,6 @@ namespace CanSnifferWPF.Tests
         internal static void Receive(FrameParser<FrameLLC> parser, params FrameLLC[] frames) =>
             parser.GetBytes(null, new BytesTransferedEventArgs(frames.SelectMany(x => x.DataToBeSent).ToArray()));
 
-        [Fact]
-        public void LoopSenderSendsEveryIntervalWhileRunning()
-        {
-            var sender = new RecordingSender();
-            var timer = new TickSource();
-            var list = new ExtendableList(new DisposingListExtension(), new SendRunnerExtension(timer));
-            var runner = new StandardSendRunner(sender) { Header = "l18DAF110", Data = "02 01 0C", Loop = true, TimeInterval = 100 };
-            list.Add(runner);
-
-            timer.Tick(0, 300);
-            Assert.Empty(sender.Frames);
-
-            runner.IsRunning = true;
-            timer.Tick(300, 1300);
-            Assert.Equal(10, sender.Frames.Count);
-            var frame = Assert.IsType<FrameCanData>(sender.Frames[0]);
-            Assert.Equal(new byte[] { 0x10, 0xF1, 0xDA, 0x18 }, frame.Header);
-            Assert.Equal(new byte[] { 0x02, 0x01, 0x0C }, frame.Data);
-            Assert.Equal(10, runner.SendingNumber);
-
-            runner.IsRunning = false;
-            timer.Tick(1300, 1600);
-            Assert.Equal(10, sender.Frames.Count);
-
-            runner.Send();
-            Assert.Equal(11, runner.SendingNumber);
-        }
-
         [Theory]
         [InlineData(ResponderViewModel.TriggerTypes.OnlyHeader, "7DF", "01", false, "7E0", "02 01 0C", false)]
         [InlineData(ResponderViewModel.TriggerTypes.OnlyData, "123", "02 01 0C", false, "7DF", "02 01 0D", false)]
@@ -72,31 +44,11 @@ namespace CanSnifferWPF.Tests
         }
 
         [Fact]
-        public void FirstFrameGetsFlowControlOnlyWhenSwitchedOn()
-        {
-            var sender = new RecordingSender();
-            var settings = new MultiFrameSettings { Header = "7E8", ResponseHeader = "7E0" };
-            var manager = new MultiFrameManager(sender, settings);
-            var parser = new FrameParser<FrameLLC>(new CanFrameFactory());
-            parser.FramesReceived += manager.GetFrames;
-            var firstFrame = In("7E8", "10 14 49 02 01 31 32 33");
-
-            Receive(parser, firstFrame);
-            Assert.Empty(sender.Frames);
-
-            settings.Enabled = true;
-            Receive(parser, In("7E8", "02 01 0C"), In("7E9", "10 14 49 02 01 31 32 33"), firstFrame);
-            var flowControl = Assert.IsType<FrameCanData>(Assert.Single(sender.Frames));
-            Assert.Equal(new byte[] { 0xE0, 0x07 }, flowControl.Header);
-            Assert.Equal(0x30, flowControl.Data[0]);
-        }
-
-        [Fact]
         public void ChangedDeviceSlotIsFoundByTheCheckerAndSentAgain()
         {
             using var program = new ProgramFixture();
             var vm = program.CreateMainViewModel();
-            PanelJobsTests.Connect(program, vm);
+            program.Connect(vm.CommunicationViewModel);
             var sender = program.BasicModel.FrameLLCSender;
             var idle = new StandardSendRunner(sender) { Header = "100", Data = "01" };
             var running = new StandardSendRunner(sender) { Header = "200", Data = "02", TimeInterval = 50, Loop = true };

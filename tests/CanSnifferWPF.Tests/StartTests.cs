@@ -15,7 +15,8 @@ namespace CanSnifferWPF.Tests
             var sender = program.MainModel.SendersList.Collection.OfType<StandardSendRunner>().Last();
             sender.Header = "7DF";
             sender.Data = "02 01 0C";
-            main.FiltersViewModel.Text = "7E8";
+            main.FiltersViewModel.Text = "7E8 04 41 %;rpm\n;7DF";
+            main.FiltersViewModel.SoftwareFilters.FilterType = SoftwareFilterType.Reject;
             main.FormulaManagerViewModel.AddCommand.Execute(null);
             var formula = program.MainModel.FormulaManager.FormulaItems.Last().FormulaInputItem;
             formula.Header = "7E8";
@@ -26,11 +27,11 @@ namespace CanSnifferWPF.Tests
         // What the user sees of the configuration, in one line.
         private static string State(ProgramFixture program) => string.Join(" | ",
             string.Join(",", program.MainModel.SendersList.Collection.OfType<StandardSendRunner>().Select(x => x.Header + "/" + x.Data)),
-            string.Join(",", program.MainModel.SoftwareFilters.Filters.Select(x => x.Header)),
+            string.Join(",", program.MainModel.SoftwareFilters.Filters.Select(x => $"{(x.IsUsed ? "" : ";")}{x.Header} {x.Data};{x.Comment}")),
             string.Join(",", program.MainModel.FormulaManager.FormulaItems.Select(x => x.FormulaInputItem.Header + "=" + x.FormulaInputItem.Formula)),
             program.ParametersModel.MainComponent.Name + ":" + string.Join(",", program.ParametersModel.MainComponent.GetAllLeafNodes<LeafWithParameter>().Select(x => x.Name)));
 
-        private const string Filled = "7DF/02 01 0C | 7E8 | 7E8=n*2 | Parameter Group:RPM";
+        private const string Filled = "7DF/02 01 0C | 7E8 04 41 %;rpm,;7DF ; | 7E8=n*2 | Parameter Group:RPM";
         private const string Empty = " |  |  | Parameter Group:";
 
         // ConfigViewModel.Load after its dialog (question "save changes?" answered No): clear, read the
@@ -60,6 +61,7 @@ namespace CanSnifferWPF.Tests
             {
                 Assert.Equal(Path.Combine(folder, "session.xml"), program.XmlSaver.FileName);
                 Assert.Equal(Filled, State(program));
+                Assert.Equal(SoftwareFilterType.Reject, program.MainModel.SoftwareFilters.FilterType);
                 Assert.False(program.Tracker.UnsavedChanges);
             }
             File.Delete(Path.Combine(folder, "config.txt"));
@@ -94,6 +96,13 @@ namespace CanSnifferWPF.Tests
             Assert.Contains("02 01 0C", saved.ToString());
             Assert.True(File.Exists(Path.Combine(program.Folder, "devices.xml")));
             Assert.Equal(config.Saver.FileName, File.ReadAllLines(Path.Combine(program.Folder, "config.txt"))[0]);
+
+            // A file that cannot be written: the save throws (Save as shows its error) and the old file stays.
+            string before = File.ReadAllText(config.Saver.FileName);
+            config.Saver.FileName = Path.Combine(program.Folder, "no such folder", "test2.xml");
+            Assert.ThrowsAny<Exception>(() => config.Saver.Save());
+            Assert.Equal(before, File.ReadAllText(Path.Combine(program.Folder, "test1.xml")));
+            Assert.EndsWith("test1.xml", File.ReadAllLines(Path.Combine(program.Folder, "config.txt"))[0]);
         }
 
         [Fact]

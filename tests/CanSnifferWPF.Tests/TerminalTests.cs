@@ -62,13 +62,6 @@ namespace CanSnifferWPF.Tests
         private static string CopyText(TerminalViewModel terminal) => string.Concat((List<string>)typeof(TerminalViewModel)
             .GetMethod("ParseFramesToString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(terminal, new[] { CopyParser(terminal) }));
 
-        private static void Connect(CommunicationViewModel comm, string port)
-        {
-            comm.SelectedDevice = comm.DevicesStorage.DeviceList.Cast<CalmeliaSnifferDeviceSpec>().Single(d => d.COMName == port);
-            comm.ConnectCommand.Execute(null);
-            Assert.True(comm.Communication.IsConnected);
-        }
-
         [Fact]
         public void K1_ScanListsBothSimulatedSniffersAndSelectsTheFirst()
         {
@@ -110,7 +103,7 @@ namespace CanSnifferWPF.Tests
             Assert.False(comm.Communication.IsConnected || atmx.IsConnected);
             Assert.Null(comm.DevicesStorage.ConnectedDevice);
             settings.CANSpeed = CANSpeed.KBPS500;
-            Connect(comm, Solrovel);
+            program.Connect(comm, Solrovel);
             var solrovel = SimulatedSniffer.Find(Solrovel);
             Assert.True(solrovel.CANSpeed == CANSpeed.KBPS500 && solrovel.Silent && !solrovel.ReturnsSentFrames);
             Assert.False(program.BasicModel.FrameLLCSender.CanSend);
@@ -139,11 +132,10 @@ namespace CanSnifferWPF.Tests
         {
             using var program = new ProgramFixture();
             var vm = program.CreateMainViewModel();
-            program.BasicModel.DevicesScanner.Scan();
             var request = new FrameCanData(new byte[] { 0xDF, 0x07 }, new byte[] { 2, 1, 0x0C });
             Assert.False(program.BasicModel.FrameLLCSender.Send(request));  // not connected yet
 
-            Connect(vm.CommunicationViewModel, Solrovel);
+            program.Connect(vm.CommunicationViewModel, Solrovel);
             Assert.True(WaitFor(() => Rows(vm).Count(r => r.FrameSource == In) >= 2));
             Assert.True(program.BasicModel.FrameLLCSender.Send(request));
 
@@ -242,21 +234,23 @@ namespace CanSnifferWPF.Tests
         public void T8_T9_SaveWritesEveryStoredFrameAndLoadBringsThemBack()
         {
             using var program = new ProgramFixture();
-            var vm = Loaded(program, "hello\r\n" + Sample + "7E8\tZZ\r\n");  // lines that are no frame are skipped
-            Show(program, vm, In, 3);
+            const string remote = "> 0:00:00.010\t123\tR\r\n";
+            var vm = Loaded(program, "hello\r\n" + Sample + remote + "7E8\tZZ\r\n", 6);  // lines that are no frame are skipped
+            Show(program, vm, In, 4);
             var chain = program.MainModel.StorageToDisplayChainManager;
 
             // TerminalViewModel.SaveCommand after its file dialog, with the chosen file.
             var file = Path.Combine(program.Folder, "saved.txt");
             var saver = new FrameLLCSaver(CopyParser(vm.TerminalViewModel));
             chain.DispatchUserAction(() => saver.Save(file, chain.Storage.Pages));
-            Assert.True(WaitFor(() => File.Exists(file) && File.ReadAllText(file) == Sample));
+            Assert.True(WaitFor(() => File.Exists(file) && File.ReadAllText(file) == Sample + remote));
 
             vm.FiltersViewModel.SourceFilter.FrameSource = All;
             Load(program, file);
-            WaitRows(vm, 5);
+            WaitRows(vm, 6);
             Assert.Equal(Out, Rows(vm)[2].FrameSource);
             Assert.Equal(161.0, Rows(vm)[4].AdditionalProperties["T"]);
+            Assert.True(Rows(vm)[5].Remote);
         }
 
         [Fact]
