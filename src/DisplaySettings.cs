@@ -1,8 +1,8 @@
 /*
  * Holds user display options, the timestamp precision and the interface language, and raises
- * PropertyChanged from their setters so bound views refresh. Choosing another language applies the
- * chosen one at once by setting CultureManager.UICulture. That is the change the UICultureChanged
- * handlers of the resource-backed attributes respond to.
+ * PropertyChanged from their setters so bound views refresh. A language change is applied at once
+ * by setting CultureManager.UICulture. That is the change the UICultureChanged handlers of the
+ * resource-backed attributes respond to.
  */
 namespace CanSnifferWPF
 {

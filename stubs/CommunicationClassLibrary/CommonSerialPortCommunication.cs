@@ -23,8 +23,6 @@ namespace OblaLia.CommunicationClassLibrary
             this.defaultBaudRate = defaultBaudRate;
         }
 
-        public string PortName { get; private set; }
-
         public override bool EstablishCommunication(params object[] parameters)
         {
             EndCommunication();
@@ -53,7 +51,6 @@ namespace OblaLia.CommunicationClassLibrary
                         return false;
                     }
                 }
-                PortName = portName;
             }
             IsConnected = true;
             return true;

@@ -1,8 +1,11 @@
 /*
  * Replacement for the outside communication library's device scanning. WMIATMXDeviceScanner stands
  * in for the WMI query of the sniffers' serial ports: it lists the simulated sniffers that are not
- * in DFU mode.
+ * in DFU mode. The program also names the scanner DevicesScanner (imported from
+ * MPProject.CommunicationClassLibrary); the alias joins that name.
  */
+global using DevicesScanner = OblaLia.CommunicationClassLibrary.PortFinder.WMIATMXDeviceScanner;
+
 namespace OblaLia.CommunicationClassLibrary
 {
     using System.Collections.Generic;
@@ -25,22 +28,27 @@ namespace OblaLia.CommunicationClassLibrary
     }
 }
 
-namespace MPProject.CommunicationClassLibrary
+namespace OblaLia.CommunicationClassLibrary.PortFinder
 {
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
     using Calmelia.CanSnifferModel;
-    using OblaLia.CommunicationClassLibrary;
+    using SnifferSimulation;
 
     /// <summary>
     /// A scan at a time: IsScanning while it runs, then a new COMs list of new device objects.
     /// </summary>
-    public abstract class DevicesScanner : IATMXDeviceScannner
+    public class WMIATMXDeviceScanner : IATMXDeviceScannner
     {
         private readonly object scanLock = new object();
         private IEnumerable<CalmeliaSnifferDeviceSpec> coms = new List<CalmeliaSnifferDeviceSpec>();
         private bool isScanning;
+
+        /// <param name="timeout">Time allowed to the WMI query, in ms; the stand-in needs none.</param>
+        public WMIATMXDeviceScanner(int timeout)
+        {
+        }
 
         public IEnumerable<CalmeliaSnifferDeviceSpec> COMs
         {
@@ -69,7 +77,13 @@ namespace MPProject.CommunicationClassLibrary
                 IsScanning = true;
                 try
                 {
-                    COMs = FindDevices().ToList();
+                    COMs = SimulatedSniffer.Devices.Where(d => !d.InDfuMode).Select(d => (CalmeliaSnifferDeviceSpec)new ATMX960DeviceSpec
+                    {
+                        COMName = d.PortName,
+                        BaudRate = d.BaudRate,
+                        DeviceType = d.DeviceType,
+                        SerialNumber = d.SerialNumber
+                    }).ToList();
                 }
                 finally
                 {
@@ -78,44 +92,11 @@ namespace MPProject.CommunicationClassLibrary
             }
         }
 
-        protected abstract IEnumerable<CalmeliaSnifferDeviceSpec> FindDevices();
-
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void NotifyPropertyChange(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-    }
-}
-
-namespace OblaLia.CommunicationClassLibrary.PortFinder
-{
-    using System.Collections.Generic;
-    using System.Linq;
-    using Calmelia.CanSnifferModel;
-    using MPProject.CommunicationClassLibrary;
-    using SnifferSimulation;
-
-    public class WMIATMXDeviceScanner : DevicesScanner
-    {
-        /// <param name="timeout">Time allowed to the WMI query, in ms; the stand-in needs none.</param>
-        public WMIATMXDeviceScanner(int timeout)
-        {
-            Timeout = timeout;
-        }
-
-        public int Timeout { get; private set; }
-
-        protected override IEnumerable<CalmeliaSnifferDeviceSpec> FindDevices()
-        {
-            return SimulatedSniffer.Devices.Where(d => !d.InDfuMode).Select(d => new ATMX960DeviceSpec
-            {
-                COMName = d.PortName,
-                BaudRate = d.BaudRate,
-                DeviceType = d.DeviceType,
-                SerialNumber = d.SerialNumber
-            });
         }
     }
 }

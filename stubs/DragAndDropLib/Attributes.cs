@@ -37,16 +37,6 @@ namespace DragAndDrop
     [AttributeUsage(AttributeTargets.Class)]
     public class DragAndDropViewAttribute : Attribute
     {
-        public DragAndDropViewAttribute()
-        {
-        }
-
-        public DragAndDropViewAttribute(Type view, string name)
-        {
-            View = view;
-            Name = name;
-        }
-
         public Type View { get; set; }
 
         public string Name { get; set; }
@@ -55,16 +45,14 @@ namespace DragAndDrop
     }
 
     /// <summary>
-    /// Names the resource key of the block that represents the control in the palette.
+    /// Names the resource key of the block that represents the control in the palette (nothing
+    /// here reads it).
     /// </summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class DragAndDropBlockRepresentationAttribute : Attribute
     {
         public DragAndDropBlockRepresentationAttribute(string key)
         {
-            Key = key;
         }
-
-        public string Key { get; private set; }
     }
 }

@@ -2,7 +2,7 @@
  * Stands for the outside dashboard library (DragAndDropLib): the base view model of a dashboard
  * control. It holds the control's size and its place on the canvas, raises PropertyChanged, copies
  * size and place in the copy constructor, names its view through its DragAndDropView attribute, and
- * writes and reads its plain properties as an XElement.
+ * writes its plain properties as an XElement.
  */
 using System;
 using System.ComponentModel;
@@ -127,27 +127,10 @@ namespace DragAndDrop
         }
 
         /// <summary>
-        /// Sets the properties ParseToXElement wrote; a value that does not convert is skipped.
+        /// Reads a control back from its XElement; the program's controls override it.
         /// </summary>
         public virtual bool InitializeFormXElement(XElement element)
         {
-            if (element == null)
-                return false;
-            foreach (var child in element.Elements())
-            {
-                PropertyInfo property = GetType().GetProperty(child.Name.LocalName);
-                TypeConverter converter = property == null ? null : TextConverter(property);
-                if (converter != null)
-                {
-                    try
-                    {
-                        property.SetValue(this, converter.ConvertFromString(null, CultureInfo.InvariantCulture, child.Value), null);
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-            }
             return true;
         }
 

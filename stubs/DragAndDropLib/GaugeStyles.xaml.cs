@@ -1,6 +1,6 @@
 /*
  * Stands for the outside dashboard library (DragAndDropLib): code-behind of the gauge styles
- * dictionary, so the app can merge it as <dd:GaugeStyles />, and the lookup of one shared copy.
+ * dictionary, and Find, the lookup in one shared copy through which the views get their styles.
  */
 using System.Windows;
 

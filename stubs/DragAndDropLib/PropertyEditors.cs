@@ -2,8 +2,8 @@
  * Stands for the outside dashboard library (DragAndDropLib): the property panel's editors. A
  * PropertyEditor is a control with a two-way Value that the panel binds to one view model
  * property. The colour editor picks a named colour; the count, font-size and format editors are
- * editable lists whose text is parsed into Value. The PropertyInspector counterparts show the same
- * editors inline, bound to the inspected PropertyValue.
+ * editable lists whose text is parsed into Value. The PropertyInspector counterparts are named
+ * in attributes only.
  */
 using System;
 using System.Activities.Presentation.PropertyEditing;
@@ -13,7 +13,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -189,59 +188,22 @@ namespace DragAndDrop
     }
 
     /// <summary>
-    /// PropertyInspector editor showing a ColorPropertyEditor inline.
+    /// The PropertyInspector counterparts: named in [Editor] attributes only; no property grid
+    /// here builds them.
     /// </summary>
     public class ColorEditor : PropertyValueEditor
     {
-        public ColorEditor()
-        {
-            InlineEditorTemplate = InlineTemplate.For(typeof(ColorPropertyEditor));
-        }
     }
 
-    /// <summary>
-    /// PropertyInspector editor showing a CountPropertyEditor inline.
-    /// </summary>
     public class CountEditor : PropertyValueEditor
     {
-        public CountEditor()
-        {
-            InlineEditorTemplate = InlineTemplate.For(typeof(CountPropertyEditor));
-        }
     }
 
-    /// <summary>
-    /// PropertyInspector editor showing a FontSizePropertyEditor inline.
-    /// </summary>
     public class FontSizeEditor : PropertyValueEditor
     {
-        public FontSizeEditor()
-        {
-            InlineEditorTemplate = InlineTemplate.For(typeof(FontSizePropertyEditor));
-        }
     }
 
-    /// <summary>
-    /// PropertyInspector editor showing a ZerosFormatEditor inline.
-    /// </summary>
     public class NoZerosEditor : PropertyValueEditor
     {
-        public NoZerosEditor()
-        {
-            InlineEditorTemplate = InlineTemplate.For(typeof(ZerosFormatEditor));
-        }
-    }
-
-    internal static class InlineTemplate
-    {
-        /// <summary>
-        /// A template holding the editor with its Value bound two-way to PropertyValue.Value.
-        /// </summary>
-        public static DataTemplate For(Type editorType)
-        {
-            var editor = new FrameworkElementFactory(editorType);
-            editor.SetBinding(PropertyEditor.ValueProperty, new Binding("Value") { Mode = BindingMode.TwoWay });
-            return new DataTemplate { VisualTree = editor };
-        }
     }
 }
