@@ -168,6 +168,13 @@ namespace CanSnifferWPF.Tests
             Assert.Same(Rows(vm)[4], follower.ScrolledItem);
             terminal.ClearCommand.Execute(null);
             Assert.False(follower.Freeze);
+            WaitRows(vm, 0);
+
+            terminal.UniqueHeaderCommand.Execute(null);  // a new header's row takes its place in header order
+            program.BasicModel.FramesStorage.GetFrames(null, new FrameReceivedEventArgs<FrameLLC>(new[]
+                { new FrameCanData(new byte[] { 0xE8, 0x07 }, new byte[] { 1 }), new FrameCanData(new byte[] { 0x23, 0x01 }, new byte[] { 2 }) }));
+            WaitRows(vm, 2);
+            Assert.Equal(new byte[] { 0x23, 0xE8 }, Rows(vm).Select(r => r.Header[0]));
         }
 
         [Fact]
@@ -213,6 +220,8 @@ namespace CanSnifferWPF.Tests
             chain.UpdateDisplay();
             WaitRows(vm, 3);
             Assert.Equal(BitConverter.GetBytes(100002), Rows(vm)[2].Data);
+            vm.TerminalViewModel.ClearCommand.Execute(null);
+            Assert.True(WaitFor(() => chain.Storage.CurrentPageIndex == 0 && chain.Storage.Pages.Count() == 1));
         }
 
         [Fact]
