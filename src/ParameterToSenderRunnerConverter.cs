@@ -39,7 +39,7 @@ namespace CanSnifferWPF
         public static void ConvertFromParameterLabelData(Parameter parameter, StandardSendRunner standardSendRunner)
         {
             standardSendRunner.Comment = parameter.Name;
-            standardSendRunner.Remote = parameter.FormulaInputItem.Remote;
+            standardSendRunner.Remote = parameter.FormulaInputItem != null && parameter.FormulaInputItem.Remote;
             standardSendRunner.TimeInterval = parameter.SendingOptions.TimeInterval;
         }
 
@@ -58,11 +58,11 @@ namespace CanSnifferWPF
 
         public static Parameter ConvertFromSendRunner(StandardSendRunner standardSendRunner)
         {
-            var parameter = new Parameter();
+            var parameter = new Parameter { FormulaInputItem = new FormulaInputItem(false) };
 
-            parameter.FormulaInputItem.Data = StringConversion.ByteArrayToString(parameter.FormulaInputItem.Data.StringToByteArray(16, false), 2);
+            parameter.FormulaInputItem.Data = StringConversion.ByteArrayToString(standardSendRunner.Data.StringToByteArray(16, false), 2);
 
-            parameter.FormulaInputItem.Header = StringConversion.ByteArrayToString(parameter.FormulaInputItem.Header.StringToByteArray(16, false), 2);
+            parameter.FormulaInputItem.Header = StringConversion.ByteArrayToString(standardSendRunner.Header.StringToByteArray(16, false), 2);
 
             parameter.FormulaInputItem.Remote = standardSendRunner.Remote;
             parameter.SendingOptions.TimeInterval = (uint)standardSendRunner.TimeInterval;

@@ -173,6 +173,13 @@ namespace CanSnifferWPF.Tests
 
             Assert.Equal(new[] { ("07E0", "00", true, 100u), ("07E1", "00", true, 100u) }, program.MainModel.SendersList.Collection
                 .OfType<StandardSendRunner>().Select(x => (x.Header, x.Data, x.Loop, x.TimeInterval)));
+
+            // A parameter read without its formula item, and a sender turned into a parameter and back.
+            var idle = ParameterToSenderRunnerConverter.ConvertFromParameter(new Parameter(ParameterTypes.Transmit) { Name = "Idle" }, program.BasicModel.FrameLLCSender);
+            Assert.Equal(("Idle", false), (idle.Comment, idle.Remote));
+            var parameter = ParameterToSenderRunnerConverter.ConvertFromSendRunner(AddSender("7DF", 2, 1, 0x0C));
+            var again = ParameterToSenderRunnerConverter.ConvertFromParameter(parameter, program.BasicModel.FrameLLCSender);
+            Assert.Equal(("0000011111011111", "07DF", "02010C"), (parameter.FormulaInputItem.Header, again.Header, again.Data));
         }
 
         [Fact]
