@@ -348,6 +348,12 @@ namespace CanSnifferWPF
 
                 foreach (var item in receiveParametersDic)
                     item.Value.Dispose();
+
+                foreach (var item in transmitParametersDic)
+                {
+                    item.Key.PropertyChanged -= OnParameterCurrentValueChanged;
+                    item.Value.Dispose();
+                }
             }
 
             alreadyDisposed = true;

@@ -257,6 +257,12 @@ namespace CanSnifferWPF.Tests
             throttle.CurrentValue = 12.0; // as the input gauge's Send does with the parsed text
             Assert.True(ProgramFixture.WaitFor(() => Sent(0x1F0) == 1));
             Assert.Equal(new byte[] { 12 }, frames.First(f => f.FrameSource == FrameSources.Out).Data);
+
+            // A disposed calculator sends no more.
+            program.ParametersCalculator.Dispose();
+            throttle.CurrentValue = 13.0;
+            Thread.Sleep(200);
+            Assert.Equal(1, Sent(0x1F0));
         }
 
         [Fact]
