@@ -474,6 +474,9 @@ namespace CanSnifferWPF
             protected void Add()
             {
                 parent.Add(component);
+                var spe = component as SpecializedComposite;
+                if (spe != null && spe.Type == ParameterTypes.None && parent.Parent == null)
+                    id = CompositeIdManager.Instance.AssignId(spe);
                 AssignId(component);
             }
 
@@ -525,6 +528,8 @@ namespace CanSnifferWPF
         private class RemoveComponentUndoRedo : ComponentAction, IUndoRedoItem
         {
             public RemoveComponentUndoRedo(Component component, Composite composite) : base(component, composite) { }
+
+            public RemoveComponentUndoRedo(Component component, Composite composite, uint id) : base(component, composite, id) { }
             public void Redo()
             {
                 Remove();
@@ -554,7 +559,7 @@ namespace CanSnifferWPF
 
         private void RemoveComponent(Component component, Composite parent)
         {
-            RemoveComponentUndoRedo removeComponentUndoRedo = new RemoveComponentUndoRedo(component, parent);
+            RemoveComponentUndoRedo removeComponentUndoRedo = new RemoveComponentUndoRedo(component, parent, parent is SpecializedComposite ? (parent as SpecializedComposite).Id : 0);
             removeComponentUndoRedo.Redo();
             undoRedoManager.Add(removeComponentUndoRedo);
         }

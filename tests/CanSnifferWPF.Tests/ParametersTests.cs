@@ -249,6 +249,29 @@ namespace CanSnifferWPF.Tests
         }
 
         [Fact]
+        public void Q8_UndoneGroupsAndParametersKeepTheirGroupIds()
+        {
+            // A top-level group added, undone and redone holds its id: a pasted copy gets another.
+            var engine = AddGroup("Engine");
+            Commands.Undo.Execute(null);
+            Commands.Redo.Execute(null);
+            Commands.Copy.Execute(engine);
+            Commands.Paste.Execute(Root);
+            Assert.NotEqual(engine.Id, ((SpecializedComposite)Root.ComponetsList.Single(x => x.Name == "Engine 1")).Id);
+
+            // The parameters window edits the same tree with its own history: a parameter cut in the
+            // panel, whose id a paste in the window took, comes back by undo with an id of its group.
+            var rx = Part(engine, Receive);
+            var rpm = AddParameter(rx, Receive, "RPM");
+            var window = new ParametersCompositeViewModel(program.ParametersModel, program.XmlSaver).CompositeViewModel;
+            window.Copy.Execute(rpm);
+            Commands.Cut.Execute(rpm);
+            window.Paste.Execute(rx);
+            Commands.Undo.Execute(null);
+            Assert.Equal((rx, engine.Id), (rpm.Parent, (uint)rpm.Parameter.Id));
+        }
+
+        [Fact]
         public void Q9_ExportAGroupAndImportItOnTheRoot()
         {
             var engine = Engine();
