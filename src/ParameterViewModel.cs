@@ -562,7 +562,7 @@ namespace CanSnifferWPF
                 {
                     variableType = value;
                     UpdateVariableType();
-                    NotifyPropertyChange("Value");
+                    NotifyPropertyChange("VariableType");
                 }
             }
             

@@ -145,13 +145,19 @@ namespace CanSnifferWPF
                                                                   new AlnevanDataComparerFactory("%", "?"),
                                                                   factory, Parameter.FormulaInputItem);
 
-                object result = calc.CalculateValueUnconditionally(exampleData.StringToByteArray());
-                Parameter.FormulaError = factory.LastCreationError;
-                Parameter.FormulaErrorMessage = factory.LastCreationErrorMessage;
-                if (result != null)
-                    ExampleValue = result;
-                else ExampleValue = float.NaN;
-                calc.Dispose();
+                try
+                {
+                    object result = calc.CalculateValueUnconditionally(exampleData.StringToByteArray());
+                    Parameter.FormulaError = factory.LastCreationError;
+                    Parameter.FormulaErrorMessage = factory.LastCreationErrorMessage;
+                    if (result != null)
+                        ExampleValue = result;
+                    else ExampleValue = float.NaN;
+                }
+                finally
+                {
+                    calc.Dispose();
+                }
             }
             CalculateMaxAndMinValues();
         }
