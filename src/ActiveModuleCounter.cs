@@ -1,13 +1,15 @@
 /*
  * Keeps a live count of collection items whose boolean property, reached through a dotted property
  * path, is true. The constructor counts the existing items and subscribes to them. Collection
- * changes add items to, or remove them from, both the count and the subscriptions. Each watched
+ * changes add items to, or remove them from, both the count and the subscriptions (a replacement
+ * does both; a reset lets go of every watched object and counts the items left). Each watched
  * object's change notifications move the count up or down, and Dispose detaches from the
  * collection and every current item.
  */
 using System;
 using System.Linq;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.Specialized;
 
@@ -23,6 +25,8 @@ namespace CanSnifferWPF
         /// </summary>
         string[] propertyName;
         bool disposed;
+        // The objects subscribed to, so that a reset, which names no old items, can let go of them.
+        List<INotifyPropertyChanged> watched = new List<INotifyPropertyChanged>();
 
         public int Counter
         {
@@ -52,6 +56,7 @@ namespace CanSnifferWPF
                     // Subscribing after counting means the count already holds the current value
                     // before any change notification arrives.
                     subscribtion.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
+                    watched.Add(subscribtion);
                 }
             }
         }
@@ -60,9 +65,19 @@ namespace CanSnifferWPF
         {
             INotifyPropertyChanged subscribtion;
 
-            if (e.Action == NotifyCollectionChangedAction.Add)
+            // A reset names no items: every watched object is let go, and the items the collection
+            // holds now are counted and watched as added ones.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                foreach (var item in e.NewItems)
+                foreach (var item in watched)
+                    item.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
+                watched.Clear();
+                this.Counter = 0;
+            }
+
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace || e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                foreach (var item in e.Action == NotifyCollectionChangedAction.Reset ? collection as IEnumerable : e.NewItems)
                 {
                     if (TryFindDirectObject(item, out subscribtion))
                     {
@@ -70,15 +85,16 @@ namespace CanSnifferWPF
                             this.Counter += 1;
 
                         subscribtion.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
+                        watched.Add(subscribtion);
                     }
                 }
             }
 
-            // Only Add and Remove are handled; other actions change neither the count nor the
-            // subscriptions.
-            if (e.Action == NotifyCollectionChangedAction.Remove)
+            // A replacement is an addition of the new items and a removal of the old ones; Move
+            // changes neither the count nor the subscriptions.
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
-                foreach (INotifyPropertyChanged item in e.OldItems)
+                foreach (var item in e.OldItems)
                 {
                     if (TryFindDirectObject(item, out subscribtion))
                     {
@@ -90,6 +106,7 @@ namespace CanSnifferWPF
                         // A new delegate can unsubscribe because delegates with the same target
                         // and method compare equal.
                         subscribtion.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
+                        watched.Remove(subscribtion);
                     }
                 }
             }

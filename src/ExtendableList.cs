@@ -108,7 +108,7 @@ namespace CanSnifferWPF
         {
             ManageAdding(item);
             collection.Insert(index, item);
-            NotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<object>() { item }));
+            NotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<object>() { item }, index));
         }
 
         public void RemoveAt(int index)
@@ -127,7 +127,11 @@ namespace CanSnifferWPF
             }
             set
             {
+                object item = collection[index];
+                ManageAdding(value);
                 collection[index] = value;
+                NotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, item, index));
+                ManageRemoving(item);
             }
         }
 

@@ -235,6 +235,21 @@ namespace CanSnifferWPF.Tests
         }
 
         [Fact]
+        public void R3_ResponderReplacedInTheListIsLetGoAndTheNewOneCounted()
+        {
+            var old = AddResponder(OnlyHeader, "123", "", "7E8", "01");
+            old.IsRunning = true;
+            program.Tracker.UnsavedChanges = false;
+            var replacement = new Responder(program.BasicModel.FrameLLCSender);
+
+            program.MainModel.RespondersList[0] = replacement;
+            Assert.True(program.Tracker.UnsavedChanges);
+            Assert.False(old.IsRunning);
+            replacement.IsRunning = true;
+            Assert.Equal(1, vm.RespondersViewModel.SendActiveModuleCounter.Counter);
+        }
+
+        [Fact]
         public void P1_ScriptIsSavedAndLoadedButNotWhileRunning()
         {
             var script = vm.ScriptViewModel;
