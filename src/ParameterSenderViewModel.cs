@@ -48,7 +48,7 @@ namespace CanSnifferWPF
 
         private bool CanSendCommandExecute()
         {
-            return parameterSender.FrameLLCSender.CanSend;
+            return parameterSender.FrameLLCSender != null && parameterSender.FrameLLCSender.CanSend;
         }
 
         private void SendCommandExecute()

@@ -63,7 +63,7 @@ namespace CanSnifferWPF
         /// </summary>
         protected virtual bool CanStartStopAllCommandExecute()
         {
-            return frameLLCSender.CanSend;
+            return frameLLCSender != null && frameLLCSender.CanSend;
         }
 
         public ObservableCollection<Object> Collection

@@ -231,7 +231,7 @@ namespace CanSnifferWPF
 
         private bool CanSendCommandExecute()
         {
-            return this.frameSender.CanSend;
+            return this.frameSender != null && this.frameSender.CanSend;
         }
 
         private void SendCommandExecute()

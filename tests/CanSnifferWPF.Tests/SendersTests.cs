@@ -44,6 +44,18 @@ namespace CanSnifferWPF.Tests
         }
 
         [Fact]
+        public void SendCommandsAreUnavailableWithoutASender()
+        {
+            var senders = new SendersViewModel(new ExtendableList(), null);
+            var row = new SendRunnerViewModel(new StandardSendRunner(null), null);
+            var parameter = new Parameter(ParameterTypes.Transmit) { FormulaInputItem = new Calmelia.CanSnifferFormula.FormulaInputItem() };
+            var parameterRow = new ParameterSenderViewModel(new ParameterSender(parameter, null));
+
+            Assert.False(senders.StartAllCommand.CanExecute(null) || senders.StopAllCommand.CanExecute(null));
+            Assert.False(row.SendCommand.CanExecute(null) || parameterRow.SendCommand.CanExecute(null));
+        }
+
+        [Fact]
         public void ChangedDeviceSlotIsFoundByTheCheckerAndSentAgain()
         {
             using var program = new ProgramFixture();
