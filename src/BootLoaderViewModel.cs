@@ -133,7 +133,7 @@ namespace CanSnifferWPF
                     List<DFUDevice> dfuDevices = BootLoaderManager.DFUDevices != null ? BootLoaderManager.DFUDevices.ToList() : null;
                     if (e is PropertyChangedEventArgs && ((PropertyChangedEventArgs)e).PropertyName == "DFUDevices")
                     {
-                        List<Object> devicesInDfuMode = storedDevices.Where(x => x is ATMX960DeviceSpec && dfuDevices.Any(y => ((ATMX960DeviceSpec)x).SerialNumber.ToUpper() == y.SerialNumber.ToUpper())).ToList();
+                        List<Object> devicesInDfuMode = storedDevices.Where(x => x is ATMX960DeviceSpec && dfuDevices != null && dfuDevices.Any(y => ((ATMX960DeviceSpec)x).SerialNumber.ToUpper() == y.SerialNumber.ToUpper())).ToList();
                         foreach (Object x in devicesInDfuMode)
                         {
                             var device = x;
@@ -181,9 +181,12 @@ namespace CanSnifferWPF
                     Process.Start(VCReditributableWebSite);
                 return;
             }
+            registryKey?.Dispose();
             if (!BootLoaderManager.Loading)
             {
                 Thread thread = new Thread(new ParameterizedThreadStart(LoadProgramInThread));
+                // The file dialog the thread opens needs a single-threaded apartment.
+                thread.SetApartmentState(ApartmentState.STA);
                 thread.Start(obj);
             }
         }
