@@ -136,6 +136,28 @@ namespace CanSnifferWPF
                 fs.Seek(0, SeekOrigin.Begin);
                 fs.Write(BitConverter.GetBytes(length), 0, BitConverter.GetBytes(length).Length);
                 fs.Seek(0, SeekOrigin.End);
+                // Then each data frame's additional properties, as LoadFromDisk reads them: their
+                // count, then per property the name's length, the value's length, the name and the value.
+                BinaryFormatter formatter = new BinaryFormatter();
+                foreach (var frame in frames.OfType<FrameCanData>())
+                {
+                    var properties = (frame as FrameCanDataDecorator)?.AdditionalProperties.ToArray() ?? new KeyValuePair<string, object>[0];
+                    fs.WriteByte((byte)properties.Length);
+                    foreach (var property in properties)
+                    {
+                        var name = System.Text.Encoding.ASCII.GetBytes(property.Key);
+                        byte[] value;
+                        using (MemoryStream stream = new MemoryStream())
+                        {
+                            formatter.Serialize(stream, property.Value);
+                            value = stream.ToArray();
+                        }
+                        fs.WriteByte((byte)name.Length);
+                        fs.Write(BitConverter.GetBytes(value.Length), 0, sizeof(int));
+                        fs.Write(name, 0, name.Length);
+                        fs.Write(value, 0, value.Length);
+                    }
+                }
             }
         }
 
