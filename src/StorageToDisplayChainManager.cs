@@ -113,13 +113,17 @@ namespace CanSnifferWPF
             get => frameReceiver;
             set
             {
-                if(frameReceiver!= null)
+                // The change waits for the command task, which alone runs Update and so owns the
+                // display managers, the transfer and the subscriptions.
+                DispatchUserAction(() =>
                 {
-                    storage.FramesReceived -= frameReceiver.GetFrames;
-                }
-                frameReceiver = value;
-                Update();
-                NotifyPropertyChange(nameof(FrameReceiver));
+                    if(frameReceiver!= null)
+                    {
+                        storage.FramesReceived -= frameReceiver.GetFrames;
+                    }
+                    frameReceiver = value;
+                    NotifyPropertyChange(nameof(FrameReceiver));
+                });
             }
         }
 
@@ -382,6 +386,7 @@ namespace CanSnifferWPF
             if (alreadyDisposed)
                 return;
 
+            storage.PropertyChanged -= OnPropertyChanged;
             commands.Add(new Command(Commands.Break));
             alreadyDisposed = true;
         }
