@@ -202,6 +202,7 @@ namespace CanSnifferWPF
         {
             connectCommand.FireCanExecutedChanged();
             scanCommand.FireCanExecutedChanged();
+            reconnectCommand.FireCanExecutedChanged();
         }
 
         private void OnCommunicationSettingsChanged(object sender, PropertyChangedEventArgs e)

@@ -35,7 +35,7 @@ namespace CanSnifferWPF
             this.listView = listView;
             try
             {
-                scrollIntoView = this.listView.GetType().GetMethod("ScrollIntoView", new[] { typeof(int) });
+                scrollIntoView = this.listView.GetType().GetMethod("ScrollIntoView", new[] { typeof(object) });
             }
             catch (Exception)
             {

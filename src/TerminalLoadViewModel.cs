@@ -82,7 +82,7 @@ namespace CanSnifferWPF
                 return;
 
             communication.PropertyChanged -= OnUpdate;
-            alreadyDisposed = false;
+            alreadyDisposed = true;
         }
 
         #endregion
