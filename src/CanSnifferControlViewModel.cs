@@ -62,7 +62,8 @@ namespace CanSnifferWPF
             {
                 if (_height != value)
                 {
-                    SetScale(_height, value);
+                    if (_height != 0)
+                        SetScale(_height, value);
                     _height = value;
                     this.OnPropertyChanged("Height");
                 }

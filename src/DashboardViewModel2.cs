@@ -182,7 +182,7 @@ namespace CanSnifferWPF
                 {
                     _isEditionMode = value;
 
-                    foreach (var control in ControlsViewModelCollection ?? Enumerable.Empty<CanSnifferControlViewModel>())
+                    foreach (var control in ControlsViewModelCollection)
                     {
                         control.IsEnabled = !_isEditionMode;
                     }
@@ -210,7 +210,7 @@ namespace CanSnifferWPF
 
         public void Clear()
         {
-            ControlsViewModelCollection = null;
+            ControlsViewModelCollection = new ObservableCollection<CanSnifferControlViewModel>();
         }
 
         private void ExportExecute(object obj)

@@ -57,15 +57,11 @@ namespace CanSnifferWPF
                             readAsLong = uint.TryParse(idAttribute.Value, out id);
                         }
 
-                        //je¿eli nie udalo siê odczytaæ identyfikatora, spróbuj odczytaæ nazwê
-                        if (!readAsLong)
+                        //odczytaj tez nazwe: wezel, ktory nie wczyta sie po Id, wczytuje sie po nazwie
+                        XmlAttribute nameAttribute = node.Attributes[EntryName];
+                        if (nameAttribute != null)
                         {
-                            XmlAttribute nameAttribute = node.Attributes[EntryName];
-                            if (nameAttribute != null)
-                            {
-                                name = nameAttribute.Value;
-                            }
-
+                            name = nameAttribute.Value;
                         }
 
                         Composite composite = null;

@@ -77,12 +77,9 @@ namespace CanSnifferWPF
                     {
                         id_defined = uint.TryParse(dictionaryIdAttribute.Value, out id);
                     }
-                    if (!id_defined)
+                    if (dictionaryAttribute != null)
                     {
-                        if (dictionaryAttribute != null)
-                        {
-                            name = dictionaryAttribute.Value;
-                        }
+                        name = dictionaryAttribute.Value;
                     }
                     if (id_defined)
                         result = ParametersModel.MainComponent.ComponetsList.FirstOrDefault(x => x is SpecializedComposite && (x as SpecializedComposite).Id == id) as Composite;

@@ -351,7 +351,7 @@ namespace CanSnifferWPF
 
         private bool CanSaveViewAs(object obj)
         {
-            return obj is String;
+            return obj is String && chosenComposite != null;
         }
 
         private void SaveViewAs(object obj)
@@ -414,6 +414,7 @@ namespace CanSnifferWPF
             ChosenComposite = null;
             if (parametersModel.MainComponent != null)
             {
+                parametersModel.MainComponent.ComponentRemoved -= OnDictionaryRemoved;
                 parametersModel.MainComponent.ComponentRemoved += OnDictionaryRemoved;
             }
         }
@@ -524,6 +525,7 @@ namespace CanSnifferWPF
 
             if (disposing)
             {
+                dashboardViewModel.PropertyChanged -= OnDashboardPropertyChanged;
                 if(dashboardViewModel.ControlsViewModelCollection != null)
                 {
                     dashboardViewModel.ControlsViewModelCollection.CollectionChanged -= OnControlsChanged;
@@ -536,6 +538,8 @@ namespace CanSnifferWPF
                 
                 ChosenComposite = null;
                 parametersModel.PropertyChanged -= OnMainComponentChanged;
+                if (parametersModel.MainComponent != null)
+                    parametersModel.MainComponent.ComponentRemoved -= OnDictionaryRemoved;
                 foreach(var pair in collectionsDic)
                 {
                     pair.Key.ComponentAdded -= OnComponentAdded;

@@ -21,6 +21,13 @@ namespace CanSnifferWPF.Tests
         public override DragAndDropBasicControlViewModel CopyModel(DragAndDropBasicControlViewModel model) => new TestGauge((TestGauge)model);
     }
 
+    // A control whose class sets no size of its own.
+    public class BareGauge : CanSnifferControlViewModel
+    {
+        public override List<Parameter> GetUsedParameters() => new List<Parameter>();
+        public override DragAndDropBasicControlViewModel CopyModel(DragAndDropBasicControlViewModel model) => new BareGauge();
+    }
+
     // Jobs S3 and B1-B10: dashboard panels, their views and gauges, live values.
     public class DashboardTests : IDisposable
     {
@@ -127,6 +134,7 @@ namespace CanSnifferWPF.Tests
             var (engine, rpm, throttle, request, body) = Groups(program);
             var chooser = Panel(program).DictionaryChooser;
             Assert.Equal(new Component[] { engine, body }, chooser.Composites);
+            Assert.False(chooser.SaveViewAsCommand.CanExecute("Test"));
 
             chooser.ChosenComposite = engine;
             Assert.Equal(new[] { rpm }, chooser.RxParameters);
@@ -145,6 +153,25 @@ namespace CanSnifferWPF.Tests
             using var restarted = Restart(program);
             var again = restarted.MultipleDashboardViewModel.PanelItems.Single().DashboardViewModel.DictionaryChooser;
             Assert.Equal(("Body", view), (again.ChosenComposite.Name, again.ChosenView.Name));
+        }
+
+        [Fact]
+        public void GroupWhoseSavedIdNoLongerMatchesIsFoundByItsNameWithItsViews()
+        {
+            using var program = new ProgramFixture();
+            var engine = Groups(program).engine;
+            var chooser = Panel(program, engine).DictionaryChooser;
+            chooser.AddViewCommand.Execute(null);
+            chooser.ChosenView = chooser.DashboardsViews[1];
+            program.XmlSaver.Save();
+            string file = program.XmlSaver.FileName;
+            File.WriteAllText(file, File.ReadAllText(file).Replace($"Id=\"{((SpecializedComposite)engine).Id}\"", "Id=\"7\""));
+
+            using var restarted = Restart(program);
+            var again = restarted.MultipleDashboardViewModel.PanelItems.Single().DashboardViewModel.DictionaryChooser;
+            Assert.Equal("Engine", again.ChosenComposite?.Name);
+            Assert.Equal(chooser.DashboardsViews.Select(x => x.Name), again.DashboardsViews.Select(x => x.Name));
+            Assert.Equal(chooser.ChosenView.Name, again.ChosenView.Name);
         }
 
         [Fact]
@@ -197,6 +224,10 @@ namespace CanSnifferWPF.Tests
             Assert.False(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
             dashboard.ModeChange.Execute(null);
             Assert.True(gauge.IsEnabled);
+
+            dashboard.Clear(); // as leaving the panel does
+            dashboard.ModeChange.Execute(null);
+            Assert.Empty(dashboard.GetParameters());
         }
 
         [Fact]
@@ -217,6 +248,10 @@ namespace CanSnifferWPF.Tests
             gauge.Height = 85;
             Assert.Equal(0.5, gauge.SizeScale);
             Assert.True(dashboard.DictionaryChooser.SaveViewCommand.CanExecute(null));
+
+            var bare = new BareGauge { Width = 100, Height = 50 };
+            bare.SizeScale = 2;
+            Assert.Equal((200.0, 100.0), (bare.Width, bare.Height));
         }
 
         [Fact]
