@@ -40,7 +40,7 @@ namespace CanSnifferWPF
 
         public override Type GetView()
         {
-            return typeof(SimpleDisplayGaugeView);
+            return typeof(BorderBox);
         }
 
         public override List<Parameter> GetUsedParameters()

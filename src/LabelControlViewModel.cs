@@ -40,7 +40,7 @@ namespace CanSnifferWPF
 
         public override Type GetView()
         {
-            return typeof(SimpleDisplayGaugeView);
+            return typeof(LabelControl);
         }
 
         public override List<Parameter> GetUsedParameters()

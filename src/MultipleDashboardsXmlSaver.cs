@@ -99,7 +99,9 @@ namespace CanSnifferWPF
                     savers.Add(new DashboardXmlSaver(node.Name, candidate)
                                    {
                                        ParametersModel = candidate.ParamsModel,
-                                       DashboardViewsDic = candidate.DictionaryChooser.DashboardViewsDic,
+                                       DashboardViewsDic = candidate.DictionaryChooser != null
+                                           ? candidate.DictionaryChooser.DashboardViewsDic
+                                           : null,
                                        DashboardViewModelFactory = DashboardViewModelFactory
                                    });
 

@@ -96,7 +96,7 @@ namespace CanSnifferWPF
                 if (ViewModelToControlDictionary.Dictionary.TryGetValue(e.DesignerItem.Content.GetType(), out tempViewModelType))
                 {
                     // When the bound DataContext is not of the appropriate type, a new ViewModel of that type is instantiated and set as DataContext.
-                    if ((e.DesignerItem.Content as FrameworkElement).DataContext.GetType() != tempViewModelType)
+                    if ((e.DesignerItem.Content as FrameworkElement).DataContext?.GetType() != tempViewModelType)
                         try
                         {
                             var instanceToBind = Activator.CreateInstance(tempViewModelType);

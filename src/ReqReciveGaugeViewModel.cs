@@ -39,6 +39,7 @@ namespace CanSnifferWPF
 			_background = source._background.CloneCurrentValue();
 			_sendCommand = new RelayCommand(x => this.SendRequest());
 			_fontSize = source._fontSize;
+			_sendButtonName = source._sendButtonName;
 		}
 
         private Parameter _param;
@@ -258,7 +259,7 @@ namespace CanSnifferWPF
 
         public override Type GetView()
         {
-            return typeof(SimpleDisplayGaugeView);
+            return typeof(ValueInputGauge);
         }
 
         public override List<Parameter> GetUsedParameters()

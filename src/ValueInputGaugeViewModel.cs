@@ -56,6 +56,7 @@ namespace CanSnifferWPF
             _decreaseCommand = new RelayCommand(x => ValueChange(_changeStep * -1));
             _sendCommand = new RelayCommand(x => ParseValueAndSend((string)x));
             _fontSize = source._fontSize;
+            _sendButtonName = source._sendButtonName;
         }
 
         [XmlIgnore]
@@ -269,7 +270,7 @@ namespace CanSnifferWPF
 
         public override Type GetView()
         {
-            return typeof(SimpleDisplayGaugeView);
+            return typeof(ValueInputGauge);
         }
 
         public override List<Parameter> GetUsedParameters()
