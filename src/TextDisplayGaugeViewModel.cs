@@ -20,7 +20,7 @@ namespace CanSnifferWPF
 			_param = null;
 			_description = "";
 			_foreground = Brushes.Black;
-			_background = Brushes.Black;
+			_background = Brushes.Gray;
 			_width = 200;
 			_height = 60;
 		}

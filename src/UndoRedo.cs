@@ -66,7 +66,7 @@ namespace CanSnifferWPF
             {
 
                 if (UndoStack.Count == 0)
-                    return;
+                    break;
 
                 var listOfchangeStates = UndoStack.Pop();
 
@@ -118,7 +118,7 @@ namespace CanSnifferWPF
             for (int i = 1; i <= stateLevel; i++)
             {
                 if (RedoStack.Count == 0)
-                    return;
+                    break;
 
                 var listOfchangeStates = RedoStack.Pop();
                 // zapis po redo dla undo wynikajacy z stanu systemu w ktorym znajduje sie redo
