@@ -90,6 +90,7 @@ namespace CanSnifferWPF
                             Properties.Resources.ConfigurationSaveError,
                             MessageBoxButton.OK,
                             MessageBoxImage.Error);
+                        return;
                     }
                 }
 
@@ -108,7 +109,17 @@ namespace CanSnifferWPF
                     }
                 }
                 Saver.FileName = sfd.FileName;
-                Saver.Save();
+                try
+                {
+                    Saver.Save();
+                }
+                catch
+                {
+                    MessageBox.Show(Properties.Resources.ConfigurationSaveErrorInfo,
+                        Properties.Resources.ConfigurationSaveError,
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Error);
+                }
             }
         }
         private void Save(object obj)
@@ -171,6 +182,7 @@ namespace CanSnifferWPF
                             Properties.Resources.ConfigurationSaveError,
                             MessageBoxButton.OK,
                             MessageBoxImage.Error);
+                        return;
                     }
 
                 }
@@ -181,7 +193,11 @@ namespace CanSnifferWPF
                     elem.Clear();
                 }
                 Saver.FileName = ofd.FileName;
-                Saver.Read();
+                if (!Saver.Read())
+                    MessageBox.Show(Properties.Resources.ConfigurationLoadErrorInfo,
+                        Properties.Resources.ConfigurationLoadError,
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Error);
                 foreach (var elem in reloadable)
                 {
                     elem.Reload();

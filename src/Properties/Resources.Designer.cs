@@ -467,6 +467,22 @@ namespace CanSnifferWPF.Properties
             }
         }
 
+        public static string ConfigurationLoadError
+        {
+            get
+            {
+                return ResourceManager.GetString("ConfigurationLoadError", resourceCulture);
+            }
+        }
+
+        public static string ConfigurationLoadErrorInfo
+        {
+            get
+            {
+                return ResourceManager.GetString("ConfigurationLoadErrorInfo", resourceCulture);
+            }
+        }
+
         public static string ConfigurationNewMessageBoxTitle
         {
             get
