@@ -2,8 +2,8 @@
  * Saves and restores a Window's width and height as two attributes on a child element named by
  * nodeName. ReadXml(XmlNode) finds that child under the given node and applies each attribute that
  * parses to both the window and the Width/Height properties. WriteXml writes the window's restore
- * size. The XmlReader overload and GetSchema throw, so reading works only through the XmlNode
- * path.
+ * size, or its own size while it has none. The XmlReader overload and GetSchema throw, so reading
+ * works only through the XmlNode path.
  */
 using System;
 using MPProject.XMLLibrary;
@@ -78,12 +78,14 @@ namespace CanSnifferWPF
         {
             writer.WriteStartElement(nodeName);
             // RestoreBounds gives the normal-state size, so a maximized or minimized window still
-            // saves the size it returns to.
-            writer.WriteAttributeString(WidthAttributeName, window.RestoreBounds.Width.ToString());
-            writer.WriteAttributeString(HeightAttributeName, window.RestoreBounds.Height.ToString());
+            // saves the size it returns to. Before the window is shown and after it is closed
+            // RestoreBounds is empty (infinite sizes), so the window's own size is saved then.
+            Size size = window.RestoreBounds.IsEmpty ? new Size(window.Width, window.Height) : window.RestoreBounds.Size;
+            writer.WriteAttributeString(WidthAttributeName, size.Width.ToString());
+            writer.WriteAttributeString(HeightAttributeName, size.Height.ToString());
             writer.WriteEndElement();
-            Width = window.RestoreBounds.Width;
-            Height = window.RestoreBounds.Height;
+            Width = size.Width;
+            Height = size.Height;
         }
     }
 }
