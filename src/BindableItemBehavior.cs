@@ -1,6 +1,6 @@
 /*
  * Keeps a bindable SelectedItem on a TreeView behavior in sync with the tree in both directions.
- * When the tree's selection changes, the selected container's DataContext is written to
+ * When the tree's selection changes, the selected item (a container's DataContext) is written to
  * SelectedItem. When SelectedItem is set from outside, the tree is searched recursively for the
  * container whose DataContext is that same object, recording the chain of containers leading to
  * it. A subclass then decides what to do with the match: select it or expand its path. The search
@@ -99,9 +99,10 @@ namespace CanSnifferWPF
         private void OnTreeViewSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             var item = e.NewValue as TreeViewItem;
-           // Only a selection that is itself a TreeViewItem is copied back; any other value leaves
-           // SelectedItem unchanged.
-           if ( item!=null) SelectedItem = item.DataContext;
+           // A selected TreeViewItem gives its DataContext; a tree filled from bound data gives the
+           // data item itself. A cleared selection leaves SelectedItem unchanged. SetCurrentValue
+           // keeps a binding in place, also a one-way one such as the expanded item's.
+           if (e.NewValue != null) SetCurrentValue(SelectedItemProperty, item != null ? item.DataContext : e.NewValue);
         }
 
        /// <summary>
