@@ -84,11 +84,11 @@ namespace CanSnifferWPF
         {
             var position = e.GetPosition(this);
 
-            // The pointer position is taken relative to the button, and that same point is tested
-            // against the menu; a hit on either keeps the button checked.
+            // The pointer position is tested against the button relative to the button, and
+            // against the menu relative to the menu; a hit on either keeps the button checked.
             if (InputHitTest(position) == null &&
                 (DropDown == null ||
-                (DropDown != null && DropDown.InputHitTest(position) == null)))
+                (DropDown != null && DropDown.InputHitTest(e.GetPosition(DropDown)) == null)))
                 IsChecked = false;
         }
     }

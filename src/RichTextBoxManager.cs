@@ -17,9 +17,14 @@ namespace CanSnifferWPF
             // OpenOrCreate means a missing file is created empty rather than raising an error.
             FileStream fileStream = new FileStream(fileName, FileMode.OpenOrCreate);
 
-            textRange.Load(fileStream, DataFormats.Text);
-
-            fileStream.Close();
+            try
+            {
+                textRange.Load(fileStream, DataFormats.Text);
+            }
+            finally
+            {
+                fileStream.Close();
+            }
         }
 
         public static void SaveFromRichTextBox(RichTextBox richTextBox, string fileName)
@@ -30,9 +35,14 @@ namespace CanSnifferWPF
             // entirely.
             FileStream fileStream = new FileStream(fileName, FileMode.Create);
 
-            textRange.Save(fileStream, DataFormats.Text);
-
-            fileStream.Close();
+            try
+            {
+                textRange.Save(fileStream, DataFormats.Text);
+            }
+            finally
+            {
+                fileStream.Close();
+            }
         }
     }
 

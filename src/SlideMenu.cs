@@ -115,6 +115,9 @@ namespace WpfControl.CustomControl
         private static void LeftChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             SlideMenu slideMenu = d as SlideMenu;
+            // A panel set before is taken out, so only the current one sits in the column.
+            if (e.OldValue != null)
+                slideMenu.leftGrid.Children.Remove((FrameworkElement)e.OldValue);
             if (e.NewValue != null)
             {
                 // The panel goes into leftGrid, which sits in column 0; its width sets how far the
@@ -140,6 +143,8 @@ namespace WpfControl.CustomControl
         private static void RightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             SlideMenu slideMenu = d as SlideMenu;
+            if (e.OldValue != null)
+                slideMenu.rightGrid.Children.Remove((FrameworkElement)e.OldValue);
             if (e.NewValue != null)
             {
                 // The panel goes into rightGrid in column 1, which does not affect the slide
@@ -389,7 +394,11 @@ namespace WpfControl.CustomControl
             {
                 // The MouseDown and PreviewMouseDown handlers have empty bodies. Only
                 // PreviewMouseUp has an effect, and as a tunnelling event it reaches the window
-                // before any child can mark the click handled.
+                // before any child can mark the click handled. They are taken off first, so a
+                // control loaded again has each handler once.
+                window.MouseDown -= UserControl_LostFocus;
+                window.PreviewMouseDown -= OnWindowMouseDown;
+                window.PreviewMouseUp -= OnWindowMouseUp;
                 window.MouseDown += UserControl_LostFocus;
                 window.PreviewMouseDown += OnWindowMouseDown;
                 window.PreviewMouseUp += OnWindowMouseUp;

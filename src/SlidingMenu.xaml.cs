@@ -263,6 +263,10 @@ namespace CanSnifferWPF
             // outside-click hiding is set up.
             if (window != null)
             {
+                // Taken off first, so a control loaded again has each handler once.
+                window.MouseDown -= new MouseButtonEventHandler(UserControl_LostFocus);
+                window.PreviewMouseDown -= new MouseButtonEventHandler(OnWindowMouseDown);
+                window.PreviewMouseUp -= new MouseButtonEventHandler(OnWindowMouseUp);
                 window.MouseDown += new MouseButtonEventHandler(UserControl_LostFocus);
                 window.PreviewMouseDown += new MouseButtonEventHandler(OnWindowMouseDown);
                 window.PreviewMouseUp += new MouseButtonEventHandler(OnWindowMouseUp);

@@ -408,17 +408,16 @@ namespace CanSnifferWPF
             };
 
             // Each time the COMs property is raised, every port then in the list gets a handler
-            // that marks the configuration changed on any port property change.
+            // that marks the configuration changed on any port property change; it is taken off
+            // first, so a port kept from an earlier raise has it once.
             basicModel.DevicesScanner.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(DevicesScanner.COMs))
                 {
                     foreach (var port in basicModel.DevicesScanner.COMs)
                     {
-                        port.PropertyChanged += (s, ev) =>
-                        {
-                            ConfigurationChangeTracker.OnConfigurationChanged(s, ev as PropertyChangedEventArgs);
-                        };
+                        port.PropertyChanged -= ConfigurationChangeTracker.OnConfigurationChanged;
+                        port.PropertyChanged += ConfigurationChangeTracker.OnConfigurationChanged;
                     }
                 }
             };
