@@ -64,8 +64,8 @@ namespace CanSnifferWPF
         private void CreateNew(object obj)
         {
             SaveFileDialog sfd = new SaveFileDialog();
-            string directionaryName = System.IO.Path.GetDirectoryName(Saver.FileName ?? string.Empty);
-            if (directionaryName == string.Empty)
+            string directionaryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
+            if (string.IsNullOrEmpty(directionaryName))
                 directionaryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             sfd.InitialDirectory = directionaryName;
             sfd.RestoreDirectory = true;
@@ -125,8 +125,8 @@ namespace CanSnifferWPF
         private void Save(object obj)
         {
             SaveFileDialog sfd = new SaveFileDialog();
-            string directionaryName = System.IO.Path.GetDirectoryName(Saver.FileName ?? string.Empty);
-            if (directionaryName == string.Empty)
+            string directionaryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
+            if (string.IsNullOrEmpty(directionaryName))
                 directionaryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             sfd.InitialDirectory = directionaryName;
             sfd.FileName =Saver.FileName;
@@ -156,8 +156,8 @@ namespace CanSnifferWPF
         private void Load(object obj)
         {
             OpenFileDialog ofd = new OpenFileDialog();
-            string directionaryName = System.IO.Path.GetDirectoryName(Saver.FileName ?? string.Empty);
-            if (directionaryName == string.Empty)
+            string directionaryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
+            if (string.IsNullOrEmpty(directionaryName))
                 directionaryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             ofd.InitialDirectory = directionaryName;
             ofd.RestoreDirectory = true;

@@ -132,8 +132,9 @@ namespace CanSnifferWPF
             };
             dashboardViewDic = new DashboardViewsDic();
             // Each batch of frames reported by FramesStorage is passed to the calculator's
-            // GetFrames.
-            basicModel.FramesStorage.NewFramesReceived += parametersModel.ParametersCalculator.GetFrames;
+            // GetFrames, when there is one.
+            if (parametersCalculator != null)
+                basicModel.FramesStorage.NewFramesReceived += parametersModel.ParametersCalculator.GetFrames;
             SwitchPanelViewModel = new SwitchPanelViewModel(basicModel, terminalModel, parametersModel, parametersCalculator);
             SwitchPanelViewModel.DashboardViewsDic = dashboardViewDic;
             // Clearing the configuration also returns the window to the size defined in resources.
