@@ -69,7 +69,7 @@ namespace WpfControl.CustomControl
         /// <summary>
         /// Property which allow to know the current state of the slide menu
         /// </summary>
-        public static readonly DependencyProperty HiddenProperty =
+        public static readonly DependencyProperty StateProperty =
           DependencyProperty.Register("State",
           typeof(SlidingMenuState),
           typeof(SlideMenu),
@@ -167,10 +167,10 @@ namespace WpfControl.CustomControl
         /// </summary>
         public SlidingMenuState State
         {
-            // Backed by HiddenProperty, registered under the name "State". The private setter
+            // Backed by StateProperty, registered under the name "State". The private setter
             // means only Toggle and the completion handlers change it.
-            get { return (SlidingMenuState)GetValue(HiddenProperty); }
-            private set { SetValue(HiddenProperty, value); }
+            get { return (SlidingMenuState)GetValue(StateProperty); }
+            private set { SetValue(StateProperty, value); }
         }
 
         /// <summary>

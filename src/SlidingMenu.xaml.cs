@@ -102,7 +102,7 @@ namespace CanSnifferWPF
         /// <summary>
         /// Dependency property state of menu, differs from a boolean state for future manual use
         /// </summary>
-        public static readonly DependencyProperty HiddenProperty = DependencyProperty.Register("State", typeof(SlidingMenuState), typeof(SlidingMenu),
+        public static readonly DependencyProperty StateProperty = DependencyProperty.Register("State", typeof(SlidingMenuState), typeof(SlidingMenu),
         new PropertyMetadata(SlidingMenuState.Hidden));
         
         /// <summary>
@@ -110,10 +110,10 @@ namespace CanSnifferWPF
         /// </summary>
         public SlidingMenuState State
         {
-            get { return (SlidingMenuState)GetValue(HiddenProperty); }
+            get { return (SlidingMenuState)GetValue(StateProperty); }
             // The setter is private, so only Toggle and the animation handlers change the state;
             // other code can read or bind to it but not set it.
-            private set { SetValue(HiddenProperty, value); }
+            private set { SetValue(StateProperty, value); }
         }
         /// <summary>
         /// Constructor
