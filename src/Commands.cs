@@ -196,7 +196,7 @@ namespace CanSnifferWPF
     {
         public object ScrolledItem
         {
-            get { return (object)this.GetValue(ScrolledItemProperty); }
+            get { return this.GetValue(ScrolledItemProperty); }
             set { this.SetValue(ScrolledItemProperty, value); }
         }
 

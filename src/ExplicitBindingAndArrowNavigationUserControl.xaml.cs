@@ -30,12 +30,12 @@ namespace CanSnifferWPF
                     if (e.Key == Key.Left)
                     {
                         var prev = FindPrevious<TextBox>(parent, (TextBox)sender);
-                        if (prev != null) ((TextBox)prev).Focus();
+                        if (prev != null) prev.Focus();
                     }
                     if (e.Key == Key.Right)
                     {
                         var next = FindNext<TextBox>(parent, (TextBox)sender);
-                        if (next != null) ((TextBox)next).Focus();
+                        if (next != null) next.Focus();
                     }
                 }
             }

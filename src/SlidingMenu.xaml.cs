@@ -128,11 +128,11 @@ namespace CanSnifferWPF
             //bind panel
             if (LeftPanel != null)
             {
-                leftGrid.Children.Add((FrameworkElement)LeftPanel);
+                leftGrid.Children.Add(LeftPanel);
             }
             if (RightPanel != null)
             {
-                rightGrid.Children.Add((FrameworkElement)RightPanel);
+                rightGrid.Children.Add(RightPanel);
             }
         }
         /// <summary>
@@ -258,7 +258,7 @@ namespace CanSnifferWPF
 
             //NOTE: not the best place to bind it, it present a possible memory leakage
 
-            Window window = Window.GetWindow(this as DependencyObject);
+            Window window = Window.GetWindow(this);
             // GetWindow returns null when the control is not inside a Window; then no
             // outside-click hiding is set up.
             if (window != null)

@@ -346,7 +346,7 @@ namespace CanSnifferWPF
                             if (addingSenderRunner != null)
                             {
                                 ConfigurationChangeTracker.OnConfigurationChanged(sender, e);
-                                ((SendRunner)addingSenderRunner).PropertyChanged += (sender, e) =>
+                                addingSenderRunner.PropertyChanged += (sender, e) =>
                                 {
                                     if (e.PropertyName != nameof(SendRunner.IsRunning) && e.PropertyName != nameof(SendRunner.SendingNumber) &&
                                         e.PropertyName != nameof(SendRunner.Script) && e.PropertyName != nameof(SendRunner.IsEnabled) &&
