@@ -26,8 +26,7 @@ namespace CanSnifferWPF
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             Enum myEnum = (Enum)value;
-            string description = GetDescription(myEnum);
-            return description;
+            return GetDescription(myEnum);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

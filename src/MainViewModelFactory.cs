@@ -28,13 +28,12 @@ namespace CanSnifferWPF
                                                                                               TerminalModel.SoftwareFilters, uniqueHeaderDisplayManager));
             foreach (var displayManager in new DisplayManager<FrameLLC>[] { standardDisplayManager, uniqueHeaderDisplayManager })
             {
-                var manager = displayManager;
-                chain.AddDisplayManager(manager);
-                TerminalModel.ChainLastObject.FramesReceived += manager.GetFrames;
+                chain.AddDisplayManager(displayManager);
+                TerminalModel.ChainLastObject.FramesReceived += displayManager.GetFrames;
                 viewModel.AddRelease(() =>
                 {
-                    TerminalModel.ChainLastObject.FramesReceived -= manager.GetFrames;
-                    chain.RemoveDisplayManager(manager);
+                    TerminalModel.ChainLastObject.FramesReceived -= displayManager.GetFrames;
+                    chain.RemoveDisplayManager(displayManager);
                 });
             }
             var framesFollower = CreateScrollManager(standardDisplayManager, viewModel);

@@ -279,8 +279,7 @@ namespace CanSnifferWPF
                 mainViewModelFactory.BasicModel = basicModel;
                 mainViewModelFactory.TerminalModel = terminalModel;
                 mainViewModelFactory.ParametersModel = parametersModel;
-                var mainViewModel = factory.Create();
-                this.mainViewModel = mainViewModel as MainViewModel;
+                mainViewModel = factory.Create() as MainViewModel;
             }
         }
 
