@@ -144,7 +144,7 @@ namespace CanSnifferWPF
         /// Because change handlers are subscribed only after the reads below, values loaded from
         /// the file are not reported to the tracker.
         /// </summary>
-        protected void InitializeAfterUIComponents(PanelTypes panelName)
+        protected void InitializeAfterUIComponents(PanelTypes panelType)
         {
             // Puts the resource default size in place before the saved window size is read.
             RestoreDefaultSize();
@@ -271,7 +271,7 @@ namespace CanSnifferWPF
             SwitchPanelViewModel.ConfigCleared += (sender, e) => componentSaver.Component = new Composite() { Name = "Parameter Group" };
             // The CurrentPanel handler is already attached, so switching here applies the saved
             // column layout to the first panel.
-            SwitchPanelViewModel.SwitchCommand.Execute(panelName);
+            SwitchPanelViewModel.SwitchCommand.Execute(panelType);
 
             // Any change to the communication settings marks the configuration changed, except
             // SentReturning.
