@@ -367,7 +367,7 @@ namespace CanSnifferWPF
                 };
 
             // Responders are watched for every property change except SendingNumber and Script;
-            // the subscription at 217 already reports additions and removals themselves.
+            // the subscription above already reports additions and removals themselves.
             foreach (INotifyPropertyChanged respondingItem in terminalModel.RespondersList.Collection)
             {
                 respondingItem.PropertyChanged += (sender, e) =>
