@@ -47,12 +47,12 @@ namespace CanSnifferWPF
             {
                 refreshDemanded = false;
                 int commandNumber = standardScriptRunner.CommandNumber;
-                int num = 0;
+                int lineBreakCount = 0;
                 // Example: lastNumber 3 and CommandNumber 5 append 2 breaks. CommandNumber 2
                 // clears the box and appends 2 breaks. Equal numbers append an empty string.
                 if (commandNumber > lastNumber)
                 {
-                    num = commandNumber - lastNumber;
+                    lineBreakCount = commandNumber - lastNumber;
                 }
                 if (commandNumber < lastNumber)
                 {
@@ -64,10 +64,10 @@ namespace CanSnifferWPF
                         };
                         clearText.BeginInvokeIfRequired();
                     }
-                    num = commandNumber;
+                    lineBreakCount = commandNumber;
                 }
                 List<string> strings = new List<string>();
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < lineBreakCount; i++)
                     strings.Add("\r\n");
                 if (textBox != null)
                     (new Action(() => textBox.AppendText(string.Join(string.Empty, strings)))).BeginInvokeIfRequired();
