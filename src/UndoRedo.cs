@@ -7,31 +7,31 @@ namespace CanSnifferWPF
     {
         private Stack<List<ChangeObjectState>> UndoStack = new Stack<List<ChangeObjectState>>();
         private Stack<List<ChangeObjectState>> RedoStack = new Stack<List<ChangeObjectState>>();
-        private EventHandler en;
+        private EventHandler onOffUndoRedo;
         private DesignerCanvas container;
 
         public event EventHandler OnOffUndoRedo
         {
             add
             {
-                EventHandler before = en;
+                EventHandler before = onOffUndoRedo;
                 EventHandler afterwards;
                 do
                 {
                     afterwards = before;
                     EventHandler desiredValue = (EventHandler)Delegate.Combine(afterwards, value);
-                    before = System.Threading.Interlocked.CompareExchange<EventHandler>(ref en, desiredValue, afterwards);
+                    before = System.Threading.Interlocked.CompareExchange<EventHandler>(ref onOffUndoRedo, desiredValue, afterwards);
                 } while (before != afterwards);
             }
             remove
             {
-                EventHandler before = en;
+                EventHandler before = onOffUndoRedo;
                 EventHandler afterwards;
                 do
                 {
                     afterwards = before;
                     EventHandler desiredValue = (EventHandler)Delegate.Remove(afterwards, value);
-                    before = System.Threading.Interlocked.CompareExchange<EventHandler>(ref en, desiredValue, afterwards);
+                    before = System.Threading.Interlocked.CompareExchange<EventHandler>(ref onOffUndoRedo, desiredValue, afterwards);
                 } while (before != afterwards);
             }
 
@@ -107,9 +107,9 @@ namespace CanSnifferWPF
                     PushInRedo(listOfchangeStates, ActionType.Move);
                 }
             }
-            if (en != null)
+            if (onOffUndoRedo != null)
             {
-                en(null, null);
+                onOffUndoRedo(null, null);
             }
         }
 
@@ -169,9 +169,9 @@ namespace CanSnifferWPF
                 }
             }
 
-            if (en != null)
+            if (onOffUndoRedo != null)
             {
-                en(null, null);
+                onOffUndoRedo(null, null);
             }
         }
 
@@ -180,9 +180,9 @@ namespace CanSnifferWPF
         {
             UndoStack.Push(datalist);
             RedoStack.Clear();
-            if (en != null)
+            if (onOffUndoRedo != null)
             {
-                en(null, null);
+                onOffUndoRedo(null, null);
             }
         }
 
