@@ -21,11 +21,11 @@ namespace CanSnifferWPF
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="designerItems"></param>
-        public DesignerItemEventArgs(DesignerItem designerItems)
+        /// <param name="designerItem"></param>
+        public DesignerItemEventArgs(DesignerItem designerItem)
         {
             // Stored as given; a null item is accepted and passed on unchanged.
-            this.designerItem = designerItems;
+            this.designerItem = designerItem;
         }
     }
 }
