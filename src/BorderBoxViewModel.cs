@@ -45,8 +45,7 @@ namespace CanSnifferWPF
 
         public override List<Parameter> GetUsedParameters()
         {
-            List<Parameter> p = new List<Parameter>();
-            return p;
+            return new List<Parameter>();
         }
 
         public override DragAndDropBasicControlViewModel CopyModel(DragAndDropBasicControlViewModel model)

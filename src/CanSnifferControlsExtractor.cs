@@ -14,11 +14,9 @@ namespace CanSnifferWPF
         /// <returns></returns>
         public static IEnumerable<Type> GetControlsClasses()
         {
-            IEnumerable<Type> list = from x in LoadableTypes()
-                                     where x.IsDefined(typeof(DragAndDropViewAttribute), true)
-                                     select x;
-
-            return list;
+            return from x in LoadableTypes()
+                   where x.IsDefined(typeof(DragAndDropViewAttribute), true)
+                   select x;
         }
 
         /// <summary>
