@@ -198,7 +198,7 @@ namespace CanSnifferWPF
         {
             get
             {
-                return parametersModel.MainComponent.ComponetsList as ObservableCollection<Component>;
+                return parametersModel.MainComponent.ComponetsList;
             }
         }
 
