@@ -32,7 +32,7 @@ namespace CanSnifferWPF
             if (contentControl != null && contentControl.Content is FrameworkElement)
             {
                 DataObject dataObject =
-                    new DataObject("DATA_OBJECT", XamlWriter.Save(contentControl.Content as FrameworkElement));
+                    new DataObject(DesignerCanvas.XamlFormat, XamlWriter.Save(contentControl.Content as FrameworkElement));
                 DragDrop.DoDragDrop(sender as DependencyObject, dataObject, DragDropEffects.Move);
             }
         }
