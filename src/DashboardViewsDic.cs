@@ -35,8 +35,7 @@ namespace CanSnifferWPF
                         newKeyValue.Value.CollectionChanged += OnViewCollectionChanged;
                         foreach (var dashboard in newKeyValue.Value)
                         {
-                            var dashboardLocal = dashboard;
-                            dashboardLocal.PropertyChanged += OnNameChanged;
+                            dashboard.PropertyChanged += OnNameChanged;
                         }
                     }
                     break;
@@ -47,20 +46,17 @@ namespace CanSnifferWPF
                         oldKeyValue.Value.CollectionChanged -= OnViewCollectionChanged;
                         foreach (var dashboard in oldKeyValue.Value)
                         {
-                            var dashboardLocal = dashboard;
-                            dashboardLocal.PropertyChanged -= OnNameChanged;
+                            dashboard.PropertyChanged -= OnNameChanged;
                         }
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     foreach (var kvp in dashboardViews)
                     {
-                        var kvpLocal = kvp;
-                        kvpLocal.Value.CollectionChanged -= OnViewCollectionChanged;
-                        foreach (var dashboard in kvpLocal.Value)
+                        kvp.Value.CollectionChanged -= OnViewCollectionChanged;
+                        foreach (var dashboard in kvp.Value)
                         {
-                            var dashboardLocal = dashboard;
-                            dashboardLocal.PropertyChanged -= OnNameChanged;
+                            dashboard.PropertyChanged -= OnNameChanged;
                         }
                     }
                     break;

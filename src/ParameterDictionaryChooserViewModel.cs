@@ -436,9 +436,8 @@ namespace CanSnifferWPF
                     if (collection != null)
                     {
                         collection.CollectionChanged -= OnControlsChanged;
-                        foreach (var v in collection)
+                        foreach (var controlViewModel in collection)
                         {
-                            CanSnifferControlViewModel controlViewModel = v;
                             controlViewModel.PropertyChanged -= OnControlChanged;
                         }
                     }
@@ -447,9 +446,8 @@ namespace CanSnifferWPF
                 if (dashboardViewModel.ControlsViewModelCollection != null)
                 {
                     dashboardViewModel.ControlsViewModelCollection.CollectionChanged += OnControlsChanged;
-                    foreach (var v in dashboardViewModel.ControlsViewModelCollection)
+                    foreach (var controlViewModel in dashboardViewModel.ControlsViewModelCollection)
                     {
-                        CanSnifferControlViewModel controlViewModel = v;
                         controlViewModel.PropertyChanged += OnControlChanged;
                     }
                 }
@@ -529,9 +527,8 @@ namespace CanSnifferWPF
                 if(dashboardViewModel.ControlsViewModelCollection != null)
                 {
                     dashboardViewModel.ControlsViewModelCollection.CollectionChanged -= OnControlsChanged;
-                    foreach (var v in dashboardViewModel.ControlsViewModelCollection)
+                    foreach (var controlViewModel in dashboardViewModel.ControlsViewModelCollection)
                     {
-                        CanSnifferControlViewModel controlViewModel = v;
                         controlViewModel.PropertyChanged -= OnControlChanged;
                     }
                 }
@@ -545,9 +542,8 @@ namespace CanSnifferWPF
                     pair.Key.ComponentAdded -= OnComponentAdded;
                     pair.Key.ComponentRemoved -= OnComponentRemoved;
                 }
-                foreach(var v in dashboardViewModel.ControlsViewModelCollection)
+                foreach (var controlViewModel in dashboardViewModel.ControlsViewModelCollection)
                 {
-                    CanSnifferControlViewModel controlViewModel = v;
                     controlViewModel.PropertyChanged -= OnControlChanged;
                 }
             }
