@@ -47,13 +47,13 @@ namespace CanSnifferWPF
             switch (e.PropertyName)
             {
                 case "ControlsViewModelCollection":
-                    var pcewov = e as PropertyChangedEventArgsWithOldValue;
-                    if (pcewov != null)
+                    var argsWithOldValue = e as PropertyChangedEventArgsWithOldValue;
+                    if (argsWithOldValue != null)
                     {
-                        var opc = pcewov.OldValue as ObservableCollection<CanSnifferControlViewModel>;
-                        if (opc != null)
+                        var oldControls = argsWithOldValue.OldValue as ObservableCollection<CanSnifferControlViewModel>;
+                        if (oldControls != null)
                         {
-                            foreach (var p in opc)
+                            foreach (var p in oldControls)
                             {
                                 var vm = (p as ReqReciveGaugeViewModel);
                                 if (vm != null && vm.ReqParam != null)

@@ -65,22 +65,22 @@ namespace CanSnifferWPF
 
         private void OnNameChanged(object sender, PropertyChangedEventArgs e)
         {
-            var pcewov = e as PropertyChangedEventArgsWithOldValue;
+            var argsWithOldValue = e as PropertyChangedEventArgsWithOldValue;
             var dv = sender as DashboardView;
             if(!recursionLock)
             {
                 recursionLock = true;
-                if (pcewov != null && dv !=null)
+                if (argsWithOldValue != null && dv !=null)
                 {
-                    var tmpView = dashboardViews.Values.FirstOrDefault(
+                    var siblingViews = dashboardViews.Values.FirstOrDefault(
                         x => x.Any( y => y == sender ) );
-                    if (tmpView != null )
+                    if (siblingViews != null )
                     {
-                        foreach ( var dashboardView in tmpView)
+                        foreach ( var dashboardView in siblingViews)
                         {
                             if ( dashboardView.Name == dv.Name && dashboardView != dv )
                             {
-                                dv.Name = pcewov.OldValue as string;
+                                dv.Name = argsWithOldValue.OldValue as string;
                                 break;
                             }
                         }

@@ -429,10 +429,10 @@ namespace CanSnifferWPF
         {
             if (e.PropertyName == "ControlsViewModelCollection")
             {
-                var eo = e as PropertyChangedEventArgsWithOldValue;
-                if(eo != null)
+                var argsWithOldValue = e as PropertyChangedEventArgsWithOldValue;
+                if(argsWithOldValue != null)
                 {
-                    var collection =  eo.OldValue as ObservableCollection<CanSnifferControlViewModel>;
+                    var collection =  argsWithOldValue.OldValue as ObservableCollection<CanSnifferControlViewModel>;
                     if (collection != null)
                     {
                         collection.CollectionChanged -= OnControlsChanged;
