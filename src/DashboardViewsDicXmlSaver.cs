@@ -82,14 +82,14 @@ namespace CanSnifferWPF
                         {
                             //stwórz nowy obserwable collection dla tego node i sprawdz czy jest juz w slowniku 
                             var collection = new ObservableCollection<DashboardView>();
-                            foreach (XmlNode node1 in node.ChildNodes)
+                            foreach (XmlNode viewNode in node.ChildNodes)
                             {
                                 var newView = new DashboardView()
                                 {
-                                    ControlsViewModelCollection = DashboardControlsXMlSaver.ReadControlsDirectlyFromNode(node1)
+                                    ControlsViewModelCollection = DashboardControlsXMlSaver.ReadControlsDirectlyFromNode(viewNode)
                                 };
                               
-                                var attrView = node1.Attributes[DashboardViewName];
+                                var attrView = viewNode.Attributes[DashboardViewName];
 
                                 if (attrView != null)
                                     newView.Name = attrView.Value;
@@ -129,12 +129,12 @@ namespace CanSnifferWPF
                     writer.WriteAttributeString(EntryId, (item.Key as SpecializedComposite).Id.ToString());
                 }
                 writer.WriteAttributeString(EntryName, item.Key.Name);
-                foreach (var item2 in item.Value)
+                foreach (var view in item.Value)
                 {
 
                     writer.WriteStartElement(DashboardViewNode);
-                    writer.WriteAttributeString(DashboardViewName, item2.Name);
-                    DashboardControlsXMlSaver.WriteControls(writer, item2.ControlsViewModelCollection);
+                    writer.WriteAttributeString(DashboardViewName, view.Name);
+                    DashboardControlsXMlSaver.WriteControls(writer, view.ControlsViewModelCollection);
                     writer.WriteEndElement();
                 }
                 writer.WriteEndElement();
