@@ -281,9 +281,9 @@ namespace CanSnifferWPF
 
             xElement.Add(new System.Xml.Linq.XElement("Name", _name));
 
-            foreach (var controlcollection in ControlsViewModelCollection)
+            foreach (var control in ControlsViewModelCollection)
             {
-                xElement.Add(controlcollection.ParseToXElement());
+                xElement.Add(control.ParseToXElement());
             }
 
             return xElement;
