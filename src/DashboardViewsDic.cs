@@ -35,8 +35,7 @@ namespace CanSnifferWPF
                         newKeyValue.Value.CollectionChanged += OnViewCollectionChanged;
                         foreach (var dashboard in newKeyValue.Value)
                         {
-                            var dashboardLocal = dashboard;
-                            dashboardLocal.PropertyChanged += OnNameChanged;
+                            dashboard.PropertyChanged += OnNameChanged;
                         }
                     }
                     break;
@@ -47,20 +46,17 @@ namespace CanSnifferWPF
                         oldKeyValue.Value.CollectionChanged -= OnViewCollectionChanged;
                         foreach (var dashboard in oldKeyValue.Value)
                         {
-                            var dashboardLocal = dashboard;
-                            dashboardLocal.PropertyChanged -= OnNameChanged;
+                            dashboard.PropertyChanged -= OnNameChanged;
                         }
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     foreach (var kvp in dashboardViews)
                     {
-                        var kvpLocal = kvp;
-                        kvpLocal.Value.CollectionChanged -= OnViewCollectionChanged;
-                        foreach (var dashboard in kvpLocal.Value)
+                        kvp.Value.CollectionChanged -= OnViewCollectionChanged;
+                        foreach (var dashboard in kvp.Value)
                         {
-                            var dashboardLocal = dashboard;
-                            dashboardLocal.PropertyChanged -= OnNameChanged;
+                            dashboard.PropertyChanged -= OnNameChanged;
                         }
                     }
                     break;
@@ -69,22 +65,22 @@ namespace CanSnifferWPF
 
         private void OnNameChanged(object sender, PropertyChangedEventArgs e)
         {
-            var pcewov = e as PropertyChangedEventArgsWithOldValue;
+            var argsWithOldValue = e as PropertyChangedEventArgsWithOldValue;
             var dv = sender as DashboardView;
             if(!recursionLock)
             {
                 recursionLock = true;
-                if (pcewov != null && dv !=null)
+                if (argsWithOldValue != null && dv !=null)
                 {
-                    var tmpView = dashboardViews.Values.FirstOrDefault(
+                    var siblingViews = dashboardViews.Values.FirstOrDefault(
                         x => x.Any( y => y == sender ) );
-                    if (tmpView != null )
+                    if (siblingViews != null )
                     {
-                        foreach ( var dashboardView in tmpView)
+                        foreach ( var dashboardView in siblingViews)
                         {
                             if ( dashboardView.Name == dv.Name && dashboardView != dv )
                             {
-                                dv.Name = pcewov.OldValue as string;
+                                dv.Name = argsWithOldValue.OldValue as string;
                                 break;
                             }
                         }

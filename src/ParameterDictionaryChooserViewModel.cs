@@ -198,7 +198,7 @@ namespace CanSnifferWPF
         {
             get
             {
-                return parametersModel.MainComponent.ComponetsList as ObservableCollection<Component>;
+                return parametersModel.MainComponent.ComponetsList;
             }
         }
 
@@ -429,16 +429,15 @@ namespace CanSnifferWPF
         {
             if (e.PropertyName == "ControlsViewModelCollection")
             {
-                var eo = e as PropertyChangedEventArgsWithOldValue;
-                if(eo != null)
+                var argsWithOldValue = e as PropertyChangedEventArgsWithOldValue;
+                if(argsWithOldValue != null)
                 {
-                    var collection =  eo.OldValue as ObservableCollection<CanSnifferControlViewModel>;
+                    var collection =  argsWithOldValue.OldValue as ObservableCollection<CanSnifferControlViewModel>;
                     if (collection != null)
                     {
                         collection.CollectionChanged -= OnControlsChanged;
-                        foreach (var v in collection)
+                        foreach (var controlViewModel in collection)
                         {
-                            CanSnifferControlViewModel controlViewModel = v;
                             controlViewModel.PropertyChanged -= OnControlChanged;
                         }
                     }
@@ -447,9 +446,8 @@ namespace CanSnifferWPF
                 if (dashboardViewModel.ControlsViewModelCollection != null)
                 {
                     dashboardViewModel.ControlsViewModelCollection.CollectionChanged += OnControlsChanged;
-                    foreach (var v in dashboardViewModel.ControlsViewModelCollection)
+                    foreach (var controlViewModel in dashboardViewModel.ControlsViewModelCollection)
                     {
-                        CanSnifferControlViewModel controlViewModel = v;
                         controlViewModel.PropertyChanged += OnControlChanged;
                     }
                 }
@@ -529,9 +527,8 @@ namespace CanSnifferWPF
                 if(dashboardViewModel.ControlsViewModelCollection != null)
                 {
                     dashboardViewModel.ControlsViewModelCollection.CollectionChanged -= OnControlsChanged;
-                    foreach (var v in dashboardViewModel.ControlsViewModelCollection)
+                    foreach (var controlViewModel in dashboardViewModel.ControlsViewModelCollection)
                     {
-                        CanSnifferControlViewModel controlViewModel = v;
                         controlViewModel.PropertyChanged -= OnControlChanged;
                     }
                 }
@@ -545,9 +542,8 @@ namespace CanSnifferWPF
                     pair.Key.ComponentAdded -= OnComponentAdded;
                     pair.Key.ComponentRemoved -= OnComponentRemoved;
                 }
-                foreach(var v in dashboardViewModel.ControlsViewModelCollection)
+                foreach (var controlViewModel in dashboardViewModel.ControlsViewModelCollection)
                 {
-                    CanSnifferControlViewModel controlViewModel = v;
                     controlViewModel.PropertyChanged -= OnControlChanged;
                 }
             }
