@@ -15,12 +15,12 @@ namespace CanSnifferWPF
 
         public void Sort(Comparison<T> compareFunction, bool endBatch = true)
         {
-            List<T> bullshit = this.ToList<T>();
-            bullshit.Sort(compareFunction);
+            List<T> sortedItems = this.ToList<T>();
+            sortedItems.Sort(compareFunction);
             bool needToBeUpdated = false;
-            for (int i = 0; i < bullshit.Count; i++)
+            for (int i = 0; i < sortedItems.Count; i++)
             {
-                if(!bullshit[i].Equals(this[i]))
+                if(!sortedItems[i].Equals(this[i]))
                 {
                     needToBeUpdated = true;
                     break;
@@ -33,7 +33,7 @@ namespace CanSnifferWPF
                 if (!InBatchUpdate)
                     BatchUpdate();
                 this.Clear();
-                foreach (T element in bullshit)
+                foreach (T element in sortedItems)
                     this.Add(element);
                 if (endBatch)
                     EndBatch();
