@@ -26,7 +26,7 @@ namespace CanSnifferWPF
 
         //Дубликатор INotifyCollectionChanged, предоставляющий информацию о количестве
         //повторяющихся запросов
-        ActiveModuleCounter sq;
+        ActiveModuleCounter sendActiveModuleCounter;
 
         public SendElementsViewModel(ExtendableList loopRunner, IFrameLLCSender frameLLCSender)
         {
@@ -104,8 +104,8 @@ namespace CanSnifferWPF
         }
         public ActiveModuleCounter SendActiveModuleCounter 
         {
-            get => this.sq;
-            protected set => this.sq = value;
+            get => this.sendActiveModuleCounter;
+            protected set => this.sendActiveModuleCounter = value;
         }
         public IFrameLLCSender FrameLLCSender
         {
