@@ -26,13 +26,13 @@ namespace CanSnifferWPF
             }
         }
 
-        private SoftwareFiltersManager pm;
+        private SoftwareFiltersManager softwareFilterManager;
         public SoftwareFiltersManager SoftwareFilterManager
         {
-            private get { return pm; }
+            private get { return softwareFilterManager; }
             // Setting the manager does not refilter. It must be assigned before the view filters,
             // because DoFiltering reads it for every frame whose source matches.
-            set { pm = value; }
+            set { softwareFilterManager = value; }
         }
 
         public override void Update()
