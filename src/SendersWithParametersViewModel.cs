@@ -40,15 +40,13 @@ namespace CanSnifferWPF
                 case SendersSettings.SendersMode.FastSending:
                     foreach (var item in this.loopRunner.Collection.Where(x => x is StandardSendRunner))
                     {
-                        var temp = item;
-                        this.collection.Add(new SendRunnerViewModel(temp as StandardSendRunner, frameLLCSender));
+                        this.collection.Add(new SendRunnerViewModel(item as StandardSendRunner, frameLLCSender));
                     }
                     break;
                 case SendersSettings.SendersMode.Parameters:
                     foreach (var item in this.parametersLoopRunner.Collection.Where(x => (x is ParameterSender && !(x as ParameterSender).Autonomic)))
                     {
-                        var temp = item;
-                        this.collection.Add(new ParameterSenderViewModel(temp as ParameterSender));
+                        this.collection.Add(new ParameterSenderViewModel(item as ParameterSender));
                     }
                     break;
             }
@@ -58,13 +56,12 @@ namespace CanSnifferWPF
         {
             foreach (var item in this.collection)
             {
-                var temp = item;
-                var sendRunnerViewModel = temp as SendRunnerViewModel;
+                var sendRunnerViewModel = item as SendRunnerViewModel;
                 if (sendRunnerViewModel != null)
                 {
                     sendRunnerViewModel.StandardSendRunner.IsRunning = false;
                 }
-                var parameterSenderViewModel = temp as ParameterSenderViewModel;
+                var parameterSenderViewModel = item as ParameterSenderViewModel;
                 if (parameterSenderViewModel != null && !parameterSenderViewModel.ParameterSender.Autonomic)
                 {
                     parameterSenderViewModel.ParameterSender.StandardSendRunner.IsRunning = false;
@@ -72,9 +69,8 @@ namespace CanSnifferWPF
             }
             foreach (var item in this.collection)
             {
-                var temp = item;
                 //Выпустить ссылки у элементов коллекции
-                var disposable = temp as IDisposable;
+                var disposable = item as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }
@@ -125,8 +121,7 @@ namespace CanSnifferWPF
                     case NotifyCollectionChangedAction.Add:
                         foreach (var item in e.NewItems)
                         {
-                            var temp = item;
-                            var parameterSender = temp as ParameterSender;
+                            var parameterSender = item as ParameterSender;
                             if (parameterSender != null && !parameterSender.Autonomic)
                             {
                                 this.collection.Add(new ParameterSenderViewModel(parameterSender));
@@ -136,8 +131,7 @@ namespace CanSnifferWPF
                     case NotifyCollectionChangedAction.Remove:
                         foreach (var item in e.OldItems)
                         {
-                            var temp = item;
-                            var parameterSender = temp as ParameterSender;
+                            var parameterSender = item as ParameterSender;
                             if (parameterSender != null && !parameterSender.Autonomic)
                             {
                                 var vm = this.collection.FirstOrDefault
