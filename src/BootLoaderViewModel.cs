@@ -136,8 +136,7 @@ namespace CanSnifferWPF
                         List<Object> devicesInDfuMode = storedDevices.Where(x => x is ATMX960DeviceSpec && dfuDevices != null && dfuDevices.Any(y => ((ATMX960DeviceSpec)x).SerialNumber.ToUpper() == y.SerialNumber.ToUpper())).ToList();
                         foreach (Object x in devicesInDfuMode)
                         {
-                            var device = x;
-                            storedDevices.Remove(device);
+                            storedDevices.Remove(x);
                         }
                     }
                     if (dfuDevices != null)
@@ -149,8 +148,7 @@ namespace CanSnifferWPF
                     {
                         foreach (var x in storedDevices.Where(x => x is ATMX960DeviceSpec && ((ATMX960DeviceSpec)x).DeviceType == SnifferDeviceTypes.ATMX965))
                         {
-                            var device = x;
-                            this.AvailableDevices.Add(device);
+                            this.AvailableDevices.Add(x);
                         }
                     }
                 };
@@ -218,8 +216,8 @@ namespace CanSnifferWPF
                         }
                         string serialNumber = deviceModel.SerialNumber;
                         //send switch in DFU mode command
-                        FrameBootloader fbootl = new FrameBootloader();
-                        byte[] dataToTransmit = fbootl.DataToBeSent;
+                        FrameBootloader frameBootloader = new FrameBootloader();
+                        byte[] dataToTransmit = frameBootloader.DataToBeSent;
                         communicationModule.Send(dataToTransmit, (uint)dataToTransmit.Length);
                         communicationModule.EndCommunication();
                         /* Il dispositivo impiega un po' di tempo per passare dalla modlaità nascosta (ifr o cdc) 
