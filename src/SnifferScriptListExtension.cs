@@ -90,8 +90,7 @@ namespace CanSnifferWPF
                 }
                 candidat = x;
             }
-            byte freeNumber = (byte)(candidat + 1);
-            return freeNumber;
+            return (byte)(candidat + 1);
         }
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
