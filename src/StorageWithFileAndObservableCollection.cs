@@ -174,9 +174,9 @@ namespace CanSnifferWPF
                 byte[] buffer = new byte[4];
                 reader.Read(buffer, 0, 4);
                 int length = BitConverter.ToInt32(buffer, 0);
-                var bf = new byte[length];
-                reader.Read(bf, 0, length);
-                var loadedFrames = new FrameParserHelper<FrameLLC>(new CanFrameFactory()).GetBytes(bf, out int k);
+                var framesBytes = new byte[length];
+                reader.Read(framesBytes, 0, length);
+                var loadedFrames = new FrameParserHelper<FrameLLC>(new CanFrameFactory()).GetBytes(framesBytes, out int k);
                 var tempFrames = new List<FrameCanDataDecorator>();
                 foreach (var loadedFrame in loadedFrames)
                 {
@@ -186,13 +186,12 @@ namespace CanSnifferWPF
                         var additionalPropertiesCount = reader.ReadByte();
                         for (int l = 0; l < additionalPropertiesCount; l++)
                         {
-                            var n1 = reader.ReadByte();
+                            var nameLength = reader.ReadByte();
                             reader.Read(buffer, 0, 4);
-                            var buf = buffer;
-                            var nameBuff = new byte[n1];
-                            reader.Read(nameBuff, 0, n1);
+                            var nameBuff = new byte[nameLength];
+                            reader.Read(nameBuff, 0, nameLength);
                             var propertyName = System.Text.Encoding.ASCII.GetString(nameBuff);
-                            var segmentBuf = new byte[BitConverter.ToInt32(buf, 0)];
+                            var segmentBuf = new byte[BitConverter.ToInt32(buffer, 0)];
                             reader.Read(segmentBuf, 0, segmentBuf.Length);
                             object propertyValue;
                             using (MemoryStream stream = new MemoryStream(segmentBuf))
