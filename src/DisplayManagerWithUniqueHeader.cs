@@ -191,11 +191,11 @@ namespace CanSnifferWPF
             {
                 // Candidates share the header; frame source is not compared on this path.
                 IEnumerable<FrameCanData> frames = auxiliaryList.Where(x => x.Header.SequenceEqual(frame.Header));
-                foreach (FrameCanData _frame in frames)
+                foreach (FrameCanData existingFrame in frames)
                 {
                     // Undecorated rows with the same header are passed over, so a decorated frame
                     // never replaces one.
-                    if(_frame is FrameCanDataDecorator)
+                    if(existingFrame is FrameCanDataDecorator)
                     {
                         bool sameProperties = true;
                         foreach (string s in additionalProperties)
@@ -206,7 +206,7 @@ namespace CanSnifferWPF
                             // row holding Node 3, while Node 4 gets a new row. With no names
                             // listed, the first decorated row with the same header matches.
                             if(!(frame as FrameCanDataDecorator).AdditionalProperties.TryGetValue(s, out first)
-                                ||  !(_frame as FrameCanDataDecorator).AdditionalProperties.TryGetValue(s, out second)
+                                ||  !(existingFrame as FrameCanDataDecorator).AdditionalProperties.TryGetValue(s, out second)
                                 ||  !first.Equals(second))
                             {
                                 sameProperties = false;
@@ -215,7 +215,7 @@ namespace CanSnifferWPF
                         }
                         if (sameProperties)
                         {
-                            int index = auxiliaryList.IndexOf(_frame);
+                            int index = auxiliaryList.IndexOf(existingFrame);
                             auxiliaryList[index] = frame;
                             if (!changedIndex.Contains(index))
                                 changedIndex.Add(index);
