@@ -159,17 +159,17 @@ namespace CanSnifferWPF
 
         private void ManageAdding(object item)
         {
-            foreach (var extents in Extensions)
+            foreach (var extension in Extensions)
             {
-                extents.PerformAddAction(item, Collection);
+                extension.PerformAddAction(item, Collection);
             }
         }
 
         private void ManageRemoving(object item)
         {
-            foreach (var extents in Extensions)
+            foreach (var extension in Extensions)
             {
-                extents.PerformDeleteAction(item, Collection);
+                extension.PerformDeleteAction(item, Collection);
             }
         }
 
