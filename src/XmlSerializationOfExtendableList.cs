@@ -27,14 +27,14 @@ namespace CanSnifferWPF
     
     public void ReadXml(XmlNode xmlNode)
     {
-      XmlNode Commands = xmlNode[mainNode];
+      XmlNode listNode = xmlNode[mainNode];
       extandableList.Clear();
-      if (Commands != null)
+      if (listNode != null)
       {
         MPLibXML.XMLObjectSerializer ObjectSerialize = new MPLibXML.XMLObjectSerializer();
-        foreach (XmlNode Command in Commands.ChildNodes)
+        foreach (XmlNode elementNode in listNode.ChildNodes)
         {
-          var element = ObjectSerialize.Read(Command, CreationArguments);
+          var element = ObjectSerialize.Read(elementNode, CreationArguments);
           if (element != null)
           {
             if (ExcludedTypes == null)
