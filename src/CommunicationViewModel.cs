@@ -112,18 +112,18 @@ namespace CanSnifferWPF
             }
             else
             {
-                CalmeliaSnifferDeviceSpec deviceS = deviceSpec;
-                if (deviceS == null)
+                CalmeliaSnifferDeviceSpec chosenDevice = deviceSpec;
+                if (chosenDevice == null)
                 {
                     if (scanner.COMs.Any())
                     {
                         SelectedDevice = scanner.COMs.First();
-                        deviceS = deviceSpec;
+                        chosenDevice = deviceSpec;
                     }
                 }
-                if (deviceS != null)
+                if (chosenDevice != null)
                 {
-                    EstablishCommunication(deviceS);
+                    EstablishCommunication(chosenDevice);
                 }
             }
 
