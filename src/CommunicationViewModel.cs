@@ -31,22 +31,22 @@ namespace CanSnifferWPF
             }
             this.availableDeviceStorage.PropertyChanged += OnConnectedDeviceChange;
             
-            List<CANSpeed> listReferences = new List<CANSpeed>();
-            listReferences.Add(CANSpeed.None);
-            listReferences.Add(CANSpeed.KBPS_5);
-            listReferences.Add(CANSpeed.KBPS_10);
-            listReferences.Add(CANSpeed.KBPS_20);
-            listReferences.Add(CANSpeed.KBPS33_3);
-            listReferences.Add(CANSpeed.KBPS50);
-            listReferences.Add(CANSpeed.KBPS_62_5);
-            listReferences.Add(CANSpeed.KBPS83_3);
-            listReferences.Add(CANSpeed.KBPS100);
-            listReferences.Add(CANSpeed.KBPS125);
-            listReferences.Add(CANSpeed.KBPS200);
-            listReferences.Add(CANSpeed.KBPS250);
-            listReferences.Add(CANSpeed.KBPS500);
-            listReferences.Add(CANSpeed.KBPS1000);
-            AvailableCANSpeeds = listReferences;
+            List<CANSpeed> canSpeeds = new List<CANSpeed>();
+            canSpeeds.Add(CANSpeed.None);
+            canSpeeds.Add(CANSpeed.KBPS_5);
+            canSpeeds.Add(CANSpeed.KBPS_10);
+            canSpeeds.Add(CANSpeed.KBPS_20);
+            canSpeeds.Add(CANSpeed.KBPS33_3);
+            canSpeeds.Add(CANSpeed.KBPS50);
+            canSpeeds.Add(CANSpeed.KBPS_62_5);
+            canSpeeds.Add(CANSpeed.KBPS83_3);
+            canSpeeds.Add(CANSpeed.KBPS100);
+            canSpeeds.Add(CANSpeed.KBPS125);
+            canSpeeds.Add(CANSpeed.KBPS200);
+            canSpeeds.Add(CANSpeed.KBPS250);
+            canSpeeds.Add(CANSpeed.KBPS500);
+            canSpeeds.Add(CANSpeed.KBPS1000);
+            AvailableCANSpeeds = canSpeeds;
             connectCommand = new MyCommand(ConnectExecute, CanConnectExecute);
             scanCommand = new MyCommand(ScanExecute, CanScanExecute); 
             reconnectCommand = new MyCommand(ReconnectExecute, CanConnectExecute);
