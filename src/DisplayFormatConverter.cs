@@ -7,22 +7,22 @@ namespace CanSnifferWPF
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string str1 = ""; // internal format 
-            string str2 = ""; // format from parameter
+            string internalFormat = ""; // internal format 
+            string parameterFormat = ""; // format from parameter
             try
             {
-                str1 = (string)values[0];
-                str2 = (string)values[1];
+                internalFormat = (string)values[0];
+                parameterFormat = (string)values[1];
             }
             catch
             {
                 return "";
             }
-            if (str1 == "")
+            if (internalFormat == "")
             {
-                return str2;
+                return parameterFormat;
             }
-            return str1;
+            return internalFormat;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
