@@ -17,7 +17,7 @@ namespace CanSnifferWPF
         RelayCommand uncheckAllCommand;
 
         //Дубликатор INotifyCollectionChanged, предоставляющий информацию о количестве используемых формул
-        ActiveModuleCounter sm;
+        ActiveModuleCounter activeFormulaModuleCounter;
 
         bool disposed;
         public FormulaManagerViewModel(FormulaManager formulaManager)
@@ -72,8 +72,8 @@ namespace CanSnifferWPF
 
         public ActiveModuleCounter ActiveFormulaModuleCounter 
         {
-            get => this.sm;
-            private set => this.sm = value;
+            get => this.activeFormulaModuleCounter;
+            private set => this.activeFormulaModuleCounter = value;
         }
 
         private void UncheckAllCommandExecute(object obj)
