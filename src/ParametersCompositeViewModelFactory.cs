@@ -21,8 +21,7 @@ namespace CanSnifferWPF
         }
         public object Create()
         {
-            var component = new ParametersCompositeViewModel(ParametersModel, Saver);
-            return component;
+            return new ParametersCompositeViewModel(ParametersModel, Saver);
         }
 
         public void DisposeCurrentViewModel()
