@@ -100,7 +100,7 @@ namespace CanSnifferWPF
                     IAdditionalComponentSavingModule _componentManager;
                     foreach (var additionalModule in additionalSavingModules)
                     {
-                        _componentManager = additionalModule as IAdditionalComponentSavingModule;
+                        _componentManager = additionalModule;
                         if (_componentManager != null)
                             _componentManager.Read(xmlNode, component);
                     }
@@ -126,7 +126,7 @@ namespace CanSnifferWPF
                     {
                         foreach (var additionalModule in additionalSavingModules)
                         {
-                            IAdditionalComponentSavingModule _componentManager = additionalModule as IAdditionalComponentSavingModule;
+                            IAdditionalComponentSavingModule _componentManager = additionalModule;
                             if (_componentManager != null)
                             {
                                 _componentManager.Read(xmlNode, component);
