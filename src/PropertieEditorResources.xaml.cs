@@ -32,15 +32,15 @@ namespace CanSnifferWPF
 		}
 		private void PanelLoaded(object sender, RoutedEventArgs e)
 		{
-			var combo = sender as StackPanel;
+			var panel = sender as StackPanel;
 			var dashBoard = VisualTreeHelpers.FindChildren(Application.Current.MainWindow, typeof(DashBoardUserControl)).FirstOrDefault() as DashBoardUserControl;
-			if (dashBoard != null && combo != null)
+			if (dashBoard != null && panel != null)
 			{
 				var viewModel = dashBoard.DataContext as DashboardViewModel2;
 				if (viewModel != null)
 				{
-					var tr = combo.FindName("treeView") as TreeView;
-					tr.DataContext = viewModel.ParamsModel;
+					var tree = panel.FindName("treeView") as TreeView;
+					tree.DataContext = viewModel.ParamsModel;
 				}
 			}
 		}
