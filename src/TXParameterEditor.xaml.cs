@@ -14,10 +14,10 @@ namespace CanSnifferWPF
         private void ComboBox_Loaded(object sender, RoutedEventArgs e)
         {
             ComboBox control = sender as ComboBox;
-            var com = VisualTreeHelpers.FindChildren(Application.Current.MainWindow, typeof(DashBoardUserControl)).FirstOrDefault();
-            if (com != null && control != null)
+            var dashBoard = VisualTreeHelpers.FindChildren(Application.Current.MainWindow, typeof(DashBoardUserControl)).FirstOrDefault();
+            if (dashBoard != null && control != null)
             {
-                DashboardViewModel2 vm = (com as DashBoardUserControl).DataContext as DashboardViewModel2;
+                DashboardViewModel2 vm = (dashBoard as DashBoardUserControl).DataContext as DashboardViewModel2;
 
                 if (vm != null)
                 {
