@@ -214,12 +214,12 @@ namespace CanSnifferWPF
         {
             if (variableNumber < variables.Count)
             {
-                List<Variable> minRanges = variables.Select(x => new Variable(x)).ToList(); 
-                List<Variable> maxRanges = variables.Select(x => new Variable(x)).ToList();
-                CalculateMaxValueForVariable(minRanges[variableNumber]);
-                CalculateMinValueForVariable(maxRanges[variableNumber]);
-                CalculateFormulaValues(values, interpreter, minRanges, variableNumber+1);
-                CalculateFormulaValues(values, interpreter, maxRanges, variableNumber + 1);
+                List<Variable> maxRanges = variables.Select(x => new Variable(x)).ToList(); 
+                List<Variable> minRanges = variables.Select(x => new Variable(x)).ToList();
+                CalculateMaxValueForVariable(maxRanges[variableNumber]);
+                CalculateMinValueForVariable(minRanges[variableNumber]);
+                CalculateFormulaValues(values, interpreter, maxRanges, variableNumber+1);
+                CalculateFormulaValues(values, interpreter, minRanges, variableNumber + 1);
             }
             else
             {
