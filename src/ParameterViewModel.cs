@@ -125,13 +125,13 @@ namespace CanSnifferWPF
 
             private void ConvertFromByteToBits()
             {
-                byte mainValue;
+                byte byteValue;
                 bool[] valueChanged = new bool[bitValues.Length];
                 int i;
-                if (byte.TryParse(this.mainValue, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out mainValue))
+                if (byte.TryParse(this.mainValue, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out byteValue))
                 {
                     i = 0;
-                    string asString = Convert.ToString(mainValue, 2).PadLeft(BitsNumber, '0');
+                    string asString = Convert.ToString(byteValue, 2).PadLeft(BitsNumber, '0');
                     foreach (char x in asString)
                     {
                         if (bitValues[i].value != x.ToString())
@@ -385,14 +385,14 @@ namespace CanSnifferWPF
                         }
                     }
 
-                    string halfByte1 = halfByte.ToString();
-                    if (halfByte1.Any())
+                    string halfByteText = halfByte.ToString();
+                    if (halfByteText.Any())
                     {
-                        if (halfByte1.Any(x => x != '0' && x != '1'))
+                        if (halfByteText.Any(x => x != '0' && x != '1'))
                         {
-                            if (!halfByte1.Any(x => x != halfByte1[0]))
+                            if (!halfByteText.Any(x => x != halfByteText[0]))
                             {
-                                byteHeaderBuilder.Insert(0, halfByte1[0].ToString());
+                                byteHeaderBuilder.Insert(0, halfByteText[0].ToString());
                             }
                             else
                             {
@@ -404,7 +404,7 @@ namespace CanSnifferWPF
                         else
                         {
                             byte value = 0;
-                            value = Convert.ToByte(halfByte1, 2);
+                            value = Convert.ToByte(halfByteText, 2);
 
                             byteHeaderBuilder.Insert(0, value.ToString("X1"));
                         }
