@@ -45,10 +45,10 @@ namespace CanSnifferWPF
             set
             {
                 this.currentValue = value;
-                UserVariableConfig var;
-                if((var = this.formula.FormulaInputItem.UserVariablesConfig.FirstOrDefault(x=>x.Mode == UserVariableConfig.VariableModes.UserInput)) != null)
+                UserVariableConfig userInput;
+                if((userInput = this.formula.FormulaInputItem.UserVariablesConfig.FirstOrDefault(x=>x.Mode == UserVariableConfig.VariableModes.UserInput)) != null)
                 {
-                    var.Value = this.currentValue;
+                    userInput.Value = this.currentValue;
                 }
 
                 this.ChangeSentFrame();
