@@ -130,8 +130,7 @@ namespace CanSnifferWPF
                         if (listOfchangeStates[j].Action == ActionType.Insert)
                         {
                             Container.AddItem(listOfchangeStates[j].item);
-                            var tmp = CreateObject(listOfchangeStates[j].item, ActionType.Insert, 0, 0);
-                            tmpList.Add(tmp);
+                            tmpList.Add(CreateObject(listOfchangeStates[j].item, ActionType.Insert, 0, 0));
                         }
                     }
                     UndoStack.Push(tmpList);
@@ -144,8 +143,7 @@ namespace CanSnifferWPF
                         if (listOfchangeStates[j].Action == ActionType.Delete)
                         {
                             Container.DeleteItem(listOfchangeStates[j].item);
-                            var tmp = CreateObject(listOfchangeStates[j].item, ActionType.Delete, 0, 0);
-                            tmpList.Add(tmp);
+                            tmpList.Add(CreateObject(listOfchangeStates[j].item, ActionType.Delete, 0, 0));
                         }
                     }
                     UndoStack.Push(tmpList);
@@ -161,8 +159,7 @@ namespace CanSnifferWPF
                             var oldItemTop = System.Windows.Controls.Canvas.GetTop(listOfchangeStates[j].item);
                             Container.SetItemPosition(listOfchangeStates[j].item, listOfchangeStates[j].Left, listOfchangeStates[j].Top);
 
-                            var tmp = CreateObject(listOfchangeStates[j].item, ActionType.Move, oldItemLeft, oldItemTop);
-                            tmpList.Add(tmp);
+                            tmpList.Add(CreateObject(listOfchangeStates[j].item, ActionType.Move, oldItemLeft, oldItemTop));
                         }
                     }
                     UndoStack.Push(tmpList);
