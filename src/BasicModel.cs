@@ -200,7 +200,7 @@ namespace CanSnifferWPF
 
             // The requester is reset on PreviewDisconnected, so no sending-script state carries
             // over past a disconnect.
-            snifferSendingScriptRequester = new SnifferSendingScriptRequester(FrameLLCSender, (int)ConstValues.MaxValidSenders, 2000);
+            snifferSendingScriptRequester = new SnifferSendingScriptRequester(FrameLLCSender, ConstValues.MaxValidSenders, 2000);
             Communication.PreviewDisconnected += (sender, e) => snifferSendingScriptRequester.Reset();
 
             Communication.PropertyChanged += OnConnectionChanged;

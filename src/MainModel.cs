@@ -55,7 +55,7 @@ namespace CanSnifferWPF
             RespondersSnifferExtension = new SnifferScriptListExtension(ConstValues.MaxValidSenders, false, RespondersList);
             RespondersList.Extensions.Add(RespondersSnifferExtension);
 
-            var requester = new SnifferSendingScriptRequester(basicModel.FrameLLCSender, (int) ConstValues.MaxValidSenders, 3000);
+            var requester = new SnifferSendingScriptRequester(basicModel.FrameLLCSender, ConstValues.MaxValidSenders, 3000);
             basicModel.ReceivedFrameParser.FramesReceived += requester.GetFrames;
             var validator = new SnifferScriptConsistencyValidator(basicModel.FrameLLCSender);
             SnifferScriptChecker = new SnifferScriptChecker(requester, SendersList, validator, 10000);

@@ -65,7 +65,7 @@ namespace CanSnifferWPF
             parameter.FormulaInputItem.Header = StringConversion.ByteArrayToString(standardSendRunner.Header.StringToByteArray(16, false), 2);
 
             parameter.FormulaInputItem.Remote = standardSendRunner.Remote;
-            parameter.SendingOptions.TimeInterval = (uint)standardSendRunner.TimeInterval;
+            parameter.SendingOptions.TimeInterval = standardSendRunner.TimeInterval;
             parameter.Name = standardSendRunner.Comment;
 
             return parameter;
