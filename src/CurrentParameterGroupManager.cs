@@ -5,20 +5,20 @@ using System.Linq;
 
 namespace CanSnifferWPF {
 	/// <summary>
-	/// Zwi¹zane z zapisywaniem/odczytywaniem ³aduje siê w inferze.
+	/// Związane z zapisywaniem/odczytywaniem ładuje się w inferze.
 	/// </summary>
 	public class CurrentParameterGroupManager : INotifyPropertyChanged {
 		/// <summary>
-		/// Kiedy zmieni siê chosenComposite:
-		/// Remove: ze zmienionego composite - dodaje siê do wszystkich removable - mogê to zrobiæ na pocz¹tku i raz na zawsze.
-		/// Add: do composite wszystkie removable - mogê to zrobiæ na starcie programu i pamiêtaæ na zawsze (w tym nowo tworzonych zmiennych - opcjonalne)
+		/// Kiedy zmieni się chosenComposite:
+		/// Remove: ze zmienionego composite - dodaje się do wszystkich removable - mogę to zrobić na początku i raz na zawsze.
+		/// Add: do composite wszystkie removable - mogę to zrobić na starcie programu i pamiętać na zawsze (w tym nowo tworzonych zmiennych - opcjonalne)
 		/// 
 		/// Zmiana kolekcji -  usuwa ze wszystkich composite'ów i z tej kolekcji
 		/// </summary>
 		private ExtendableList parameterSenders;
 
 		/// <summary>
-		/// Wyœwietlony composite.
+		/// Wyświetlony composite.
 		/// </summary>
 		private Composite chosenComposite;
 		public ExtendableList ParametersSenders {

@@ -28,7 +28,7 @@ namespace CanSnifferWPF
         }
 
         /// <summary>
-        /// Wczytuje kontrolki bezpoœrednio z dzieci podanego XmlNode
+        /// Wczytuje kontrolki bezpośrednio z dzieci podanego XmlNode
         /// </summary>
         /// <param name="myXmlNode"></param>
         /// <returns></returns>
@@ -173,7 +173,7 @@ namespace CanSnifferWPF
         }
 
         /// <summary>
-        /// Zapisuje kontrolki do podanego writera - kontrolki nie s¹ opakowywane w aujaki element
+        /// Zapisuje kontrolki do podanego writera - kontrolki nie są opakowywane w aujaki element
         /// </summary>
         /// <param name="writer"></param>
         /// <param name="controls"></param>

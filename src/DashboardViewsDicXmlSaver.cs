@@ -19,7 +19,7 @@ namespace CanSnifferWPF
         private static readonly string DashboardViewName = "Name";
 
         /// <summary>
-        /// Nazwa wêz³a w XMLu
+        /// Nazwa węzła w XMLu
         /// </summary>
         string nodeName;
         DashboardViewsDic dashboardViewDic;
@@ -36,7 +36,7 @@ namespace CanSnifferWPF
 
         public void ReadXml(XmlNode xmlNode)
         {
-            //tworz s³ownik
+            //tworz słownik
             if (xmlNode != null)
             {
                 XmlNode specificXmlNode = xmlNode[nodeName];
@@ -66,13 +66,13 @@ namespace CanSnifferWPF
 
                         Composite composite = null;
 
-                        //jeœli uda³o siê wczytaæ Id z pliku examinera
+                        //jeśli udało się wczytać Id z pliku examinera
                         if (readAsLong)
                         {
                             composite = (from x in parametersModel.MainComponent.ComponetsList where x is SpecializedComposite && ((x as SpecializedComposite).Id == id) select x).FirstOrDefault() as Composite;
                         }
 
-                        //jeœli jakiœ wêze³ nie wczyta siê po Id
+                        //jeśli jakiś węzeł nie wczyta się po Id
                         if (composite == null && name != null)
                         {
                             composite = (from x in parametersModel.MainComponent.ComponetsList where x.Name == name select x).FirstOrDefault() as Composite;

@@ -127,7 +127,7 @@ namespace CanSnifferWPF
 
         private object currentValue;
         /// <summary>
-        /// W³aœciwoœæ przechowuj¹ca obliczon¹ wartoœæ.
+        /// Właściwość przechowująca obliczoną wartość.
         /// </summary>
         [XmlIgnoreAttribute]
         public object CurrentValue
@@ -144,7 +144,7 @@ namespace CanSnifferWPF
         }
 
         /// <summary>
-        /// W³asnoœæ informaj¹ca czy parametr jest w jakikolwiek sposób u¿ywany w naciœniêtej aplikacji
+        /// Własność informająca czy parametr jest w jakikolwiek sposób używany w naciśniętej aplikacji
         /// </summary>
         [XmlIgnoreAttribute]
         public bool IsUsed
@@ -163,7 +163,7 @@ namespace CanSnifferWPF
         [XmlIgnoreAttribute]
         private bool running;
         /// <summary>
-        /// W³asnoœæ informuj¹ca, czy wysy³anie parametru jest aktywne.
+        /// Własność informująca, czy wysyłanie parametru jest aktywne.
         /// </summary>
         [XmlIgnoreAttribute]
         public bool IsRunning
@@ -177,7 +177,7 @@ namespace CanSnifferWPF
         }
 
         /// <summary>
-        /// W³asnoœæ przechowuj¹ca format wyœwietlania wartoœci parametru.
+        /// Własność przechowująca format wyświetlania wartości parametru.
         /// </summary>
         private string stringFormat;
         public string StringFormat
@@ -220,7 +220,7 @@ namespace CanSnifferWPF
 
         private SendingOptions sendingOptions;
         /// <summary>
-        /// Opcje wysy³ania, w przypadku parametrów nadawanych, w tej w³asnoœci przechowuje siê odstêp czasowy pomiêdzy kolejnymi próbami wysy³ania.
+        /// Opcje wysyłania, w przypadku parametrów nadawanych, w tej własności przechowuje się odstęp czasowy pomiędzy kolejnymi próbami wysyłania.
         /// </summary>
         public SendingOptions SendingOptions
         {
@@ -234,7 +234,7 @@ namespace CanSnifferWPF
 
         private ParameterTypes type;
         /// <summary>
-        /// W³asnoœæ opisuj¹ca czy parametr jest nadawany czy odbierany.
+        /// Własność opisująca czy parametr jest nadawany czy odbierany.
         /// </summary>
         public ParameterTypes Type
         {
@@ -251,7 +251,7 @@ namespace CanSnifferWPF
 
         private bool valueAutoClear;
         /// <summary>
-        /// W³aœciwoœæ okreœlaj¹ca, czy wartoœæ aktualna ma byæ co okreœlony czas czyszczona.
+        /// Właściwość określająca, czy wartość aktualna ma być co określony czas czyszczona.
         /// </summary>
         public bool ValueAutoClear
         {

@@ -46,20 +46,20 @@ namespace CanSnifferWPF
             this.frameLLCSender = frameLLCSender;
             this.parameterIdManager = parameterIdManager;
 
-            // Zestaw w³asnoœci parametrów do obserwowania w celu dodania Formuly
+            // Zestaw własności parametrów do obserwowania w celu dodania Formuly
             foreach (var parameter in parameterIdManager.Parameters)
             {
-                // Zdarzenie wywo³ywane zmian¹ formu³y parametru
+                // Zdarzenie wywoływane zmianą formuły parametru
                 parameter.Value.PropertyChanged += OnFormulaPropertyChanged;
 
                 if (parameter.Value.IsUsed && !parameter.Value.FormulaError)
                     AddParameter(parameter.Value);
             }
 
-            // Zdarzenie wywo³ywane wstawieniem nowego parametru
+            // Zdarzenie wywoływane wstawieniem nowego parametru
             this.parameterIdManager.ParameterAssigned += OnParameterAssigned;
 
-            // Zdarzenie wywo³ywane usuniêciem parametru
+            // Zdarzenie wywoływane usunięciem parametru
             this.parameterIdManager.ParameterRemoved += OnParameterRemoved;
 
             clearTimer = new Timer();
@@ -127,7 +127,7 @@ namespace CanSnifferWPF
         #region Event handling
         #region Parameter handling
         /// <summary>
-        /// Zdarzenie wywo³ywane usuwaniem parametru
+        /// Zdarzenie wywoływane usuwaniem parametru
         /// </summary>
         private void OnParameterRemoved(object sender, ParameterEventArgs e)
         {
@@ -136,11 +136,11 @@ namespace CanSnifferWPF
         }
 
         /// <summary>
-        /// Zdarzenie wywo³ywane wstawieniem parametru
+        /// Zdarzenie wywoływane wstawieniem parametru
         /// </summary>
         private void OnParameterAssigned(object sender, ParameterEventArgs e)
         {
-            // Zdarzenie wywo³ywane zmian¹ formu³y parametru
+            // Zdarzenie wywoływane zmianą formuły parametru
             e.Parameter.PropertyChanged += OnFormulaPropertyChanged;
             
             if(e.Parameter.IsUsed && !e.Parameter.FormulaError)
@@ -151,7 +151,7 @@ namespace CanSnifferWPF
         }
 
         /// <summary>
-        /// Zdarzenie wywo³ywane zmian¹ formu³y parametru
+        /// Zdarzenie wywoływane zmianą formuły parametru
         /// </summary>
         private void OnFormulaPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -187,7 +187,7 @@ namespace CanSnifferWPF
                 }
             }
 
-            // Dodanie obliczenia dla formu³ nadajnika
+            // Dodanie obliczenia dla formuł nadajnika
             if (parameter.Type == ParameterTypes.Transmit)
             {
                 if (!transmitParametersDic.ContainsKey(parameter))
@@ -197,7 +197,7 @@ namespace CanSnifferWPF
                     parameter.PropertyChanged += OnParameterCurrentValueChanged;
                     transmitParametersDic.TryAdd(parameter, calculation);
 
-                    // Dodanie do listy wys³añ
+                    // Dodanie do listy wysłań
                     if (ParametersSenders != null)
                     {
                         ParametersSenders.Add(new ParameterSender(parameter, frameLLCSender, true));
@@ -265,7 +265,7 @@ namespace CanSnifferWPF
                     calculation.Dispose();
 				}
 
-				// Usuwanie paramteru z zestawu obs³ugi wysy³ania
+				// Usuwanie paramteru z zestawu obsługi wysyłania
 				if (ParametersSenders != null)
 				{
                     var itemsToRemove = ParametersSenders.Collection.Where(x => x is ParameterSender && ((ParameterSender)x).Parameter == parameter && ((ParameterSender)x).Autonomic).ToList();
@@ -342,7 +342,7 @@ namespace CanSnifferWPF
                 parameterIdManager.ParameterRemoved -= OnParameterRemoved;
                 foreach (var parameter in parameterIdManager.Parameters)
                 {
-                    // Zdarzenie wywo³ywane zmian¹ formu³y parametru
+                    // Zdarzenie wywoływane zmianą formuły parametru
                     parameter.Value.PropertyChanged -= OnFormulaPropertyChanged;
                 }
 

@@ -5,14 +5,14 @@ namespace CanSnifferWPF
     using System.ComponentModel;
 
     /// <summary>
-    /// Clasa okreœlaj¹ca zasady wysy³ania parametru z poziomu aplikacji.
+    /// Clasa określająca zasady wysyłania parametru z poziomu aplikacji.
     /// </summary>
     public class SendingOptions : INotifyPropertyChanged
     {
         private uint timeInterval;
 
         /// <summary>
-        /// Odstêp czasowy pomiêdzy kolejnymi próbami wys³ania ramki.
+        /// Odstęp czasowy pomiędzy kolejnymi próbami wysłania ramki.
         /// </summary>
         public uint TimeInterval
         {

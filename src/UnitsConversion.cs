@@ -33,7 +33,7 @@ namespace CanSnifferWPF {
 				return val;
 			}
 
-			//bo jeœli baseUnit jest bazowa, to przeliczenie baseUnit = 10 * i, nie generuje b³êdu, a tenUnit = i
+			//bo jeśli baseUnit jest bazowa, to przeliczenie baseUnit = 10 * i, nie generuje błędu, a tenUnit = i
 			if( tenUnit1 != baseUnit ) {
 				val = ConvertValueToBaseUnitBase( val, baseUnit );
 			}
@@ -42,8 +42,8 @@ namespace CanSnifferWPF {
 		}
 
 		private static float ConvertValueToBaseUnitBase( float val, UnitsEnumerator unit ) {
-			//to muszê rozpisaæ, bo jak siê te dwa switch-e po³¹czy w jeden, to postpiel ¿¹da jakiegoœ return'a z koñca switch'a
-			//i za nic nie pozwala mi jednej wartoœci zwróciæ.
+			//to muszę rozpisać, bo jak się te dwa switch-e połączy w jeden, to postpiel żąda jakiegoś return'a z końca switch'a
+			//i za nic nie pozwala mi jednej wartości zwrócić.
 			switch( unit ) {
 				case UnitsEnumerator.Celsius:
 					return val;
