@@ -64,10 +64,10 @@ namespace CanSnifferWPF
         private void CreateNew(object obj)
         {
             SaveFileDialog sfd = new SaveFileDialog();
-            string directionaryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
-            if (string.IsNullOrEmpty(directionaryName))
-                directionaryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            sfd.InitialDirectory = directionaryName;
+            string directoryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
+            if (string.IsNullOrEmpty(directoryName))
+                directoryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            sfd.InitialDirectory = directoryName;
             sfd.RestoreDirectory = true;
             sfd.DefaultExt = ".xml";
             sfd.Filter = Properties.Resources.XMLDocuments + " (.xml)|*.xml|" + Properties.Resources.AllFiles + "|*.*";
@@ -125,10 +125,10 @@ namespace CanSnifferWPF
         private void Save(object obj)
         {
             SaveFileDialog sfd = new SaveFileDialog();
-            string directionaryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
-            if (string.IsNullOrEmpty(directionaryName))
-                directionaryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            sfd.InitialDirectory = directionaryName;
+            string directoryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
+            if (string.IsNullOrEmpty(directoryName))
+                directoryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            sfd.InitialDirectory = directoryName;
             sfd.FileName =Saver.FileName;
             sfd.RestoreDirectory = true;
             sfd.DefaultExt = ".xml";
@@ -156,10 +156,10 @@ namespace CanSnifferWPF
         private void Load(object obj)
         {
             OpenFileDialog ofd = new OpenFileDialog();
-            string directionaryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
-            if (string.IsNullOrEmpty(directionaryName))
-                directionaryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            ofd.InitialDirectory = directionaryName;
+            string directoryName = string.IsNullOrEmpty(Saver.FileName) ? null : System.IO.Path.GetDirectoryName(Saver.FileName);
+            if (string.IsNullOrEmpty(directoryName))
+                directoryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            ofd.InitialDirectory = directoryName;
             ofd.RestoreDirectory = true;
             ofd.DefaultExt = ".xml";
             ofd.Filter = Properties.Resources.XMLDocuments + " (.xml)|*.xml|" + Properties.Resources.AllFiles + "|*.*";
