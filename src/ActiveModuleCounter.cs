@@ -42,28 +42,28 @@ namespace CanSnifferWPF
             // flag. A single segment means the item itself is watched.
             this.propertyName = propertyName.Split('.');
 
-            INotifyPropertyChanged subscribtion;
+            INotifyPropertyChanged subscription;
 
             foreach (var item in collection as IEnumerable)
             {
-                if (TryFindDirectObject(item, out subscribtion))
+                if (TryFindDirectObject(item, out subscription))
                 {
                     // Every object found must expose the last segment as a bool property; any
                     // other type fails the cast.
-                    if ((bool)subscribtion.GetType().GetProperty(this.propertyName.Last()).GetValue(subscribtion, null)) 
+                    if ((bool)subscription.GetType().GetProperty(this.propertyName.Last()).GetValue(subscription, null)) 
                         this.Counter += 1;
                     
                     // Subscribing after counting means the count already holds the current value
                     // before any change notification arrives.
-                    subscribtion.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
-                    watched.Add(subscribtion);
+                    subscription.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
+                    watched.Add(subscription);
                 }
             }
         }
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            INotifyPropertyChanged subscribtion;
+            INotifyPropertyChanged subscription;
 
             // A reset names no items: every watched object is let go, and the items the collection
             // holds now are counted and watched as added ones.
@@ -79,13 +79,13 @@ namespace CanSnifferWPF
             {
                 foreach (var item in e.Action == NotifyCollectionChangedAction.Reset ? collection as IEnumerable : e.NewItems)
                 {
-                    if (TryFindDirectObject(item, out subscribtion))
+                    if (TryFindDirectObject(item, out subscription))
                     {
-                        if ((bool)subscribtion.GetType().GetProperty(this.propertyName.Last()).GetValue(subscribtion, null)) 
+                        if ((bool)subscription.GetType().GetProperty(this.propertyName.Last()).GetValue(subscription, null)) 
                             this.Counter += 1;
 
-                        subscribtion.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
-                        watched.Add(subscribtion);
+                        subscription.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
+                        watched.Add(subscription);
                     }
                 }
             }
@@ -96,17 +96,17 @@ namespace CanSnifferWPF
             {
                 foreach (var item in e.OldItems)
                 {
-                    if (TryFindDirectObject(item, out subscribtion))
+                    if (TryFindDirectObject(item, out subscription))
                     {
                         // A removed object that is still true takes its contribution back off the
                         // count.
-                        if ((bool)subscribtion.GetType().GetProperty(this.propertyName.Last()).GetValue(subscribtion, null)) 
+                        if ((bool)subscription.GetType().GetProperty(this.propertyName.Last()).GetValue(subscription, null)) 
                             this.Counter -= 1;
 
                         // A new delegate can unsubscribe because delegates with the same target
                         // and method compare equal.
-                        subscribtion.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
-                        watched.Remove(subscribtion);
+                        subscription.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
+                        watched.Remove(subscription);
                     }
                 }
             }
@@ -185,13 +185,13 @@ namespace CanSnifferWPF
             {
                 collection.CollectionChanged -= new NotifyCollectionChangedEventHandler(OnCollectionChanged);
 
-                INotifyPropertyChanged subscribtion;
+                INotifyPropertyChanged subscription;
 
                 foreach (var item in collection as IEnumerable)
                 {
-                    if (TryFindDirectObject(item, out subscribtion))
+                    if (TryFindDirectObject(item, out subscription))
                     {
-                        subscribtion.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
+                        subscription.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
                     }
                 }
             }

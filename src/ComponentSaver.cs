@@ -195,10 +195,10 @@ namespace CanSnifferWPF
             {
                 writer.WriteStartElement(CompositeElement);
                 writer.WriteAttributeString(TypeAttribute, component.GetType().ToString());
-                XmlSerializer _componsiteSerializer = new XmlSerializer(component.GetType());
+                XmlSerializer componentSerializer = new XmlSerializer(component.GetType());
                 try
                 {
-                    _componsiteSerializer.Serialize(writer, component);
+                    componentSerializer.Serialize(writer, component);
                 }
                 catch
                 {

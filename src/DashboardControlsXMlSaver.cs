@@ -37,9 +37,9 @@ namespace CanSnifferWPF
             return ReadControlsDirectlyFromNode(myXmlNode, ParametersNode, TypeAttribute);
         }
 
-        public static IEnumerable<CanSnifferControlViewModel> ReadControlsDirectlyFromNode(XmlNode myXmlNode, string parametersNodeName, string typeAttibuteName)
+        public static IEnumerable<CanSnifferControlViewModel> ReadControlsDirectlyFromNode(XmlNode myXmlNode, string parametersNodeName, string typeAttributeName)
         {
-            XMLObjectSerializer serialzier = new XMLObjectSerializer();
+            XMLObjectSerializer serializer = new XMLObjectSerializer();
 
             List<CanSnifferControlViewModel> controls = new List<CanSnifferControlViewModel>();
 
@@ -49,7 +49,7 @@ namespace CanSnifferWPF
 
                 if (controlViewModel != null)
                 {
-                    CanSnifferControlViewModel viewModel = serialzier.Read(controlViewModel) as CanSnifferControlViewModel;
+                    CanSnifferControlViewModel viewModel = serializer.Read(controlViewModel) as CanSnifferControlViewModel;
 
                     if (viewModel != null)
                     {
@@ -101,7 +101,7 @@ namespace CanSnifferWPF
 
                                         if (prop.CanWrite)
                                         {
-                                            XmlAttribute att = parameterNode.Attributes[typeAttibuteName];
+                                            XmlAttribute att = parameterNode.Attributes[typeAttributeName];
 
                                             if (att != null)
                                             {

@@ -9,8 +9,8 @@ namespace CanSnifferWPF
         /// Clones an object
         /// </summary>
         /// <param name="toBecloned">Object to be cloned</param>        
-        /// <param name="contructorParams">Constructor parameters in order</param>
+        /// <param name="constructorParams">Constructor parameters in order</param>
         /// <returns>A cloned object</returns>
-        object Clone(object toBecloned, params object[] contructorParams);
+        object Clone(object toBecloned, params object[] constructorParams);
     }
 }

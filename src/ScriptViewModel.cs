@@ -88,10 +88,10 @@ namespace CanSnifferWPF
         bool alreadyDisposed;
 
         string text = String.Empty;
-        public ScriptViewModel(IScriptRunner scriptRunner, IScriptCommandFactory scriptCommandFactory, IFrameLLCSender frameLLSender)
+        public ScriptViewModel(IScriptRunner scriptRunner, IScriptCommandFactory scriptCommandFactory, IFrameLLCSender frameLLCSender)
         {
             this.scriptRunner = scriptRunner;
-            this.frameLLCSender = frameLLSender;
+            this.frameLLCSender = frameLLCSender;
 
             this.scriptCommandFactory = scriptCommandFactory;
 

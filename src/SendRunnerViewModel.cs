@@ -24,7 +24,7 @@ namespace CanSnifferWPF
         private bool longHeader;
         private string header;
         private bool longHeaderChangeEnabled;
-        private bool swithing = false;
+        private bool switching = false;
 
         public SendRunnerViewModel(StandardSendRunner standardSendRunner, IFrameLLCSender frameLLCSender)
         {
@@ -94,7 +94,7 @@ namespace CanSnifferWPF
 
             set
             {
-                swithing = true;
+                switching = true;
                 if (!this.bytesSeparated && value)
                 {
                     this.byteValues.Clear();
@@ -107,7 +107,7 @@ namespace CanSnifferWPF
 
                 this.bytesSeparated = value;
                 this.NotifyPropertyChange("BytesSeparated");
-                swithing = false;
+                switching = false;
             }
         }
 
@@ -218,7 +218,7 @@ namespace CanSnifferWPF
                     break;
             }
 
-            if(!swithing)
+            if(!switching)
             {
                 this.CalculateData(sender, null);
             }

@@ -81,16 +81,16 @@ namespace CanSnifferWPF
         {
             List<byte> numbers = currentItems.Where(x => x is IModuleSnifferScriptable).Select(x => (x as IModuleSnifferScriptable).ScriptNumber).ToList();
             numbers.Sort();
-            int candidat = -1;
+            int candidate = -1;
             foreach (var x in numbers)
             {
-                if (x > candidat + 1)
+                if (x > candidate + 1)
                 {
                     break;
                 }
-                candidat = x;
+                candidate = x;
             }
-            return (byte)(candidat + 1);
+            return (byte)(candidate + 1);
         }
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -11,16 +11,16 @@ namespace CanSnifferWPF
 {
     public class TerminalViewModel : IDisposable, INotifyPropertyChanged
     {
-        private bool unigueHeader;
+        private bool uniqueHeader;
         public bool UniqueHeader
         {
             get
             {
-                return unigueHeader;
+                return uniqueHeader;
             }
             set
             {
-                unigueHeader = value;
+                uniqueHeader = value;
                 NotifyPropertyChange("UniqueHeader");
             }
         }
@@ -169,10 +169,10 @@ namespace CanSnifferWPF
 
         private void CopyExecute(object obj)
         {
-            IFrameLLCStringParser parser = unigueHeader ? uniqueHeaderCopyParser : standardCopyParser;
-            List<string> framesAsSting = ParseFramesToString(parser);
-            if (framesAsSting.Any())
-                System.Windows.Forms.Clipboard.SetText(string.Join("", framesAsSting.ToArray()));
+            IFrameLLCStringParser parser = uniqueHeader ? uniqueHeaderCopyParser : standardCopyParser;
+            List<string> framesAsString = ParseFramesToString(parser);
+            if (framesAsString.Any())
+                System.Windows.Forms.Clipboard.SetText(string.Join("", framesAsString.ToArray()));
         }
 
         private List<string> ParseFramesToString(IFrameLLCStringParser parser)
@@ -243,7 +243,7 @@ namespace CanSnifferWPF
 
         private void UniqueHeaderExecute(object obj)
         {
-            if (unigueHeader)
+            if (uniqueHeader)
             {
                 receivedFramesFollower.Freeze = uniqueHeaderFreezer.Freeze;
                 CurrentFreezer = receivedFramesFollower;
@@ -272,10 +272,10 @@ namespace CanSnifferWPF
         {
             if (ScriptManager != null)
             {
-                IFrameLLCStringParser parser = unigueHeader ? uniqueHeaderScriptParser : standardScriptParser;
-                List<string> framesAsSting = ParseFramesToString(parser);
-                if (framesAsSting.Any())
-                    ScriptManager.Text += string.Join("", framesAsSting.ToArray());
+                IFrameLLCStringParser parser = uniqueHeader ? uniqueHeaderScriptParser : standardScriptParser;
+                List<string> framesAsString = ParseFramesToString(parser);
+                if (framesAsString.Any())
+                    ScriptManager.Text += string.Join("", framesAsString.ToArray());
             }
         }
 

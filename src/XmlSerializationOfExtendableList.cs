@@ -11,7 +11,7 @@ namespace CanSnifferWPF
 {
   public class XmlSerializationOfExtendableList : MPLibXML.IExtendedXmlSerializable, System.Xml.Serialization.IXmlSerializable
   {
-    ExtendableList extandableList;
+    ExtendableList extendableList;
 
     string mainNode;
 
@@ -21,14 +21,14 @@ namespace CanSnifferWPF
     public XmlSerializationOfExtendableList() { }
     public XmlSerializationOfExtendableList(ExtendableList loopRunner, string mainNode)
     {
-      extandableList = loopRunner;
+      extendableList = loopRunner;
       this.mainNode = mainNode;
     }
     
     public void ReadXml(XmlNode xmlNode)
     {
       XmlNode listNode = xmlNode[mainNode];
-      extandableList.Clear();
+      extendableList.Clear();
       if (listNode != null)
       {
         MPLibXML.XMLObjectSerializer ObjectSerialize = new MPLibXML.XMLObjectSerializer();
@@ -38,12 +38,12 @@ namespace CanSnifferWPF
           if (element != null)
           {
             if (ExcludedTypes == null)
-              extandableList.Add(element);
+              extendableList.Add(element);
             else
             {
               if (ExcludedTypes.FirstOrDefault( x => x.IsAssignableFrom(element.GetType()))== null)
               {
-                extandableList.Add(element);
+                extendableList.Add(element);
               }
             }
           }
@@ -65,7 +65,7 @@ namespace CanSnifferWPF
     {
       writer.WriteStartElement(mainNode);
       MPLibXML.XMLObjectSerializer SerializeHelper = new MPLibXML.XMLObjectSerializer();
-      foreach (var x in extandableList.Collection)
+      foreach (var x in extendableList.Collection)
         if (ExcludedTypes == null)
           SerializeHelper.Save(writer, x, "element", null);
         else
