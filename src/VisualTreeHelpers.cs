@@ -13,11 +13,11 @@ namespace CanSnifferWPF
 
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
-                Visual v = (Visual)VisualTreeHelper.GetChild(parent, i);
-                child = v as T;
+                Visual visual = (Visual)VisualTreeHelper.GetChild(parent, i);
+                child = visual as T;
                 if (child == null)
                 {
-                    child = GetVisualChild<T>(v);
+                    child = GetVisualChild<T>(visual);
                 }
                 if (child != null)
                 {
