@@ -46,19 +46,19 @@ namespace CanSnifferWPF
                 var node = xmlNode[nodeName];
                 if (node != null)
                 {
-                    double d;
+                    double dimension;
                     // Each attribute is handled on its own; a missing or unparsable value leaves
                     // that window dimension unchanged. The value is parsed with the current
                     // culture, the same culture ToString used when writing it.
-                    if (node.Attributes[WidthAttributeName] != null && double.TryParse(node.Attributes[WidthAttributeName].Value, out d))
+                    if (node.Attributes[WidthAttributeName] != null && double.TryParse(node.Attributes[WidthAttributeName].Value, out dimension))
                     {
-                        window.Width = d;
-                        Width = d;
+                        window.Width = dimension;
+                        Width = dimension;
                     }
-                    if (node.Attributes[HeightAttributeName] != null && double.TryParse(node.Attributes[HeightAttributeName].Value, out d))
+                    if (node.Attributes[HeightAttributeName] != null && double.TryParse(node.Attributes[HeightAttributeName].Value, out dimension))
                     {
-                        window.Height = d;
-                        Height = d;
+                        window.Height = dimension;
+                        Height = dimension;
                     }
                 }
             }
