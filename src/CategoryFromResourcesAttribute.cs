@@ -27,10 +27,10 @@ namespace CanSnifferWPF
         /// </summary>
         protected override string GetLocalizedString(string value)
         {
-            string descriptionFromResources = ResourceHelper.TryGetResourceLookup(resourceType, resourceName);
+            string categoryFromResources = ResourceHelper.TryGetResourceLookup(resourceType, resourceName);
 
-            if (descriptionFromResources != string.Empty)
-                return descriptionFromResources;
+            if (categoryFromResources != string.Empty)
+                return categoryFromResources;
 
             return base.GetLocalizedString(value);
         }
